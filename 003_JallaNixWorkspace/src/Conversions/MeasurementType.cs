@@ -1,0 +1,18 @@
+namespace JallaNix.Workspace.Conversions
+{
+    public enum MeasurementType
+    {   /** measurement type enum - default */
+        /// <summary>
+        /// DEFAULT is the first value, so it is what an unset field of this type holds.
+        /// </summary>
+        DEFAULT,
+        /** measurement type enum - pressure */
+        PRESSURE,
+        /** measurement type enum - load */
+        LOAD,
+        /** measurement type enum - distance */
+        DISTANCE,
+        /** measurement type enum - strain */
+        STRAIN
+    }
+}
