@@ -33,7 +33,7 @@ namespace JallaNix.Workspace.Configuration
     private string _probeId = "";
     private double _increment = 2.0;
 
-    public HoleConfig(string id) : base(id, BaseConfigObject.ConfigurationType.HOLE)
+    public HoleConfig(string id) : base(id, ConfigurationType.HOLE)
     {
     }
 

@@ -1,7 +1,6 @@
 using System;
 using JallaNix.XMLConfiguration;
 using JallaNix.Workspace.Conversions;
-using JallaNix.Workspace.Conversions.Units;
 
 namespace JallaNix.Workspace.Configuration
 {

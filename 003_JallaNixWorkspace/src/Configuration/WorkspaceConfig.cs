@@ -22,7 +22,7 @@ namespace JallaNix.Workspace.Configuration
         private Hashtable projects = new Hashtable();
         private bool isTempSensorShown = false;
         private bool isCurrent = false;
-        private ProjectConfig[] orderedList;
+        private ProjectConfig[] orderedList = new ProjectConfig[0];
 
         /// <summary>
         /// Workspace object Constructor - create new workspace

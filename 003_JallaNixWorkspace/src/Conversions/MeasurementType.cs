@@ -13,6 +13,8 @@ namespace JallaNix.Workspace.Conversions
         /** measurement type enum - distance */
         DISTANCE,
         /** measurement type enum - strain */
-        STRAIN
+        STRAIN,
+        /** measurement type enum - raw digits, nothing converted */
+        RAW_DIGITS
     }
 }

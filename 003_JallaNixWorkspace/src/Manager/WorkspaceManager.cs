@@ -87,9 +87,9 @@ namespace JallaNix.Workspace.Manager
 	    public static WorkspaceManager initializeConfiguration(string configFile, string conversionsFile)
 	    {
             // First parse the directory path out of the configuration file (note that a trailing slash is not expected).
-            int slash = configFile.LastIndexOf('\\');
-            // The part up to and including the last backslash is kept as the directory. With no
-            // backslash, LastIndexOf gives -1, so the directory becomes empty and the whole string
+            int slash = configFile.LastIndexOfAny(new char[] { '\\', '/' });
+            // The part up to and including the last separator is kept as the directory. With no
+            // separator, LastIndexOfAny gives -1, so the directory becomes empty and the whole string
             // is the file name.
             string directoryPath = configFile.Substring(0, slash + 1);
 
@@ -107,7 +107,7 @@ namespace JallaNix.Workspace.Manager
                 configuration = ConfigUtils.createNewConfiguration(directoryPath, configFile, "configuration");
             }
 
-            slash = conversionsFile.LastIndexOf('\\');
+            slash = conversionsFile.LastIndexOfAny(new char[] { '\\', '/' });
             directoryPath = conversionsFile.Substring(0, slash + 1);
             conversionsFile = conversionsFile.Substring(slash + 1);
             // A missing conversions file is not created. The conversions stay null and the manager
@@ -149,7 +149,7 @@ namespace JallaNix.Workspace.Manager
 	    public static WorkspaceManager createNewConfiguration(string configFile)
 	    {
             // First parse the directory path out of the configuration file (note that a trailing slash is not expected).
-            int slash = configFile.LastIndexOf('\\');
+            int slash = configFile.LastIndexOfAny(new char[] { '\\', '/' });
             string directoryPath = configFile.Substring(0, slash + 1);
 
             // parse the file name out of the configuration file variable
@@ -174,15 +174,15 @@ namespace JallaNix.Workspace.Manager
         /// <param name="conversionsFile"></param>
         /// <returns></returns>
         public static WorkspaceManager createNewConfiguration(string configFile, string conversionsFile) {
-            // The directory path is taken from the location of the executing assembly.
-            string directoryPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase);
+            // The directory path is taken from the configuration file's path.
+            string directoryPath = configFile.Substring(0, configFile.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
           
             // parse the file name out of the configuration file variable
-            configFile = configFile.Substring(configFile.LastIndexOf('\\') + 1);
+            configFile = configFile.Substring(configFile.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
             Xmlconfig configuration = ConfigUtils.createNewConfiguration(directoryPath, configFile, "configuration");
 
             // parse the file name out of the converstion file path
-            conversionsFile = conversionsFile.Substring(conversionsFile.LastIndexOf('\\') + 1);
+            conversionsFile = conversionsFile.Substring(conversionsFile.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
             // Unlike the two-argument initializeConfiguration, this reads the conversions file
             // without first checking that it exists.
             Xmlconfig conversions = ConfigUtils.getConfiguration(directoryPath, conversionsFile);

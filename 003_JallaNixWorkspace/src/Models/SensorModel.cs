@@ -1,6 +1,5 @@
 using System;
 using System.Xml.Serialization;
-using JallaNix.Workspace.Connections;
 
 namespace JallaNix.Workspace.Models
 {
