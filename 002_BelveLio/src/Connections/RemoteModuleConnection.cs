@@ -164,7 +164,7 @@ namespace BelveLio.Connections
                     _reelVersion = new SoftwareVersion(_probeResponse.Substring(idx + "VER".Length).Trim());
                 }
             }
-            else if (_probeResponse.Contains('?') && _currentProbe.Type == ProbeType.TILTMETER)
+            else if (_probeResponse.Contains('?') && _currentProbe.Type == ProbeType.DIG_TILTMTR)
             {
                 // A tiltmeter answers "?" to "4", so its version is read with "V" instead. There
                 // is no separate reel version.
@@ -201,8 +201,8 @@ namespace BelveLio.Connections
             {
                 // An Imperial hole rejects models containing "-M", and a Metric hole rejects
                 // models containing "-E". Models with neither tag pass.
-                if ((_hole.InputUnits == UnitType.UnitTypes.Imperial && _modelNum.Contains("-M")) ||
-                    (_hole.InputUnits == UnitType.UnitTypes.Metric && _modelNum.Contains("-E")))
+                if ((_hole.InputUnits == UnitType.UnitTypes.FEET && _modelNum.Contains("-M")) ||
+                    (_hole.InputUnits == UnitType.UnitTypes.METERS && _modelNum.Contains("-E")))
                 {
                     MessageBox.Show("Probe units do not match hole units. Please select a different probe or hole and try again",
                         "Mismatched units", MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);

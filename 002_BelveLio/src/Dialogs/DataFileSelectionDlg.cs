@@ -9,7 +9,6 @@ using NLog;
 
 using BelveLio.utils;
 using BelveLio.Dialogs;
-using JallaNix.Workspace.Controls;
 
 namespace BelveLio.Dialogs
 {

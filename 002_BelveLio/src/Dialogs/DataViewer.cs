@@ -99,7 +99,7 @@ namespace BelveLio.Dialogs
 
             InitControls();
             
-            sensorNameLab.ForeColor = Color.FromArgb(103375);
+            sensorNameLab.ForeColor = Color.FromArgb(255, Color.FromArgb(103375));
             sensorName.Text = name;
             sensorNameLab.Visible = true;
             sensorName.Visible = true;
@@ -309,7 +309,7 @@ namespace BelveLio.Dialogs
                 dataGridEx1.HiRes = _hiRes;
                 dataGridEx1.SetColumnStyles(_header, _wids, dt);
 
-                sensorNameLab.ForeColor = Color.FromArgb(103375);
+                sensorNameLab.ForeColor = Color.FromArgb(255, Color.FromArgb(103375));
 
                 Text = "Sensor Reads";
                 Activated += DataFileViewer_Activated;
@@ -343,7 +343,7 @@ namespace BelveLio.Dialogs
             dataGridEx1.HiRes = _hiRes;
             dataGridEx1.SetColumnStyles(_header, _wids, dt);
 
-            sensorNameLab.ForeColor = Color.FromArgb(103375);
+            sensorNameLab.ForeColor = Color.FromArgb(255, Color.FromArgb(103375));
 
             Text = "Sensor Reads";
             Activated += DataFileViewer_Activated;

@@ -5,7 +5,7 @@ using NLog;
 
 using BelveLio.Settings;
 
-using JallaNix.Workspace.Models.DataLoggerModel;
+using static JallaNix.Workspace.Models.DataLoggerModel;
 using JallaNix.Workspace.Configuration;
 using MobilePractices.OpenFileDialogEx;
 

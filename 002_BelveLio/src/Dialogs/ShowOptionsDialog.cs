@@ -11,6 +11,11 @@ namespace BelveLio.Dialogs
 	/// </summary>
 	public class ShowOptionsDialog : BelveLio.Dialogs.DialogBase
 	{
+        /// <summary>
+        /// The icons that iconIdx names; 0 shows none.
+        /// </summary>
+        public const int MB_ERROR = 0x10, MB_QUESTION = 0x20, MB_EXCLAMATION = 0x30, MB_INFORMATION = 0x40;
+
         private System.ComponentModel.IContainer components;
 
         private Label labelText;

@@ -76,7 +76,9 @@ namespace BelveLio.Serial
 
                 _port.ReadTimeout = 5000;
                 _port.WriteTimeout = 5000;
-                _port.DiscardNull = true;
+                // Mono has no DiscardNull; there the port opens without it.
+                try { _port.DiscardNull = true; }
+                catch (NotImplementedException) { }
                 _port.RtsEnable = false;
                 _port.DtrEnable = true;
                 _port.ReadBufferSize = 4096;				// was 2048

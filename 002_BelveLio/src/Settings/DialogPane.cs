@@ -4,8 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Globalization;
 
-using CustomControls.CustomMessageBox;
-using JallaNix.Debug;
 using JallaNix.Workspace.Configuration;
 using JallaNix.Workspace.Models;
 

@@ -6,7 +6,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using Microsoft.WindowsCE.Forms;
 using JallaNix.Workspace.Manager;
-using JallaNix.Workspace.Configuration.DataCollection;
 
 namespace BelveLio.Settings
 {

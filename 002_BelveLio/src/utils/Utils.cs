@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using JallaNix.XMLConfiguration;
 using NLog;
 using System.Threading;
-using Microsoft.WindowsCE.Forms;
 using JallaNix.Workspace.Models;
 using System.Drawing;
 using JallaNix.Workspace.Configuration;

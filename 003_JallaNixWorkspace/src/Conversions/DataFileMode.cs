@@ -11,10 +11,11 @@ namespace JallaNix.Workspace.Conversions
         {
             APPEND,
             WRITE_NEW,
-            WRITE_NEW_THEN_APPEND
+            WRITE_NEW_THEN_APPEND,
+            Periodic
         }
 
-       private static String[] _names = { "Append to file", "Write to new file", "Write to new file, then append" };
+       private static String[] _names = { "Append to file", "Write to new file", "Write to new file, then append", "Write a new file each period" };
        public static String[] Names { get { return _names; } }
     }
 }

@@ -15,6 +15,10 @@ namespace JallaNix.Workspace.Conversions
         /** measurement type enum - strain */
         STRAIN,
         /** measurement type enum - raw digits, nothing converted */
-        RAW_DIGITS
+        RAW_DIGITS,
+        /** measurement type enum - none, units are not converted */
+        NONE,
+        /** measurement type enum - voltage */
+        VOLTAGE
     }
 }

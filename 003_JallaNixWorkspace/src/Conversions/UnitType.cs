@@ -11,7 +11,8 @@ namespace JallaNix.Workspace.Conversions
             CENTIMETERS,      CENTIMETERS_H2O,      FEET,      FEET_H2O,      INCHES,      INCHES_H2O,      KILOGRAMS,
             KIPS,      MBAR,      METRIC_TON,      METERS,      METERS_H2O,      MILLIMETERS,      MILLIMETERS_H2O,
             POUNDS,      PSI,      TONS,      KPA,      MPA,      KNEWTONS,      NONE,      DIGITS,
-            USTRAIN_C,      USTRAIN_D,      USTRAIN_E,      BAR
+            USTRAIN_C,      USTRAIN_D,      USTRAIN_E,      BAR,
+            VOLT,      CUSTOM
         }
 
         /// <summary>
@@ -22,7 +23,7 @@ namespace JallaNix.Workspace.Conversions
              "centimeters",      "centimeters H2O",      "feet",      "feet H2O",      "inches",      "inches H2O",      "kilograms", 
              "kips",      "mbar",      "metric tons",      "meters",      "meters H2O",      "millimeters",      "millimeters H2O", 
              "pounds",      "psi",      "tons",      "kPa",      "MPa",      "kilonewtons",      "none",      "digits", "microstrain(C)",
-             "microstrain(D)", "microstrain(E)", "bar" };
+             "microstrain(D)", "microstrain(E)", "bar", "volts", "custom" };
 
         /// <summary>
         /// Exact, case-sensitive match against the display names; any unmatched or null value
@@ -46,7 +47,7 @@ namespace JallaNix.Workspace.Conversions
         /// </summary>
         private static string[] _abbrev = new string[] { "cm", "cm H2O", "ft", "'H2O", "in", "\"H2O", "kg", "kip", "mbar", 
                                                          "MT", "m", "m H2O", "mm", "mm H2O", "lb", "psi", "tn", "kPa", "MPa", 
-                                                         "kN", "dg", "dg", "μstrain", "μstrain", "μstrain", "bar" };
+                                                         "kN", "dg", "dg", "μstrain", "μstrain", "μstrain", "bar", "V", "eng" };
 
         public static string[] Abbrev {
             get { return _abbrev; }

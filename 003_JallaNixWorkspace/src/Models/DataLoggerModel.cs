@@ -8,14 +8,16 @@ namespace JallaNix.Workspace.Models
     {
         public enum DataLoggerModels
         {
-            LC1, LC2, LC2x4, LC2x16, LC3, INVALID, GK405
+            LC1, LC2, LC2x4, LC2x16, LC3, INVALID, GK405,
+            GK401, GK402, GK403, GK404, GK410, CR800, CR850, CR1000, CR3000, MICROLOG
         }
 
         /// <summary>
         /// Must stay index-aligned with DataLoggerModels, since FromType casts the index;
         /// reordering either one breaks the mapping.
         /// </summary>
-        public static string[] types = { "LC-1", "LC-2", "LC-2x4", "LC-2x16", "LC-3", "INVALID", "GK405" };
+        public static string[] types = { "LC-1", "LC-2", "LC-2x4", "LC-2x16", "LC-3", "INVALID", "GK405",
+            "GK401", "GK402", "GK403", "GK404", "GK410", "CR800", "CR850", "CR1000", "CR3000", "MICROLOG" };
 
         /// <summary>
         /// Matching ignores case; an unknown name gives INVALID.

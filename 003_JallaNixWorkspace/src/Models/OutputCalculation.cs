@@ -13,10 +13,13 @@ namespace JallaNix.Workspace.Models
 			UNKNOWN,
 			R0_MINUS_R1,
 			R1_MINUS_R0,
-			DIGITS_ONLY
+			DIGITS_ONLY,
+			DFT,
+			LINEAR,
+			CUSTOM_CALCULATION
 		}
 	
-		private static String [] _names = {"", "G(R0 - R1)", "G(R1 - R0)", "Digits Only"};
+		private static String [] _names = {"", "G(R0 - R1)", "G(R1 - R0)", "Digits Only", "Default", "Linear", "Custom"};
 	
 		private String _calcType;
 

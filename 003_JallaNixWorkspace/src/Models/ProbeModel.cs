@@ -11,7 +11,7 @@ namespace JallaNix.Workspace.Models
         /// The order must match ProbeType, because GetType casts the index. "Invalid" stays last so
         /// the lookup loop can skip it.
         /// </summary>
-        private static String[] _typeNames = { "Analog", "Digital", "Compass", "Tiltmeter", "Digital Tiltmeter", "IPI String", "Invalid" };
+        private static String[] _typeNames = { "Analog", "Digital", "Compass", "Tiltmeter", "Digital Tiltmeter", "IPI String", "Manual", "Data Logger", "Pressure", "Invalid" };
         private ProbeType _type = ProbeType.INVALID;
 
         private ProbeModel(ProbeType type)

@@ -3,7 +3,7 @@ namespace JallaNix.Workspace.Models
     public enum ProbeType
     {   /** wire stretch */
         /// <summary>
-        /// Declaration order gives the values 0 to 5; INVALID is pinned to 100 so new types can be
+        /// Declaration order gives the values 0 to 8; INVALID is pinned to 100 so new types can be
         /// added before it without changing it.
         /// </summary>
         ANALOG,
@@ -17,6 +17,12 @@ namespace JallaNix.Workspace.Models
         DIG_TILTMTR,
         /** an IpiString */
         IPI_STRING,
+        /** a probe read by hand */
+        Manual,
+        /** a probe behind a data logger */
+        DataLogger,
+        /** a pressure probe */
+        Pressure,
         /** invalid sensor type error flag */
         INVALID = 100
     }

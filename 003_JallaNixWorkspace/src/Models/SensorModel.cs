@@ -47,7 +47,21 @@ namespace JallaNix.Workspace.Models
             GAGE_DUAL_UNI_MEMS_B,
             GAGE_DUAL_UNI_TILT_SENSOR_A,
             GAGE_DUAL_UNI_TILT_SENSOR_B,
-            GAGE_INVALID
+            GAGE_INVALID,
+            USER_DEFINED,
+            Microlog_Angle,
+            ATANX,
+            ATANY,
+            CS451_Signal,
+            CS451_Reference,
+            CR10X_ChanA,
+            CR10X_ChanB,
+            Vibrating_Wire_GP,
+            Paired_Embedment,
+            NP_Embedment,
+            Tiltmeter,
+            Crackmeter,
+            VW_DC_Cell_Pressure
         };
 
         public enum ThermTypes
@@ -55,11 +69,12 @@ namespace JallaNix.Workspace.Models
             STANDARD = 0,
             HI_TEMP_8_2K,
             HI_TEMP_10K,
-            CUSTOM
+            CUSTOM,
+            NONE
         };
 
         private static String[] _thermText = new String[] { "Standard", "High-Temp 8.2K", 
-            "High-Temp 10K", "Other" };
+            "High-Temp 10K", "Other", "None" };
 
         /// <summary>
         /// GetEnum matches these strings exactly and case-sensitively, e.g. "41xx" maps to
@@ -77,7 +92,13 @@ namespace JallaNix.Workspace.Models
             "61xx-1, Ch1 (A), Ch2 (B) unused",
             "Internal - ChA (83A)","Internal - ChB (83B)",
             "61xx-1, Sensor1 on Ch1 (84A)","61xx-1, Sensor1 on Ch2 (84B)",
-            "Undefined"
+            "Undefined",
+            "User Defined", "Microlog Angle",
+            "61xx-2 A-Axis", "61xx-2, B-Axis",
+            "Internal - Channel A", "Internal - Channel B",
+            "61xx-1, Logger ChA", "61xx-1, Logger ChB",
+            "Vibrating Wire (General Purpose)", "Paired Embedment", "NP Embedment",
+            "Tiltmeter", "Crackmeter", "VW DC Cell Pressure"
         };
 
         /// <summary>
@@ -90,7 +111,8 @@ namespace JallaNix.Workspace.Models
             800,801,               // MEMS universal logger
             810,830,831,
             840,841,
-            -1 // Undefined
+            -1, // Undefined
+            -1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1 // models with no logger code
         };
 
         /// <summary>
@@ -102,7 +124,9 @@ namespace JallaNix.Workspace.Models
             UInt16.MaxValue,UInt16.MaxValue,UInt16.MaxValue,UInt16.MaxValue,    // internal sensors (pw,ws,temps)
             UInt16.MaxValue,UInt16.MaxValue,               // MEMS universal logger
             UInt16.MaxValue,UInt16.MaxValue,UInt16.MaxValue,UInt16.MaxValue,UInt16.MaxValue,
-            UInt16.MaxValue // Undefined
+            UInt16.MaxValue, // Undefined
+            UInt16.MaxValue,UInt16.MaxValue,UInt16.MaxValue,UInt16.MaxValue,UInt16.MaxValue,UInt16.MaxValue,UInt16.MaxValue,
+            UInt16.MaxValue,UInt16.MaxValue,UInt16.MaxValue,UInt16.MaxValue,UInt16.MaxValue,UInt16.MaxValue,UInt16.MaxValue
         };
 
         private static String[] _gk403mode = new String[] {
@@ -110,7 +134,9 @@ namespace JallaNix.Workspace.Models
             "B","B","B","B","B","B","B","B","N/A","N/A","N/A",
             "N/A","N/A","N/A",
             "N/A","N/A","N/A","N/A","N/A",
-            "N/A","N/A","N/A","N/A"
+            "N/A","N/A","N/A","N/A",
+            "B","N/A","N/A","N/A","N/A","N/A","N/A","N/A",
+            "B","B","B","B","B","B"
         };
 
         private static SensorType[] types = new SensorType[] {
@@ -125,7 +151,13 @@ namespace JallaNix.Workspace.Models
             SensorType.MEMS_EXT_UNI,
             SensorType.MEMS_INT, SensorType.MEMS_INT,
             SensorType.MEMS_EXT_UNI, SensorType.MEMS_EXT_UNI,
-            SensorType.INVALID 
+            SensorType.INVALID,
+            SensorType.VIBRATING_WIRE, SensorType.MEMS_EXT_BI,
+            SensorType.MEMS_EXT_BI, SensorType.MEMS_EXT_BI,
+            SensorType.MEMS_INT, SensorType.MEMS_INT,
+            SensorType.MEMS_EXT_UNI, SensorType.MEMS_EXT_UNI,
+            SensorType.VIBRATING_WIRE, SensorType.VIBRATING_WIRE, SensorType.VIBRATING_WIRE,
+            SensorType.VIBRATING_WIRE, SensorType.VIBRATING_WIRE, SensorType.VIBRATING_WIRE
         };
 
         private static String[] descriptions = new String[] { 
@@ -151,7 +183,14 @@ namespace JallaNix.Workspace.Models
             "A uniaxial MEMS sensor programmed as Channel 1 of the datalogger (type 84A)",
             "A uniaxial MEMS sensor programmed as Channel 2 of the datalogger (type 84B)",
             // Invalid Sensor
-            "Undefined"
+            "Undefined",
+            "A vibrating wire gage with its own settings",
+            "The angle from both channels of a biaxial MEMS sensor",
+            "A biaxial MEMS sensor, A-axis", "A biaxial MEMS sensor, B-axis",
+            "Internal - signal channel", "Internal - reference channel",
+            "A uniaxial MEMS sensor on logger Channel A", "A uniaxial MEMS sensor on logger Channel B",
+            "General purpose vibrating wire gage", "Paired embedment gage", "Non-paired embedment gage",
+            "Tiltmeter", "Crackmeter", "Vibrating wire DC cell pressure gage"
         };
 
         public static String[] _typeNames = new String[] {
@@ -161,6 +200,7 @@ namespace JallaNix.Workspace.Models
             "MEMS (Internal Sensors)",
             "MEMS (External Uniaxial)",
             "MEMS (External Biaxial)",
+            "Channel",
             "Invalid"
         };
 

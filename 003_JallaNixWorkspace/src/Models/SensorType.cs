@@ -16,6 +16,7 @@ namespace JallaNix.Workspace.Models
         MEMS_INT,           // internal mems
         MEMS_EXT_UNI,       // uni-axial external (should be called H)
         MEMS_EXT_BI,        // bi-axial external (should be called V)
+        Channel,            // a logger channel whose type is not chosen yet
         /** invalid sensor type error flag */
         INVALID = 100
     }

@@ -141,13 +141,13 @@ namespace BelveLio.Settings.AddressableString
             {
                 switch (_addrString.DataFileModeType)
                 {
-                    case DataFileMode.Type.Append:
+                    case DataFileMode.Type.APPEND:
                         dataFileOptionCombo.Text = "Append data to existing file";
                         break;
-                    case DataFileMode.Type.New:
+                    case DataFileMode.Type.WRITE_NEW:
                         dataFileOptionCombo.Text = "Write data to new file";
                         break;
-                    case DataFileMode.Type.New_Append:
+                    case DataFileMode.Type.WRITE_NEW_THEN_APPEND:
                         dataFileOptionCombo.Text = "Create new file then append data";
                         break;
                 }
@@ -227,13 +227,13 @@ namespace BelveLio.Settings.AddressableString
             switch (dataFileOptionCombo.Text)
             {
                 case "Append data to existing file":
-                    _addrString.DataFileModeType = DataFileMode.Type.Append;
+                    _addrString.DataFileModeType = DataFileMode.Type.APPEND;
                     break;
                 case "Write data to new file":
-                    _addrString.DataFileModeType = DataFileMode.Type.New;
+                    _addrString.DataFileModeType = DataFileMode.Type.WRITE_NEW;
                     break;
                 case "Create new file then append data":
-                    _addrString.DataFileModeType = DataFileMode.Type.New_Append;
+                    _addrString.DataFileModeType = DataFileMode.Type.WRITE_NEW_THEN_APPEND;
                     break;
                 default:
                     break;

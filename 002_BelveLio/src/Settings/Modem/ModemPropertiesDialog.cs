@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-using JallaNix.Instruments;
 using JallaNix.Workspace.Configuration;
 using JallaNix.Workspace.Models;
 using BelveLio.Settings;

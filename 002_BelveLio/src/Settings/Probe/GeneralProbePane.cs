@@ -8,8 +8,6 @@ using System.Drawing.Imaging;
 using JallaNix.Workspace.Models;
 
 using System.ComponentModel;
-using MobilePractices.Grouping;
-using JallaNix.Workspace.SettingsMenu;
 
 namespace BelveLio.Settings.Probe {
 	/// <summary>
@@ -72,7 +70,7 @@ namespace BelveLio.Settings.Probe {
 				_typeCB.Items.Add(ProbeModel.TypeNames[i]);
 			}
 			// An Unknown type shows as blank text rather than a list entry.
-			_typeCB.Text = _probe.Type == ProbeType.Unknown ? "" : ProbeModel.TypeNames[(int)_probe.Type];
+			_typeCB.Text = _probe.Type == ProbeType.INVALID ? "" : ProbeModel.TypeNames[(int)_probe.Type];
 
 			_dateCreatedField.Text = ConvertDate(_probe.DateCreated);
 
@@ -114,7 +112,7 @@ namespace BelveLio.Settings.Probe {
 			_idField.ReadOnly = true;
 			// Serial numbers of Manual and Digital probes cannot be edited here, matching
 			// UpdateSettings, which skips the serial number for those types.
-			_serialNumField.ReadOnly = _probe.Type == ProbeType.Manual || _probe.Type == ProbeType.Digital;
+			_serialNumField.ReadOnly = _probe.Type == ProbeType.Manual || _probe.Type == ProbeType.DIGITAL;
 			_dateCreatedField.ReadOnly = true;
 			_lastEditedField.ReadOnly = true;
 
@@ -174,7 +172,7 @@ namespace BelveLio.Settings.Probe {
 		/// True for Manual as well as Digital, by comparing the combo text with the type names.
 		/// </summary>
 		public bool IsDigital {
-			get { return _typeCB.Text == ProbeModel.TypeNames[(int) ProbeType.Digital] || _typeCB.Text == ProbeModel.TypeNames[(int) ProbeType.Manual]; }
+			get { return _typeCB.Text == ProbeModel.TypeNames[(int) ProbeType.DIGITAL] || _typeCB.Text == ProbeModel.TypeNames[(int) ProbeType.Manual]; }
 		}
 
 		public bool IsIPI {
@@ -218,7 +216,7 @@ namespace BelveLio.Settings.Probe {
 			_probe.Name = _nameField.Text;
 			_probe.Description = _descriptionField.Text;
 			_probe.Type = ProbeModel.GetType(_typeCB.Text);
-			if(_probe.Type != ProbeType.Manual && _probe.Type != ProbeType.Digital) {
+			if(_probe.Type != ProbeType.Manual && _probe.Type != ProbeType.DIGITAL) {
 				_probe.SerialNumber = _serialNumField.Text.Trim();
 			}
 		}

@@ -148,7 +148,7 @@ namespace BelveLio.Settings.Probe
             //if we are making a new probe, let the user choose the type 
             //(so we know which menus to load)
             ((GeneralProbePane)_sensorPane).TypeComboEnabled =
-                _newProbe || (_probe != null && _probe.Type == ProbeType.Null);
+                _newProbe || (_probe != null && _probe.Type == ProbeType.INVALID);
 
             Closing +=
                 new CancelEventHandler(ProbePropertiesDialog_Closing);
@@ -370,7 +370,7 @@ namespace BelveLio.Settings.Probe
                 Cursor.Current = Cursors.Default;
                 return false;
             }
-            else if (_probe.Type == ProbeType.Null)
+            else if (_probe.Type == ProbeType.INVALID)
             {
                 //probe type is required
                 MessageBox.Show("Please select a probe type.", "Missing parameter", MessageBoxButtons.OK,

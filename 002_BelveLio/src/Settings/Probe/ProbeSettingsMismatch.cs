@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using BelveLio.Dialogs;
 
 using JallaNix.Workspace.Configuration;
-using JallaNix.Workspace.Controls;
 
 namespace BelveLio.Settings.Probe
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using BelveLio.Settings.Entry;
 using JallaNix.Workspace.Models;
 using JallaNix.Workspace.Configuration;
 using System.ComponentModel;
@@ -9,15 +8,15 @@ using JallaNix.Workspace.Conversions;
 
 namespace BelveLio.Settings.Sensor
 {
-public class SensorConversionPane : BelveLio.Settings.Entry.DialogPane
+public class SensorConversionPane : BelveLio.Settings.DialogPane
 {
     #region Private Class Vars ...
     private System.ComponentModel.IContainer components;
     private bool _conversionDisabled;
     private JallaNix.Workspace.Configuration.SensorConfig _sensor;
-    private BelveLio.Settings.Sensor.GroupingPanel _conversionMethod;
-    private BelveLio.Settings.Sensor.GroupingPanel _linearCoefficients;
-    private BelveLio.Settings.Sensor.GroupingPanel _polynomialCoefficients;
+    private BelveLio.GroupingPanel _conversionMethod;
+    private BelveLio.GroupingPanel _linearCoefficients;
+    private BelveLio.GroupingPanel _polynomialCoefficients;
     private RadioButton _linearRB = new RadioButton();
     private RadioButton _polynomialRB = new RadioButton();
     private ComboBox _outCalcSelect = new ComboBox();
@@ -127,8 +126,8 @@ public class SensorConversionPane : BelveLio.Settings.Entry.DialogPane
     private void DisableUnitsConversion()
     {
         _sensor.MeasureType = MeasurementType.NONE;
-        _sensor.InputUnits = UnitType.UnitTypes.None;
-        _sensor.OutputUnits = UnitType.UnitTypes.None;
+        _sensor.InputUnits = UnitType.UnitTypes.NONE;
+        _sensor.OutputUnits = UnitType.UnitTypes.NONE;
         _sensor.ConversionFactor = 1.0;
         _conversionDisabled = true;
     }
@@ -138,7 +137,7 @@ public class SensorConversionPane : BelveLio.Settings.Entry.DialogPane
         _linearRB.Text = "Linear";
         _polynomialRB.Text = "Polynomial";
 
-        _conversionMethod = new BelveLio.Settings.Sensor.GroupingPanel("Conversion Method", true);
+        _conversionMethod = new BelveLio.GroupingPanel("Conversion Method", true);
         _conversionMethod.Controls.Add(_linearRB);
         _conversionMethod.Location = new Point(0, 0);
         _conversionMethod.Margin = new int[4] { ScaleY(5), 0, ScaleX(5), ScaleX(5) };
@@ -152,7 +151,7 @@ public class SensorConversionPane : BelveLio.Settings.Entry.DialogPane
 
         String paneTitle = String.Format("Linear Coefficients {0}", 
             IsGK405 || _dataLoggerCfg == null ? "" : String.Format("(Sensor {0})", _sensor.ChannelNumber));
-        _linearCoefficients = new BelveLio.Settings.Sensor.GroupingPanel(paneTitle, true);
+        _linearCoefficients = new BelveLio.GroupingPanel(paneTitle, true);
 
         if (false == IsGK405 && _dataLoggerCfg != null && _sensor.Type.ToString().Contains("MEMS"))
         {
@@ -166,10 +165,10 @@ public class SensorConversionPane : BelveLio.Settings.Entry.DialogPane
         }
         else 
         {
-		    _outCalcSelect.Items.Add(OutputCalculation.FromType(OutputCalculation.Type.GR0_R1));
-		    _outCalcSelect.Items.Add(OutputCalculation.FromType(OutputCalculation.Type.GR1_R0));
+		    _outCalcSelect.Items.Add(OutputCalculation.FromType(OutputCalculation.Type.R0_MINUS_R1));
+		    _outCalcSelect.Items.Add(OutputCalculation.FromType(OutputCalculation.Type.R1_MINUS_R0));
 		    _outCalcSelect.Items.Add(OutputCalculation.FromType(OutputCalculation.Type.DFT));
-            _outCalcSelect.Items.Add(OutputCalculation.FromType(OutputCalculation.Type.NUM));
+            _outCalcSelect.Items.Add(OutputCalculation.FromType(OutputCalculation.Type.DIGITS_ONLY));
         }
 
 		_conversionMethod.Visible = true;
@@ -223,7 +222,7 @@ public class SensorConversionPane : BelveLio.Settings.Entry.DialogPane
         //Initialize panels
         paneTitle = String.Format("Polynomial Coefficients {0}",
             IsGK405 || _dataLoggerCfg == null ? "" : String.Format("(Sensor {0})", _sensor.ChannelNumber));
-        _polynomialCoefficients = new BelveLio.Settings.Sensor.GroupingPanel(paneTitle, true);
+        _polynomialCoefficients = new BelveLio.GroupingPanel(paneTitle, true);
         _polynomialCoefficients.Width = this.Width;
         _polynomialCoefficients.Xpad = ScaleX(_polynomialCoefficients.Xpad);
         _polynomialCoefficients.Ypad = ScaleY(_polynomialCoefficients.Ypad);
@@ -288,7 +287,7 @@ public class SensorConversionPane : BelveLio.Settings.Entry.DialogPane
     {
 	    if(linearChecked) 
         {
-            if (_sensor.OutputCalcType== OutputCalculation.Type.NUM)
+            if (_sensor.OutputCalcType== OutputCalculation.Type.DIGITS_ONLY)
             {
                 SetR0_R1_Behaviour();
             }
@@ -306,7 +305,7 @@ public class SensorConversionPane : BelveLio.Settings.Entry.DialogPane
 
     private void SetR0_R1_Behaviour()
     {
-        if (OutputCalculation.Type.NUM == OutputCalculation.FromString(_outCalcSelect.Text))
+        if (OutputCalculation.Type.DIGITS_ONLY == OutputCalculation.FromString(_outCalcSelect.Text))
         {
             _zeroReading.Enabled = false;
             _gageFactor.Enabled = false;

@@ -6,11 +6,9 @@ using System.Drawing;
 using System.Globalization;
 using System.Reflection;
 using System.Windows.Forms;
-using JallaNix.Dialogs;
 using JallaNix.Workspace.Configuration;
 using JallaNix.Workspace.Conversions;
 using JallaNix.Workspace.Models;
-using MELVORIX_GK_Data_Acquisition.Dialogs;
 using BelveLio.utils;
 using NLog;
 using CalcType = JallaNix.Workspace.Models.OutputCalculation.Type;
@@ -153,7 +151,7 @@ namespace BelveLio.Settings.Sensor
       newSensor.IsSensorEnabled = true;
       newSensor.SensorIndex = _currentSensorIndex;
       newSensor.Type = SensorType.Channel;
-      newSensor.Model = SensorModels.None;
+      newSensor.Model = SensorModels.GAGE_INVALID;
 
       return newSensor;
     }
@@ -220,7 +218,7 @@ namespace BelveLio.Settings.Sensor
         string newSensorId = sensorId.Substring(1);
         // Only IDs of the form "G" plus exactly ten digits read as MMddHHmmss can be advanced. Any
         // other ID gives null, and the caller keeps going with that null.
-        if ((newSensorId.IsNumber()) && (newSensorId.Length == 10))
+        if ((Utils.IsNumber(newSensorId)) && (newSensorId.Length == 10))
         {
           try
           {
@@ -257,7 +255,7 @@ namespace BelveLio.Settings.Sensor
       bool convertToF = false;
       int numSensors = 0;
       SensorConfig newSensor = null;
-      SensorModels baseModel = SensorModels.None;
+      SensorModels baseModel = SensorModels.GAGE_INVALID;
 
       foreach (SensorConfig sensor in _parentDataLogger.SensorList)
       {
@@ -559,7 +557,7 @@ namespace BelveLio.Settings.Sensor
             return false;
           }
 
-          if (sensor.IsSensorEnabled && sensor.OutputCalcType.Equals(CalcType.NONE))
+          if (sensor.IsSensorEnabled && sensor.OutputCalcType.Equals(CalcType.UNKNOWN))
           {
             MessageBox.Show(string.Format("Output calculation method not specified {0}!", str2), str);
             return false;
@@ -604,7 +602,7 @@ namespace BelveLio.Settings.Sensor
             }
           }
 
-          if (sensor.ThermistorType == ThermTypes.Type3)
+          if (sensor.ThermistorType == ThermTypes.CUSTOM)
           {
             // Type3 thermistors need all three coefficients, and zero is refused as well as NaN.
             if (double.IsNaN(sensor.ThermCoefA) || sensor.ThermCoefA == 0)

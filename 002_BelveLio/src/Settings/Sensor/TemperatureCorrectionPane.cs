@@ -170,7 +170,7 @@ namespace BelveLio.Settings.Sensor
 
             if (IsGK405)
             {
-                bool isThermTypeVisible = _sensor.ThermistorType == SensorModel.ThermTypes.Custom;
+                bool isThermTypeVisible = _sensor.ThermistorType == SensorModel.ThermTypes.CUSTOM;
                 _myPane = new GroupingPanel("Temperature Display", true);
                 _myPane.Margin = _tempCorrectPane.Margin;
                 _myPane.Xpad = _tempCorrectPane.Xpad;
@@ -343,7 +343,7 @@ namespace BelveLio.Settings.Sensor
         {
             // The coefficient rows show only when the combo text equals the display text for
             // Custom.
-            bool isThermTypeVisible = _thermistorCB.Text == SensorModel.ThermText[(int)SensorModel.ThermTypes.Custom];
+            bool isThermTypeVisible = _thermistorCB.Text == SensorModel.ThermText[(int)SensorModel.ThermTypes.CUSTOM];
             _thermCoefA.Visible = _thermCoefB.Visible = _thermCoefC.Visible = _thermCoefD.Visible = isThermTypeVisible;
             ((Label)_thermCoefA.Tag).Visible =
                 ((Label)_thermCoefB.Tag).Visible =
@@ -389,7 +389,7 @@ namespace BelveLio.Settings.Sensor
                 _sensor.ThermistorType = (SensorModel.ThermTypes)_thermistorCB.SelectedIndex;
                 // Coefficients are written only for Custom. For other types the stored
                 // coefficients keep their previous values.
-                if (_sensor.ThermistorType == SensorModel.ThermTypes.Custom)
+                if (_sensor.ThermistorType == SensorModel.ThermTypes.CUSTOM)
                 {
                     _sensor.ThermCoefA = ParseDouble(_thermCoefA.Text);
                     _sensor.ThermCoefB = ParseDouble(_thermCoefB.Text);

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 
 using JallaNix.Workspace.Conversions;
 using JallaNix.Workspace.Configuration;
-using JallaNix.Workspace.Models.DataLoggerModel;
+using static JallaNix.Workspace.Models.DataLoggerModel;
 using JallaNix.Workspace.Manager;
 using BelveLio.Settings;
 using BelveLio.utils;

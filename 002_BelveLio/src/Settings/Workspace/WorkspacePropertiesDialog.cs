@@ -5,7 +5,6 @@ namespace BelveLio.Settings.Workspace
     using System.Drawing;
     using JallaNix.Workspace.Manager;
     using JallaNix.Workspace.Configuration;
-    using JallaNix.Workspace.DataMgr;
 
     public class WorkspacePropertiesDialog : PropertiesDialog
     {
