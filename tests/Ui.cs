@@ -15,36 +15,48 @@ namespace Tests
     /// </summary>
     public static class Ui
     {
-        private static readonly List<KeyValuePair<Func<Form, bool>, Action<Form>>> _pending = new List<KeyValuePair<Func<Form, bool>, Action<Form>>>();
-        private static readonly HashSet<Form> _handled = new HashSet<Form>();
-        private static Timer _timer;
+        private static int _pending;
+        private static Exception _failure;
 
         /// <summary>
-        /// Runs act on the next shown form of type T, from the message loop that shows it.
+        /// Runs act on the next shown form of type T, from the message loop that shows it. Each
+        /// call has a timer of its own, so a form that act opens can be acted on too. A failing
+        /// act closes every form, and Check throws its exception.
         /// </summary>
-        public static void When<T>(Action<T> act) where T : Form
+        public static void When<T>(Action<T> act, Func<T, bool> match = null) where T : Form
         {
-            _pending.Add(new KeyValuePair<Func<Form, bool>, Action<Form>>(f => f is T, f => act((T)f)));
-            if (_timer == null)
+            _pending++;
+            Timer timer = new Timer { Interval = 50 };
+            timer.Tick += delegate
             {
-                _timer = new Timer { Interval = 50 };
-                _timer.Tick += delegate { Poll(); };
-            }
-            _timer.Start();
+                T form = Application.OpenForms.OfType<T>().LastOrDefault(f => f.Visible && (match == null || match(f)));
+                if (form == null) return;
+                timer.Dispose();
+                _pending--;
+                try
+                {
+                    act(form);
+                }
+                catch (Exception e)
+                {
+                    _failure = _failure ?? e;
+                    foreach (Form open in Application.OpenForms.Cast<Form>().ToList()) open.Close();
+                }
+            };
+            timer.Start();
         }
 
-        private static void Poll()
+        /// <summary>
+        /// Throws what an act threw, and fails when an act never ran.
+        /// </summary>
+        public static void Check()
         {
-            foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
-            {
-                int i = _pending.FindIndex(p => p.Key(form));
-                if (i < 0 || !form.Visible || _handled.Contains(form)) continue;
-                Action<Form> act = _pending[i].Value;
-                _pending.RemoveAt(i);
-                _handled.Add(form);
-                act(form);
-                return;
-            }
+            Exception failure = _failure;
+            int pending = _pending;
+            _failure = null;
+            _pending = 0;
+            if (failure != null) throw new Exception("a form's act failed", failure);
+            Assert.Equal(0, pending);
         }
 
         /// <summary>
@@ -53,8 +65,16 @@ namespace Tests
         public static DialogResult Run(Form form)
         {
             DialogResult result = form.ShowDialog();
-            Assert.Empty(_pending);
+            Check();
             return result;
+        }
+
+        /// <summary>
+        /// Answers the next message box with the button of that text.
+        /// </summary>
+        public static void Answer(string button)
+        {
+            When<Form>(f => Find<Button>(f, b => b.Text.Replace("&", "") == button).PerformClick(), f => f.GetType().Name == "MessageBoxForm");
         }
 
         public static T Find<T>(Control parent, Func<T, bool> match) where T : Control

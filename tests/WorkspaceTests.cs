@@ -33,6 +33,15 @@ namespace Tests
             ws.saveAsNewConfiguration(dir + "Workspaces/Site");
             mgr.AddWorkspace(ws);
             mgr.CurrentWorkspace = ws;
+            AddProject(mgr, out project, out logger);
+            return mgr;
+        }
+
+        /// <summary>
+        /// Adds project "Dam" with a GK405 logger and its sensor "VW1" to the current workspace.
+        /// </summary>
+        public static void AddProject(WorkspaceManager mgr, out ProjectConfig project, out DataLoggerConfig logger)
+        {
             project = new ProjectConfig(ProjectConfig.generateNewId()) { Name = "Dam" };
             mgr.addProject(project);
             logger = new DataLoggerConfig(DataLoggerConfig.generateNewId(), "", DateTime.Now) { Model = DataLoggerModel.DataLoggerModels.GK405 };
@@ -43,7 +52,6 @@ namespace Tests
             logger.Name = "VW1";
             logger.save();
             project.save();
-            return mgr;
         }
 
         [Fact]

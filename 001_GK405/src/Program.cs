@@ -10,7 +10,6 @@ using BelveLio.Dialogs;
 using JallaNix.Workspace.Configuration;
 using JallaNix.Workspace.Manager;
 using JallaNix.Workspace.AppPrefs;
-using JallaNix.Workspace.Instrument;
 
 using GK_405.View;
 
@@ -112,6 +111,7 @@ namespace GK_405
                         // The splash runs on its own thread and would cover the selection dialog,
                         // so it is aborted before the dialog is shown.
                         SplashThread.Abort();
+                        SplashThread.Join();
                         WorkspaceLoaded = ShowWorkspaceSelection();
                     }
                     else
@@ -127,6 +127,7 @@ namespace GK_405
                         else
                         {
                             SplashThread.Abort();
+                            SplashThread.Join();
                             WorkspaceLoaded = ShowWorkspaceSelection();
                         }
                     }
@@ -218,7 +219,7 @@ namespace GK_405
 
                 // The form is created only after configuration has finished, so it can rely on
                 // WorkspaceMgr being set.
-                if (_program != null && !_program.ProgramInitException)
+                if (_program != null && !_program.ProgramInitException && _program.WorkspaceLoaded)
                 {
                     // Load common and singleton classes
                     MainForm = new MainForm1();

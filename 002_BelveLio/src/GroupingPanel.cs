@@ -315,10 +315,10 @@ namespace BelveLio
             {
                 if (disposing)
                     if (components != null) components.Dispose();
-                // Disposes whichever font CtrlFont holds at that time, including one assigned by a
-                // caller.
-                _font.Dispose();
                 base.Dispose(disposing);
+                // Disposes whichever font CtrlFont holds at that time, including one assigned by a
+                // caller; after the rows, which use it until they are gone.
+                _font.Dispose();
             }
             _isDisposed = true;
         }
@@ -391,9 +391,12 @@ namespace BelveLio
                     // changed.
                     f = new Font ("Tahoma", 8.5f, FontStyle.Regular);
 
-                    _title.Size = g.MeasureString(_title.Text, f).ToSize();
-                    _title.Width += (int)(30 * hres);
-                    _title.Height = (int)(16 * vres);
+                    // The size is set once, so a paint that leaves it as it was does not resize the
+                    // title and paint the panel again.
+                    Size titleSize = g.MeasureString(_title.Text, f).ToSize();
+                    titleSize.Width += (int)(30 * hres);
+                    titleSize.Height = (int)(16 * vres);
+                    _title.Size = titleSize;
 
                     _title.TextAlign = ContentAlignment.TopCenter;
                     _title.Visible = true;

@@ -13,7 +13,6 @@ using JallaNix.Workspace;
 using JallaNix.Workspace.Configuration;
 using JallaNix.Workspace.Conversions;
 using JallaNix.Workspace.Models;
-using JallaNix.Workspace.Object;
 
 namespace GK_405.Model {
     /// <summary>
@@ -310,8 +309,8 @@ namespace GK_405.Model {
 
                 if (_myConfig.IsLinear) {
                     switch (_myConfig.OutputCalcType) {
-                        case OutputCalculation.Type.SIMPLEZERO:                        
-                            // SIMPLEZERO subtracts the reading from the zero reading, and DIFFZERO
+                        case OutputCalculation.Type.R0_MINUS_R1:                        
+                            // R0_MINUS_R1 subtracts the reading from the zero reading, and R1_MINUS_R0
                             // the other way round, so their signs are opposite. For example, zero
                             // 8000, reading 7900, gage factor 0.5 and conversion 1 give 50 and -50
                             // before the offset.
@@ -319,19 +318,19 @@ namespace GK_405.Model {
                             value *= (_myConfig.GageFactor * conversionFactor);                        
                             value += _myConfig.Offset;
                             break;
-                        case OutputCalculation.Type.DIFFZERO:
+                        case OutputCalculation.Type.R1_MINUS_R0:
                             value = value - _myConfig.ZeroReading;                        
                             value *= (_myConfig.GageFactor * conversionFactor);                        
                             value += _myConfig.Offset;
                             break;
-                        // RAW returns the reading unchanged and also skips the temperature
+                        // DIGITS_ONLY returns the reading unchanged and also skips the temperature
                         // correction.
-                        case OutputCalculation.Type.RAW:
+                        case OutputCalculation.Type.DIGITS_ONLY:
                             // raw
                             return value;
-                        // NONE returns -999999 before the temperature step, so no correction is
+                        // UNKNOWN returns -999999 before the temperature step, so no correction is
                         // added.
-                        case OutputCalculation.Type.NONE:
+                        case OutputCalculation.Type.UNKNOWN:
                             // none
                             return -999999; // this will kill temperature adjustments, since no final value is
                                             // expected by the user
@@ -420,7 +419,7 @@ namespace GK_405.Model {
             
             // The GageFactor check repeats the same condition, so only a gage factor other than 1
             // switches the units label to "(eng)".
-            if (_myConfig.OutputUnits == UnitType.UnitTypes.engn && _myConfig.OutputCalcType != OutputCalculation.Type.RAW) {
+            if (_myConfig.OutputUnits == UnitType.UnitTypes.CUSTOM && _myConfig.OutputCalcType != OutputCalculation.Type.DIGITS_ONLY) {
                 if (_myConfig.GageFactor != 1 && _myConfig.GageFactor != 1)
                     units = "(eng)";
             }

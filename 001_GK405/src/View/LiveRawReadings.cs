@@ -9,7 +9,6 @@ using Microsoft.WindowsCE.Forms;
 using BelveLio;
 using BelveLio.Dialogs;
 using BelveLio.Serial;
-using BelveLio.GK405;
 using BelveLio.utils;
 
 using JallaNix.Workspace.Manager;

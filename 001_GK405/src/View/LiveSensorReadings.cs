@@ -1058,7 +1058,7 @@ namespace GK_405.View
                 string mesStr = string.Format("Saved {0} stored values.", numSaved);
                 // An append-mode logger with a data file name reports the values as appended to
                 // that file.
-                if (_currentLoggerCfg.DataFileModeType == DataFileMode.Type.APPEND_SINGLE_FILE &&
+                if (_currentLoggerCfg.DataFileModeType == DataFileMode.Type.APPEND &&
                     outFile != "")
                 {
                     mesStr = string.Format("Appended {0} stored values.", numSaved);

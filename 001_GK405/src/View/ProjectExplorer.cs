@@ -159,7 +159,7 @@ namespace GK_405.View
         {
             get
             {
-                return ((BaseConfigObject)_currentNodeSelection.Tag).ConfigType == ConfigurationType.SENSOR;
+                return ((BaseConfigObject)_currentNodeSelection.Tag).ConfigType == ConfigurationType.DATA_LOGGER;
             }
         }
 
@@ -514,7 +514,7 @@ namespace GK_405.View
                         }
                     }
                     break;
-                case "DataLogger":
+                case "Sensor":
                     // Cleared first so the outer loop can stop as soon as the inner loop finds a
                     // match; if none matches, the selection stays null and nothing is painted.
                     _currentNodeSelection = null;
@@ -522,7 +522,9 @@ namespace GK_405.View
                     {
                         foreach (TreeNode loggerNode in projectNode.Nodes)
                         {
-                            if (((DataLoggerConfig)loggerNode.Tag).Equals(_currentLoggerConfig))
+                            // By id: the selection holds the sensor's logger as reloaded from
+                            // disk, the redrawn node the project's own copy.
+                            if (((DataLoggerConfig)loggerNode.Tag).Id == _currentLoggerConfig.Id)
                             {
                                 _currentNodeSelection = loggerNode;
                                 break;
@@ -587,7 +589,7 @@ namespace GK_405.View
                     _mnuAddProj.Enabled = false;
                     _mnuSortElements.Enabled = true;
                     break;
-                case ConfigurationType.SENSOR:
+                case ConfigurationType.DATA_LOGGER:
                     // The sensor config is reloaded from disk and replaces the node's tag, so
                     // later reads of the tag see the reloaded logger.
                     DataLoggerConfig loggerCfg =
@@ -643,14 +645,14 @@ namespace GK_405.View
             TreeNode projectNode = _currentNodeSelection;
 
             // The new logger is added to the project before the dialog, so the dialog sees it in
-            // place; Abort undoes this by removing it and cleaning its folder.
+            // place; Cancel undoes this by removing it and cleaning its folder.
             string id = DataLoggerConfig.generateNewId();
             string path = string.Format("{0}{1}\\", ((ProjectConfig)projectNode.Tag).FullPath, id);
 
             DataLoggerConfig dlConfig =
                 new DataLoggerConfig(id, path, DateTime.Now)
                 {
-                    Model = DataLoggerModel.DataLoggerModels.Logger_GK_405
+                    Model = DataLoggerModel.DataLoggerModels.GK405
                 };
 
             ((ProjectConfig)projectNode.Tag).addDataLogger(dlConfig);
@@ -658,7 +660,7 @@ namespace GK_405.View
             SensorPropertiesDialog gageDlg = new SensorPropertiesDialog(projectNode, dlConfig);
             DialogResult result = gageDlg.ShowDialog();
 
-            if (result == DialogResult.Abort)
+            if (result == DialogResult.Cancel)
             {
                 string oldPath = ((BaseConfigObject)dlConfig).FullPath;
                 ((BaseConfigObject)(ProjectConfig)projectNode.Tag).delete((BaseConfigObject)dlConfig);

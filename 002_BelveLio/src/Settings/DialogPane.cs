@@ -64,8 +64,9 @@ namespace BelveLio.Settings
       protected DialogPane(Control parent) : this()
       {
          Parent = parent;
-         Width = Parent.Width;
-         Height = Parent.Height;
+         // The client area: on a desktop the window's size also holds its frame.
+         Width = Parent.ClientSize.Width;
+         Height = Parent.ClientSize.Height;
 
          _nextBtn = new ImageButton(false);
          Controls.Add(_nextBtn);

@@ -183,17 +183,18 @@ namespace BelveLio.Settings.Sensor
 
     private void DisplayPreviousPane()
     {
+      // As on a tab change, the stored temperatures follow a change of units before the pane's
+      // own values are taken.
+      if (_sensorPane.GetType() == typeof(TemperatureCorrectionPane)
+        && _isCelsius != ((TemperatureCorrectionPane)_sensorPane).IsCelsius)
+      {
+        ConvertTemperatureUnits(!((TemperatureCorrectionPane)_sensorPane).IsCelsius);
+      }
+
       TabPage tp = UpdateAndRemovePage();
 
       if (_sensorPane.GetType() == typeof(TemperatureCorrectionPane))
       {
-        if (_isCelsius != ((TemperatureCorrectionPane)_sensorPane).IsCelsius)
-        {
-          // Passes IsCelsius where the method expects toFahrenheit. The tab-change handler passes
-          // the negation of the same flag.
-          ConvertTemperatureUnits(((TemperatureCorrectionPane)_sensorPane).IsCelsius);
-        }
-
         MakeNewSensorPane(typeof(UnitsConversionPane), tp);
         ((UnitsConversionPane)_sensorPane).ConversionDisabled = _disabConversions;
         return;

@@ -89,6 +89,7 @@ namespace BelveLio.Settings.Workspace
         private void menuSaveSettings_Click(object sender, EventArgs e)
         {
             saveWorkspace();
+            this.DialogResult = DialogResult.OK;
             this.Close();
         }
 
@@ -110,12 +111,19 @@ namespace BelveLio.Settings.Workspace
             }
             else
             {
+                string oldName = _workspace.Name;
                 _workspace.UpdateParams(_nameField.Text, _descriptionField.Text);
                 try
                 {
                     _workspace.save();
                 }
                 catch (CaltetixConfigurationException) { }
+                // The configuration lists workspaces by name, so a renamed one is listed anew.
+                if (oldName != _workspace.Name)
+                {
+                    WorkspaceManager.getInstance().RemoveWorkspace(oldName);
+                    WorkspaceManager.getInstance().AddWorkspace(_workspace);
+                }
             }
             
         }

@@ -1,0 +1,118 @@
+using System;
+using System.Windows.Forms;
+using BelveLio.Dialogs;
+using BelveLio.Settings.Project;
+using BelveLio.Settings.Sensor;
+using BelveLio.Settings.Workspace;
+using JallaNix.Workspace.Configuration;
+
+namespace GK_405.View
+{
+    /// <summary>
+    /// The main window: the project tree of the current workspace, with the commands for the
+    /// selected element.
+    /// </summary>
+    public class MainForm1 : DialogBase
+    {
+        /// <summary>
+        /// The main window replaces the splash: set before the base constructor runs, so the
+        /// splash's thread has ended before this window measures or draws anything.
+        /// </summary>
+        private readonly bool _splashEnded = EndSplash();
+        private ProjectExplorer _projectExplorer;
+        private SensorConfig _currentGage;
+        private bool _liveReadingsEnable;
+
+        private MenuItem menuMain = new MenuItem();
+        private MenuItem menuEdit = new MenuItem();
+        private MenuItem menuExit = new MenuItem();
+
+        public MainForm1()
+        {
+            Text = Program.Instance.AppName;
+            ClientSize = new System.Drawing.Size(240, 268);
+
+            _projectExplorer = new ProjectExplorer(Program.Instance.WorkspaceMgr.CurrentWorkspace, _hiRes);
+            _projectExplorer.Dock = DockStyle.Fill;
+            Controls.Add(_projectExplorer);
+
+            menuMain.Text = "Menu";
+            menuEdit.Text = "Edit Settings";
+            menuEdit.Click += delegate { EditExplorerElement(); };
+            menuExit.Text = "Exit";
+            menuExit.Click += delegate { Close(); };
+            menuMain.MenuItems.Add(menuEdit);
+            menuMain.MenuItems.Add(new MenuItem("-"));
+            menuMain.MenuItems.Add(menuExit);
+            mainMenu1.MenuItems.Add(menuMain);
+
+            // However the window closes, the workspace and the preferences are saved.
+            Closed += delegate { Program.Instance.ExitApplication(); };
+        }
+
+        private static bool EndSplash()
+        {
+            Program.Instance.SplashThread.Abort();
+            Program.Instance.SplashThread.Join();
+            return true;
+        }
+
+        public ProjectExplorer ProjectExplorer
+        {
+            get { return _projectExplorer; }
+        }
+
+        /// <summary>
+        /// The sensor selected in the tree, or null.
+        /// </summary>
+        public SensorConfig CurrentGage
+        {
+            set { _currentGage = value; }
+        }
+
+        /// <summary>
+        /// Set while a sensor is selected, so its readings and data files can be reached.
+        /// </summary>
+        public bool LiveReadingsEnable
+        {
+            set { _liveReadingsEnable = value; }
+        }
+
+        /// <summary>
+        /// Opens the settings dialog of the selected workspace, project or sensor, and redraws the
+        /// tree when they are saved.
+        /// </summary>
+        public void EditExplorerElement()
+        {
+            BaseConfigObject selected = _projectExplorer.CurrentSelection;
+            TreeNode node = _projectExplorer.CurrentNodeSelection;
+            Form dlg;
+            switch (selected.ConfigType)
+            {
+                case ConfigurationType.WORKSPACE:
+                    dlg = new WorkspacePropertiesDialog((WorkspaceConfig)selected, node);
+                    break;
+                case ConfigurationType.PROJECT:
+                    dlg = new ProjectPropertiesDialog((ProjectConfig)selected, node);
+                    break;
+                default:
+                    dlg = new SensorPropertiesDialog(node.Parent, (DataLoggerConfig)selected, 0);
+                    break;
+            }
+
+            if (dlg.ShowDialog() == DialogResult.OK)
+            {
+                DataLoggerConfig logger = selected as DataLoggerConfig;
+                // As when it was added, the sensor's node is named after its sensor.
+                if (logger != null && logger.SensorList.Count > 0)
+                {
+                    logger.Name = logger.SensorList[logger.SensorList.Count - 1].Name;
+                    logger.save();
+                    ((ProjectConfig)node.Parent.Tag).save();
+                }
+                _projectExplorer.RestoreTree(Program.Instance.WorkspaceMgr.CurrentWorkspace, selected);
+            }
+            dlg.Dispose();
+        }
+    }
+}
