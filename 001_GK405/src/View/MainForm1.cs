@@ -1,9 +1,13 @@
 using System;
 using System.Windows.Forms;
+using BelveLio.Connections;
 using BelveLio.Dialogs;
+using BelveLio.Serial;
 using BelveLio.Settings.Project;
 using BelveLio.Settings.Sensor;
 using BelveLio.Settings.Workspace;
+using GK_405.Model;
+using JallaNix.Workspace.AppPrefs;
 using JallaNix.Workspace.Configuration;
 
 namespace GK_405.View
@@ -23,6 +27,7 @@ namespace GK_405.View
         private SensorConfig _currentGage;
         private bool _liveReadingsEnable;
 
+        private MenuItem menuLiveReadings = new MenuItem();
         private MenuItem menuMain = new MenuItem();
         private MenuItem menuEdit = new MenuItem();
         private MenuItem menuExit = new MenuItem();
@@ -36,6 +41,9 @@ namespace GK_405.View
             _projectExplorer.Dock = DockStyle.Fill;
             Controls.Add(_projectExplorer);
 
+            menuLiveReadings.Text = "Readings";
+            menuLiveReadings.Click += menuLiveReadings_Click;
+            mainMenu1.MenuItems.Add(menuLiveReadings);
             menuMain.Text = "Menu";
             menuEdit.Text = "Edit Settings";
             menuEdit.Click += delegate { EditExplorerElement(); };
@@ -113,6 +121,61 @@ namespace GK_405.View
                 _projectExplorer.RestoreTree(Program.Instance.WorkspaceMgr.CurrentWorkspace, selected);
             }
             dlg.Dispose();
+        }
+
+        /// <summary>
+        /// Connects to the remote module, offering another port while that fails, and shows the
+        /// live readings of the selected sensor, or the raw readings when none is selected. The
+        /// screen's Abort closes the program.
+        /// </summary>
+        private void menuLiveReadings_Click(object sender, EventArgs e)
+        {
+            Preferences prefs = Program.Instance.WorkspaceMgr.Preferences;
+            SerialPortConnection connection = new SerialPortConnection(prefs.LastComPort, 9600);
+            while (!Open(connection))
+            {
+                ReConnectDialog reconnect = new ReConnectDialog(prefs.LastComPort);
+                DialogResult retry = reconnect.ShowDialog();
+                // The list names the ports as Windows CE does, "COM5:".
+                string port = reconnect.ComPort.TrimEnd(':');
+                reconnect.Dispose();
+                if (retry != DialogResult.Yes)
+                {
+                    return;
+                }
+                prefs.LastComPort = port;
+                connection = new SerialPortConnection(port, 9600);
+            }
+
+            LiveReadingsBase screen;
+            if (_liveReadingsEnable && _currentGage != null)
+            {
+                screen = new LiveSensorReadings(new Sensor(_projectExplorer.CurrentLoggerConfig, _currentGage), connection, "");
+            }
+            else
+            {
+                screen = new LiveRawReadings(connection, "");
+            }
+            DialogResult result = screen.ShowDialog();
+            screen.Dispose();
+            connection.Close();
+            if (result == DialogResult.Abort)
+            {
+                Close();
+            }
+        }
+
+        private static bool Open(SerialPortConnection connection)
+        {
+            try
+            {
+                return connection.Open();
+            }
+            catch (ConnectionException ex)
+            {
+                Program.Log.Error(ex.Message);
+                return false;
+            }
         }
     }
 }
