@@ -248,8 +248,6 @@ namespace GK_405.View
             mainMenu1.MenuItems.Add(menuViewSensorSelect);
             mainMenu1.MenuItems.Add(menuItem);
 
-            _displayMode.DropDownStyle = ComboBoxStyle.DropDownList;
-            _sensorIdx.DropDownStyle = ComboBoxStyle.DropDownList;
             _vwOut.Font = new Font("Tahoma", 18, FontStyle.Bold);
             _thermOut.Font = new Font("Tahoma", 18, FontStyle.Bold);
             _vwOut.TextAlign = ContentAlignment.MiddleRight;

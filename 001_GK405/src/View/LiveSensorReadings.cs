@@ -307,6 +307,9 @@ namespace GK_405.View
             _sensorIdx.Visible = false;
             _displayMode.Items.Add(" " + _unitsMult.Keys.ElementAt(i));
             _sensorNames.Items.Clear();
+            // The form's binding context fills the list at once, before the combo box has a
+            // parent, so it can be sized to the names below.
+            _sensorNames.BindingContext = BindingContext;
             _sensorNames.DataSource = _sensors;
             _sensorNames.DisplayMember = "Name";
             _sensorNames.ValueMember = "Name";
@@ -413,6 +416,8 @@ namespace GK_405.View
                 thermOut = _currentSensor.RecalculateThermistorRead(thermOut, _currentSensor.ThermType);
             }
 
+            // The correction works in °C; only the temperature shown is in °F.
+            string thermCelsius = thermOut;
             if (_currentSensor.IsConversionToFahrenheitEnabled)
             {
                 thermOut = _currentSensor.ConvertToFahrenheit(thermOut); 
@@ -440,7 +445,7 @@ namespace GK_405.View
                     outVal = average * _unitsMult[_dispMode];
                     break;
                 case "G":
-                    _correctedReading = _currentSensor.AdjustSensorReading(thermOut, average);
+                    _correctedReading = _currentSensor.AdjustSensorReading(thermCelsius, average);
                     outVal = _correctedReading;
                     break;
             }

@@ -1,0 +1,270 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using BelveLio;
+using BelveLio.Dialogs;
+using BelveLio.Serial;
+using GK_405;
+using GK_405.Model;
+using GK_405.View;
+using JallaNix.Workspace.Configuration;
+using JallaNix.Workspace.Manager;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The device stand-in behind socat on a pty of its own, reading the given temperature and
+    /// cell periods.
+    /// </summary>
+    public sealed class DeviceStandIn : IDisposable
+    {
+        private readonly Process _socat;
+
+        public DeviceStandIn(string temperature, string periods)
+        {
+            Port = WorkspaceTests.NewFolder() + "COM5";
+            string device = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Device.exe");
+            _socat = Process.Start(new ProcessStartInfo("socat", "pty,raw,echo=0,link=" + Port + " EXEC:\"mono " + device + " " + temperature + " " + periods + "\"") { UseShellExecute = false });
+            for (int i = 0; i < 100 && !File.Exists(Port); i++) Thread.Sleep(50);
+        }
+
+        public string Port { get; private set; }
+
+        public void Dispose()
+        {
+            if (!_socat.HasExited) _socat.Kill();
+            _socat.WaitForExit();
+        }
+    }
+
+    /// <summary>
+    /// Jobs of the live readings screens, through the main window against the device stand-in,
+    /// then the rules of the screens' frames.
+    /// </summary>
+    public class LiveReadingsTests
+    {
+        /// <summary>
+        /// Pumps the screen's messages until the condition holds; false after ten seconds.
+        /// </summary>
+        public static bool WaitFor(Func<bool> condition)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!condition() && watch.ElapsedMilliseconds < 10000)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            return condition();
+        }
+
+        private static string Shown(Form screen, string label)
+        {
+            return Ui.Field<Label>(screen, label).Text;
+        }
+
+        private static void Press(Form screen, Keys key)
+        {
+            typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(screen, new object[] { new KeyEventArgs(key) });
+        }
+
+        /// <summary>
+        /// Starts the program on the workspace of ProgramTests with the port set to the device,
+        /// selects the node and opens the readings screen, and runs act on it.
+        /// </summary>
+        private static string RunReadings<T>(DeviceStandIn device, string node, Action<T> act) where T : LiveReadingsBase
+        {
+            string appData = ProgramTests.NewAppData();
+            DataLoggerConfig logger = DataLoggerConfig.createFromConfiguration(WorkspaceManager.Instance.CurrentProjects.Single().getDataLoggers().Single().FullPath);
+            SensorConfig sensor = logger.SensorList.Single();
+            sensor.IsLinear = true;
+            sensor.OutputCalcType = JallaNix.Workspace.Models.OutputCalculation.Type.R0_MINUS_R1;
+            sensor.ZeroReading = 8000;
+            sensor.GageFactor = 0.5;
+            sensor.SensorsPerGage = 1;
+            sensor.save();
+            ProgramTests.RunProgram(appData, f =>
+            {
+                Program.Instance.WorkspaceMgr.Preferences.LastComPort = device.Port;
+                f.ProjectExplorer.SelectedNode = ProgramTests.Node(f.ProjectExplorer, node);
+                // Once the screen has set the remote module up, outside the wait of its Load.
+                Ui.When<T>(screen =>
+                {
+                    act(screen);
+                    Ui.Menu(screen, "Sensors");
+                }, screen => Ui.Field<bool>(screen, "_displayingCurrent"));
+                Ui.Menu(f, "Readings");
+            });
+            return logger.FullPath;
+        }
+
+        [Fact]
+        public void SensorReadingsShowStoreSaveAndZero()
+        {
+            using (DeviceStandIn device = new DeviceStandIn("21.5", "400"))
+            {
+                string loggerFolder = RunReadings<LiveSensorReadings>(device, "Sensor: VW1", screen =>
+                {
+                    // 400 µs is 6250 digits: (8000 - 6250) x 0.5.
+                    Assert.True(WaitFor(() => Shown(screen, "_vwOut") == "875.00"), Shown(screen, "_vwOut"));
+                    Assert.Equal("21.5", Shown(screen, "_thermOut"));
+                    Press(screen, Keys.Enter);
+                    Ui.Answer("OK");
+                    Ui.Menu(screen, "Save Stored Data");
+                    Press(screen, Keys.Enter);
+                    Press(screen, Keys.Enter);
+                    Ui.Answer("OK");
+                    Ui.Menu(screen, "Save Stored Data");
+                    Ui.Answer("OK");
+                    Ui.Menu(screen, "Store Zero Reading Value");
+                });
+                string[] lines = File.ReadAllText(Directory.GetFiles(loggerFolder + "data/").Single()).Split(new[] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
+                Assert.Equal(3, lines.Length);
+                Assert.Equal(new[] { "875.00", "21.5", "6250.0" }, lines[0].Split(',').Skip(5).Take(3));
+                Assert.EndsWith(",3", lines[2]);
+                Assert.Equal(6250, DataLoggerConfig.createFromConfiguration(loggerFolder).SensorList.Single().ZeroReading);
+            }
+        }
+
+        [Fact]
+        public void AutoStoreStoresOnItsIntervalAndAllReadsShowThem()
+        {
+            using (DeviceStandIn device = new DeviceStandIn("21.5", "400"))
+            {
+                RunReadings<LiveSensorReadings>(device, "Sensor: VW1", screen =>
+                {
+                    Ui.When<AutoStoreSettingsDlg>(d =>
+                    {
+                        Ui.Find<CheckBox>(d, c => true).Checked = true;
+                        Ui.Find<NumericUpDown>(d, n => true).Value = 1;
+                        Ui.Menu(d, "Save");
+                    });
+                    Ui.Menu(screen, "Storage Configuration");
+                    Assert.True(WaitFor(() => int.Parse(Shown(screen, "_storedReadings")) >= 2));
+                    Ui.Menu(screen, "All Reads for this Sensor ");
+                    DataViewer viewer = Application.OpenForms.OfType<DataViewer>().Single();
+                    Assert.True(((System.Data.DataTable)Ui.Find<BelveLio.utils.DataGridEx>(viewer, g => true).DataSource).Rows.Count >= 2);
+                    viewer.Close();
+                    Ui.Answer("No");
+                });
+            }
+        }
+
+        [Fact]
+        public void RawReadingsShowEachModeCellAndAverage()
+        {
+            using (DeviceStandIn device = new DeviceStandIn("21.5", "400 500"))
+            {
+                RunReadings<LiveRawReadings>(device, "Workspace: Site", screen =>
+                {
+                    ComboBox mode = Ui.Field<ComboBox>(screen, "_displayMode");
+                    ComboBox index = Ui.Field<ComboBox>(screen, "_sensorIdx");
+                    Assert.Equal(new[] { " A", " B", " C", " D", " E", " F" }, mode.Items.Cast<string>());
+                    mode.Text = " B";
+                    // 400 and 500 µs are 6250 and 4000 digits.
+                    Assert.True(WaitFor(() => Shown(screen, "_vwOut") == "5125.00"), Shown(screen, "_vwOut"));
+                    mode.Text = " A";
+                    Assert.True(WaitFor(() => Shown(screen, "_vwOut") == "450.000"), Shown(screen, "_vwOut"));
+                    index.Text = " 1";
+                    Assert.True(WaitFor(() => Shown(screen, "_vwOut") == "400.000"), Shown(screen, "_vwOut"));
+                    mode.Text = " C";
+                    Assert.True(WaitFor(() => Shown(screen, "_vwOut") == "25387.50"), Shown(screen, "_vwOut"));
+                    Assert.Equal("21.5", Shown(screen, "_thermOut"));
+                });
+            }
+        }
+
+        [Fact]
+        public void StoppedDeviceEndsInTheNoDataMessage()
+        {
+            using (DeviceStandIn device = new DeviceStandIn("21.5", "400"))
+            {
+                string appData = ProgramTests.NewAppData();
+                bool told = false;
+                ProgramTests.RunProgram(appData, f =>
+                {
+                    Program.Instance.WorkspaceMgr.Preferences.LastComPort = device.Port;
+                    Ui.When<LiveRawReadings>(screen =>
+                    {
+                        Ui.Field<SerialPortConnection>(screen, "_connection").Send("VB", false);
+                        // A minute of half-second ticks, all but the last few already passed.
+                        typeof(LiveReadingsBase).GetField("_ticksWithoutRead", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(screen, 114);
+                        Ui.When<Form>(box => { told = true; Ui.Click(box, "OK"); }, box => box.GetType().Name == "MessageBoxForm" && box.Text == "Communication failure!");
+                    }, screen => Ui.Field<bool>(screen, "_displayingCurrent"));
+                    Ui.Menu(f, "Readings");
+                });
+                Assert.True(told);
+            }
+        }
+
+        /// <summary>
+        /// A raw screen on a port that is not open, fed frames as the remote module sends them.
+        /// </summary>
+        private static void Feed(LiveReadingsBase screen, params string[] frames)
+        {
+            MethodInfo tick = screen.GetType().GetMethod("_responseTimer_Tick", BindingFlags.Instance | BindingFlags.NonPublic);
+            foreach (string frame in frames)
+            {
+                typeof(LiveReadingsBase).GetMethod("_myConnect_OnMessageReceived", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(screen, new object[] { null, new TextUpdateEventArgs(frame) });
+                tick.Invoke(screen, new object[] { null, EventArgs.Empty });
+            }
+        }
+
+        private static void StartDisplaying(LiveReadingsBase screen)
+        {
+            typeof(LiveReadingsBase).GetMethod("InitializeRemoteForSensor", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(screen, null);
+        }
+
+        [Fact]
+        public void MultiCellFailureIsReportedWhenACellDrops()
+        {
+            ProgramTests.NewAppData();
+            using (LiveRawReadings screen = new LiveRawReadings(new SerialPortConnection("none", 9600), "B"))
+            {
+                StartDisplaying(screen);
+                Feed(screen, "0400000 0500000 0000000 0000000 0000000 0000000 +21.5");
+                Assert.Equal(new[] { " 1", " 2", "Avg" }, Ui.Field<ComboBox>(screen, "_sensorIdx").Items.Cast<string>());
+                Assert.False(Ui.Field<Label>(screen, "errorMessage").Visible);
+                Feed(screen, "0400000 0000000 0000000 0000000 0000000 0000000 +21.5");
+                Assert.Equal("Possible gage failure in multi-cell sensor", Ui.Field<Label>(screen, "errorMessage").Text);
+                Assert.Equal("6250.00", Shown(screen, "_vwOut"));
+            }
+        }
+
+        [Fact]
+        public void SensorReadingsFlagFailedGagesAndCorrectTemperatureInCelsius()
+        {
+            string appData = ProgramTests.NewAppData();
+            ProjectConfig project = WorkspaceManager.Instance.CurrentProjects.Single();
+            DataLoggerConfig logger = DataLoggerConfig.createFromConfiguration(project.getDataLoggers().Single().FullPath);
+            SensorConfig config = logger.SensorList.Single();
+            config.IsLinear = true;
+            config.OutputCalcType = JallaNix.Workspace.Models.OutputCalculation.Type.R0_MINUS_R1;
+            config.ZeroReading = 8000;
+            config.GageFactor = 0.5;
+            config.SensorsPerGage = 1;
+            config.IsApplyTempCorrection = true;
+            config.IsConvertTempToF = true;
+            config.InitialTemp = 68;
+            config.TempFactor = 1;
+            config.ConversionFactor = 1;
+            config.save();
+            using (LiveSensorReadings screen = new LiveSensorReadings(new Sensor(logger, config), new SerialPortConnection("none", 9600), "G"))
+            {
+                StartDisplaying(screen);
+                // 21.5 °C is 70.7 °F; the correction is 1 x (21.5 - 20) on 875.
+                Feed(screen, "0400000 0000000 0000000 0000000 0000000 0000000 +21.5");
+                Assert.Equal("876.50", Shown(screen, "_vwOut"));
+                Assert.Equal("70.7", Shown(screen, "_thermOut"));
+                Assert.False(Ui.Field<Label>(screen, "errorMessage").Visible);
+                Feed(screen, "0400000 0500000 0000000 0000000 0000000 0000000 +21.5");
+                Assert.Equal("Gage failure detected!", Ui.Field<Label>(screen, "errorMessage").Text);
+            }
+        }
+    }
+}
