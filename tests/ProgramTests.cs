@@ -36,6 +36,8 @@ namespace Tests
         /// </summary>
         public static void RunProgram(string appData, Action<MainForm1> act)
         {
+            // As started by the README, with LANG=en_US.UTF-8.
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
             typeof(Program).GetField("_commonAppDataFolder", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, appData);
             Ui.When<MainForm1>(f =>
             {

@@ -21,15 +21,22 @@ namespace Tests
         /// <summary>
         /// Runs act on the next shown form of type T, from the message loop that shows it. Each
         /// call has a timer of its own, so a form that act opens can be acted on too. A failing
-        /// act closes every form, and Check throws its exception.
+        /// act closes its form, and Check throws its exception.
         /// </summary>
         public static void When<T>(Action<T> act, Func<T, bool> match = null) where T : Form
         {
             _pending++;
+            DateTime deadline = DateTime.Now.AddSeconds(30);
             Timer timer = new Timer { Interval = 50 };
             timer.Tick += delegate
             {
                 T form = Application.OpenForms.OfType<T>().LastOrDefault(f => f.Visible && (match == null || match(f)));
+                if (form == null && DateTime.Now > deadline)
+                {
+                    timer.Dispose();
+                    Fail(new TimeoutException("no " + typeof(T).Name + " came up; open: " + string.Join(", ", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + " " + f.Text))),
+                        Application.OpenForms.Cast<Form>().LastOrDefault());
+                }
                 if (form == null) return;
                 timer.Dispose();
                 _pending--;
@@ -39,11 +46,20 @@ namespace Tests
                 }
                 catch (Exception e)
                 {
-                    _failure = _failure ?? e;
-                    foreach (Form open in Application.OpenForms.Cast<Form>().ToList()) open.Close();
+                    Fail(e, form);
                 }
             };
             timer.Start();
+        }
+
+        /// <summary>
+        /// Keeps the first failure and closes the form, which lets the act that opened it go on
+        /// to its end.
+        /// </summary>
+        private static void Fail(Exception e, Form form)
+        {
+            _failure = _failure ?? e;
+            if (form != null) form.Close();
         }
 
         /// <summary>

@@ -11,6 +11,9 @@ namespace GK_405
     /// </summary>
     public class Splash : Form
     {
+        private static volatile bool _mainWindowUp;
+        private readonly System.Windows.Forms.Timer _mainWindowCheck = new System.Windows.Forms.Timer();
+
         private Splash()
         {
             FormBorderStyle = FormBorderStyle.None;
@@ -21,11 +24,27 @@ namespace GK_405
             Label title = new Label { Text = Program.Instance.AppName + "\nLoading...", TextAlign = ContentAlignment.MiddleCenter, Bounds = new Rectangle(0, 50, 240, 60) };
             Controls.Add(logo);
             Controls.Add(title);
+
+            // The splash closes itself, on its own thread, once the main window comes up.
+            _mainWindowCheck.Interval = 50;
+            _mainWindowCheck.Tick += delegate
+            {
+                if (_mainWindowUp) Close();
+            };
+            _mainWindowCheck.Start();
         }
 
         /// <summary>
-        /// Thread start of the splash: runs until its thread is aborted, by Program or by the main
-        /// window as it comes up.
+        /// Tells the splash that the main window comes up.
+        /// </summary>
+        internal static void MainWindowUp()
+        {
+            _mainWindowUp = true;
+        }
+
+        /// <summary>
+        /// Thread start of the splash: runs until the main window comes up or Program aborts the
+        /// thread.
         /// </summary>
         public static void CreateSplash()
         {

@@ -1,8 +1,11 @@
 using System;
+using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using BelveLio.Connections;
 using BelveLio.Dialogs;
 using BelveLio.Serial;
+using BelveLio.utils;
 using BelveLio.Settings.Project;
 using BelveLio.Settings.Sensor;
 using BelveLio.Settings.Workspace;
@@ -30,6 +33,11 @@ namespace GK_405.View
         private MenuItem menuLiveReadings = new MenuItem();
         private MenuItem menuMain = new MenuItem();
         private MenuItem menuEdit = new MenuItem();
+        private MenuItem menuDataFiles = new MenuItem();
+        private MenuItem menuViewData = new MenuItem();
+        private MenuItem menuExportData = new MenuItem();
+        private MenuItem menuExportFormatted = new MenuItem();
+        private MenuItem menuDeleteData = new MenuItem();
         private MenuItem menuExit = new MenuItem();
 
         public MainForm1()
@@ -49,6 +57,21 @@ namespace GK_405.View
             menuEdit.Click += delegate { EditExplorerElement(); };
             menuExit.Text = "Exit";
             menuExit.Click += delegate { Close(); };
+            menuDataFiles.Text = "Data Files";
+            menuDataFiles.Enabled = false;
+            menuViewData.Text = "View";
+            menuViewData.Click += menuViewData_Click;
+            menuExportData.Text = "Export";
+            menuExportData.Click += delegate { ExportDataFiles(false); };
+            menuExportFormatted.Text = "Export Formatted";
+            menuExportFormatted.Click += delegate { ExportDataFiles(true); };
+            menuDeleteData.Text = "Delete";
+            menuDeleteData.Click += menuDeleteData_Click;
+            menuDataFiles.MenuItems.Add(menuViewData);
+            menuDataFiles.MenuItems.Add(menuExportData);
+            menuDataFiles.MenuItems.Add(menuExportFormatted);
+            menuDataFiles.MenuItems.Add(menuDeleteData);
+            menuMain.MenuItems.Add(menuDataFiles);
             menuMain.MenuItems.Add(menuEdit);
             menuMain.MenuItems.Add(new MenuItem("-"));
             menuMain.MenuItems.Add(menuExit);
@@ -60,7 +83,7 @@ namespace GK_405.View
 
         private static bool EndSplash()
         {
-            Program.Instance.SplashThread.Abort();
+            Splash.MainWindowUp();
             Program.Instance.SplashThread.Join();
             return true;
         }
@@ -83,7 +106,11 @@ namespace GK_405.View
         /// </summary>
         public bool LiveReadingsEnable
         {
-            set { _liveReadingsEnable = value; }
+            set
+            {
+                _liveReadingsEnable = value;
+                menuDataFiles.Enabled = value;
+            }
         }
 
         /// <summary>
@@ -176,6 +203,71 @@ namespace GK_405.View
                 Program.Log.Error(ex.Message);
                 return false;
             }
+        }
+
+        /// <summary>
+        /// The selected sensor with its data files, newest first; none when it has no data folder.
+        /// </summary>
+        private string[] DataFiles(out Sensor sensor)
+        {
+            sensor = new Sensor(_projectExplorer.CurrentLoggerConfig, _currentGage);
+            string[] files = Directory.Exists(sensor.DataPath) ? Directory.GetFiles(sensor.DataPath) : new string[0];
+            if (files.Length == 0)
+            {
+                MessageBox.Show("Sensor " + sensor.Name + " has no data files.", "Data Files");
+            }
+            return files.OrderByDescending(f => File.GetLastWriteTime(f)).ToArray();
+        }
+
+        /// <summary>
+        /// Shows the sensor's newest data file, under the header its readings are saved with.
+        /// </summary>
+        private void menuViewData_Click(object sender, EventArgs e)
+        {
+            Sensor sensor;
+            string[] files = DataFiles(out sensor);
+            if (files.Length == 0)
+            {
+                return;
+            }
+            string header = "", unused = "";
+            sensor.CreateHeader(ref header, ref unused, false);
+            string[] columns = header.Split(',');
+            DataViewer viewer = new DataViewer(files[0], sensor.Name, columns, columns.Select(c => 45).ToArray());
+            viewer.ShowDialog();
+            viewer.Dispose();
+        }
+
+        /// <summary>
+        /// Exports chosen data files of the sensor, as they are or in the extended format its
+        /// metadata describes.
+        /// </summary>
+        private void ExportDataFiles(bool formatted)
+        {
+            Sensor sensor;
+            string[] files = DataFiles(out sensor);
+            if (files.Length == 0)
+            {
+                return;
+            }
+            DataExportDialog export = formatted
+                ? new DataExportDialog(files, sensor.Name, true, sensor.CreateMetaData())
+                : new DataExportDialog(files, sensor.Name, true);
+            export.ShowDialog();
+            export.Dispose();
+        }
+
+        private void menuDeleteData_Click(object sender, EventArgs e)
+        {
+            Sensor sensor;
+            string[] files = DataFiles(out sensor);
+            if (files.Length == 0)
+            {
+                return;
+            }
+            DeleteDataFilesDlg delete = new DeleteDataFilesDlg(files, sensor.Name);
+            delete.ShowDialog();
+            delete.Dispose();
         }
     }
 }

@@ -269,9 +269,9 @@ namespace BelveLio.Dialogs
                                                               _fileName, e2.Message,"\n\nPossible file format issue."), 
                                     "View problem", MessageBoxButtons.OK, MessageBoxIcon.Warning, 
                                     MessageBoxDefaultButton.Button1);
-                                // After Close the rest of setup is skipped, so the grid gets no
-                                // data source.
-                                Close();
+                                // The rest of setup is skipped, so the grid gets no data
+                                // source, and the viewer closes as soon as it shows.
+                                _initFail = true;
                                 return;
                             }
                         }

@@ -57,7 +57,8 @@ namespace BelveLio.utils
         /// </summary>
         public void RowSelect(int row, bool makeCurrent)
         {
-            if (makeCurrent)
+            // Before the grid is shown its first row is current, and it takes no other.
+            if (makeCurrent && IsHandleCreated)
             {
                 CurrentRowIndex = row;
             }
