@@ -73,20 +73,30 @@ namespace Tests
         }
 
         /// <summary>
-        /// Starts the program on the workspace of ProgramTests with the port set to the device,
-        /// selects the node and opens the readings screen, and runs act on it.
+        /// The sensor of the workspace just made, set to G(R0 - R1) with zero reading 8000 and
+        /// gage factor 0.5, unsaved.
         /// </summary>
-        private static string RunReadings<T>(DeviceStandIn device, string node, Action<T> act) where T : LiveReadingsBase
+        private static SensorConfig LinearSensor(out DataLoggerConfig logger)
         {
-            string appData = ProgramTests.NewAppData();
-            DataLoggerConfig logger = DataLoggerConfig.createFromConfiguration(WorkspaceManager.Instance.CurrentProjects.Single().getDataLoggers().Single().FullPath);
+            logger = DataLoggerConfig.createFromConfiguration(WorkspaceManager.Instance.CurrentProjects.Single().getDataLoggers().Single().FullPath);
             SensorConfig sensor = logger.SensorList.Single();
             sensor.IsLinear = true;
             sensor.OutputCalcType = JallaNix.Workspace.Models.OutputCalculation.Type.R0_MINUS_R1;
             sensor.ZeroReading = 8000;
             sensor.GageFactor = 0.5;
             sensor.SensorsPerGage = 1;
-            sensor.save();
+            return sensor;
+        }
+
+        /// <summary>
+        /// Starts the program on the workspace of ProgramTests with the port set to the device,
+        /// selects the node and opens the readings screen, and runs act on it.
+        /// </summary>
+        private static string RunReadings<T>(DeviceStandIn device, string node, Action<T> act) where T : LiveReadingsBase
+        {
+            string appData = ProgramTests.NewAppData();
+            DataLoggerConfig logger;
+            LinearSensor(out logger).save();
             ProgramTests.RunProgram(appData, f =>
             {
                 Program.Instance.WorkspaceMgr.Preferences.LastComPort = device.Port;
@@ -239,15 +249,9 @@ namespace Tests
         [Fact]
         public void SensorReadingsFlagFailedGagesAndCorrectTemperatureInCelsius()
         {
-            string appData = ProgramTests.NewAppData();
-            ProjectConfig project = WorkspaceManager.Instance.CurrentProjects.Single();
-            DataLoggerConfig logger = DataLoggerConfig.createFromConfiguration(project.getDataLoggers().Single().FullPath);
-            SensorConfig config = logger.SensorList.Single();
-            config.IsLinear = true;
-            config.OutputCalcType = JallaNix.Workspace.Models.OutputCalculation.Type.R0_MINUS_R1;
-            config.ZeroReading = 8000;
-            config.GageFactor = 0.5;
-            config.SensorsPerGage = 1;
+            ProgramTests.NewAppData();
+            DataLoggerConfig logger;
+            SensorConfig config = LinearSensor(out logger);
             config.IsApplyTempCorrection = true;
             config.IsConvertTempToF = true;
             config.InitialTemp = 68;
