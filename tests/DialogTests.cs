@@ -6,8 +6,12 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using BelveLio;
 using BelveLio.Dialogs;
 using BelveLio.utils;
+using BelveLio.Settings.AddressableString;
+using BelveLio.Settings.Sensor;
+using JallaNix.Workspace.Configuration;
 using Xunit;
 
 namespace Tests
@@ -62,6 +66,61 @@ namespace Tests
             Assert.Equal(1, seen.Row);
             Assert.Equal(1, seen.Column);
             Assert.Equal("4", seen.CellValue);
+        }
+
+        [Fact]
+        public void StringDialogSavesTheStringAndItsSensor()
+        {
+            string dir = WorkspaceTests.NewFolder();
+            ProjectConfig project;
+            DataLoggerConfig logger;
+            WorkspaceTests.NewWorkspace(dir, out project, out logger);
+            TreeNode node = new TreeNode("Project: Dam") { Tag = project };
+
+            AddrStringPropertiesDialog strings = new AddrStringPropertiesDialog(node);
+            Ui.When<AddrStringPropertiesDialog>(d =>
+            {
+                Ui.Field<TextBox>(d, "_nameField").Text = "Hole 1";
+                Ui.Field<ComboBox>(d, "dataFileOptionCombo").Text = "Write data to new file";
+                Ui.Menu(d, "Save Settings");
+            });
+            Assert.Equal(DialogResult.OK, Ui.Run(strings));
+            AddressableStringConfig added = strings.AddrString;
+
+            SensorPropertiesDialog sensors = new SensorPropertiesDialog(node, added);
+            Ui.When<SensorPropertiesDialog>(d =>
+            {
+                Ui.Find<TextBox>(d, t => t.Text == "Channel1").Text = "Tilt A";
+                typeof(Control).GetMethod("OnKeyPress", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(d, new object[] { new KeyPressEventArgs('>') });
+                Ui.Find<ComboBox>(d, c => c.Items.Contains("G(R0 - R1)")).Text = "G(R0 - R1)";
+                Ui.Menu(d, "Save Settings");
+            });
+            Assert.Equal(DialogResult.OK, Ui.Run(sensors));
+
+            AddressableStringConfig read = ProjectConfig.createFromConfiguration(project.FullPath).FindString(added.Id);
+            Assert.Equal("Hole 1", read.Name);
+            Assert.Equal(JallaNix.Workspace.Conversions.DataFileMode.Type.WRITE_NEW, read.DataFileModeType);
+            Assert.Equal("Tilt A", read.SensorList.Single().Name);
+        }
+
+        [Fact]
+        public void GroupingPanelStacksItsRowsUnderTheirLabels()
+        {
+            GroupingPanel pane = new GroupingPanel("Rows", true) { Width = 240 };
+            pane.Margin = new[] { 0, 0, 5, 5 };
+            pane.InitialPad = 20;
+            pane.InterPad = 5;
+            pane.CtrlHite = 14;
+            pane.ValueWidth = 100;
+            TextBox first = new TextBox(), second = new TextBox();
+            pane.AddPropertyDisplayRow("First:", first);
+            pane.AddPropertyDisplayRow("Second:", second);
+            Assert.Equal(20, first.Top);
+            Assert.Equal(first.Bottom + 5, second.Top);
+            Assert.Equal(first.Left, second.Left);
+            Assert.Equal("Second:", ((Label)second.Tag).Text);
+            Assert.Equal(second.Top, ((Label)second.Tag).Top);
+            Assert.Same(second, pane.PrevCtrl);
         }
     }
 }
