@@ -13,7 +13,6 @@ namespace Tests
     /// <summary>
     /// Jobs of the configuration library (003), each on its own fresh folder.
     /// </summary>
-    [Collection("serial")]
     public class WorkspaceTests
     {
         public static string NewFolder()
