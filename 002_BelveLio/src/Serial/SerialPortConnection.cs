@@ -465,10 +465,12 @@ namespace BelveLio.Serial
 
             _inResponseCheckTimer = true;
 
-            _mutx.WaitOne();
-
             try
             {
+                // A tick that comes after CloseConnection finds no mutex; it fails here and still
+                // clears _inResponseCheckTimer, on which the next connection's sends wait.
+                _mutx.WaitOne();
+
                 // keep count of seconds since last serial chars received
                 _responseCounter++;
 
