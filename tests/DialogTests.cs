@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using BelveLio;
+using BelveLio.CustomControls;
 using BelveLio.Dialogs;
 using BelveLio.utils;
 using BelveLio.Settings.AddressableString;
@@ -121,6 +122,55 @@ namespace Tests
             Assert.Equal("Second:", ((Label)second.Tag).Text);
             Assert.Equal(second.Top, ((Label)second.Tag).Top);
             Assert.Same(second, pane.PrevCtrl);
+        }
+
+        [Fact]
+        public void BorderedPanelLinesUpItsStatusFields()
+        {
+            BorderedPanel panel = new BorderedPanel(false) { Size = new Size(240, 200) };
+            panel.AddStatusField("Model:", "6100D-E", false);
+            panel.AddStatusField("Serial number:", "SN123", false);
+            Label[] labels = panel.Controls.OfType<Label>().Skip(1).ToArray();
+            Assert.Equal(labels[0].Right, labels[2].Right);
+            Assert.Equal(labels[1].Left, labels[3].Left);
+            Assert.Equal(labels[1].Bottom + panel.PadY, labels[3].Top);
+            Assert.Equal("SN123", panel.GetStatusFieldValue("SERIAL NUMBER:"));
+        }
+
+        /// <summary>
+        /// Three frames of one colour each, once round: the control ends on the first frame.
+        /// </summary>
+        [Fact]
+        public void AnimatedControlDrawsItsFramesOnScreenForItsLoops()
+        {
+            Bitmap strip = new Bitmap(30, 10);
+            using (Graphics g = Graphics.FromImage(strip))
+            {
+                g.FillRectangle(Brushes.Red, 0, 0, 10, 10);
+                g.FillRectangle(Brushes.Lime, 10, 0, 10, 10);
+                g.FillRectangle(Brushes.Blue, 20, 0, 10, 10);
+            }
+            Form form = new Form();
+            AnimatedControl animation = new AnimatedControl();
+            form.Controls.Add(animation);
+            Color shown = Color.Empty;
+            bool stopped = false;
+            form.Shown += delegate
+            {
+                animation.StartAnimation(strip, 10, 50, 1, false);
+                stopped = LiveReadingsTests.WaitFor(() => !animation.Running);
+                Bitmap screen = new Bitmap(1, 1);
+                using (Graphics g = Graphics.FromImage(screen))
+                {
+                    g.CopyFromScreen(animation.PointToScreen(new Point(5, 5)), Point.Empty, screen.Size);
+                }
+                shown = screen.GetPixel(0, 0);
+                form.Close();
+            };
+            Ui.Run(form);
+            Assert.True(stopped);
+            Assert.Equal(new Size(10, 10), animation.Size);
+            Assert.Equal(Color.Red.ToArgb(), shown.ToArgb());
         }
     }
 }

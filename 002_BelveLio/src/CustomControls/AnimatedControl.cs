@@ -201,8 +201,11 @@ namespace BelveLio.CustomControls
                 this.Size = new Size(_frameWidth, _bitmap.Height);
             }
 
-            // Taken after any resize, so scaled drawing fills the final control area.
+            // Taken after any resize, so scaled drawing fills the final control area. The Graphics
+            // is made again too: under Mono it keeps the size the control had when it was made.
             _controlBounds = new Rectangle(0, 0, Width, Height);
+            _graphics.Dispose();
+            _graphics = CreateGraphics();
             _timer.Interval = delayInterval;
             _timer.Enabled = true;
         }
@@ -232,6 +235,8 @@ namespace BelveLio.CustomControls
             }
 
             _controlBounds = new Rectangle(0, 0, Width, Height);
+            _graphics.Dispose();
+            _graphics = CreateGraphics();
             _timer.Interval = delayInterval;
             _timer.Enabled = true;
         }
