@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using BelveLio;
+using BelveLio.Connections;
 using BelveLio.Dialogs;
 using BelveLio.Serial;
 using GK_405;
@@ -188,8 +189,12 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// The port in the preferences has no device: the one named in ReConnectDialog is opened
+        /// and kept. Then the device stops sending.
+        /// </summary>
         [Fact]
-        public void StoppedDeviceEndsInTheNoDataMessage()
+        public void DevicePortFromReconnectThenStoppedDeviceEndsInTheNoDataMessage()
         {
             using (DeviceStandIn device = new DeviceStandIn("21.5", "400"))
             {
@@ -197,7 +202,12 @@ namespace Tests
                 bool told = false;
                 ProgramTests.RunProgram(appData, f =>
                 {
-                    Program.Instance.WorkspaceMgr.Preferences.LastComPort = device.Port;
+                    Program.Instance.WorkspaceMgr.Preferences.LastComPort = device.Port + "x";
+                    Ui.When<ReConnectDialog>(d =>
+                    {
+                        Ui.Find<ComboBox>(d, c => true).Text = device.Port + ":";
+                        Ui.Menu(d, "Reconnect");
+                    });
                     Ui.When<LiveRawReadings>(screen =>
                     {
                         Ui.Field<SerialPortConnection>(screen, "_connection").Send("VB", false);
@@ -206,6 +216,7 @@ namespace Tests
                         Ui.When<Form>(box => { told = true; Ui.Click(box, "OK"); }, box => box.GetType().Name == "MessageBoxForm" && box.Text == "Communication failure!");
                     }, screen => Ui.Field<bool>(screen, "_displayingCurrent"));
                     Ui.Menu(f, "Readings");
+                    Assert.Equal(device.Port, Program.Instance.WorkspaceMgr.Preferences.LastComPort);
                 });
                 Assert.True(told);
             }
