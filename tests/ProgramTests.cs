@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using BelveLio.Settings.Project;
 using BelveLio.Settings.Sensor;
+using BelveLio.Settings.Workspace;
 using GK_405;
 using GK_405.View;
 using JallaNix.Workspace.Configuration;
@@ -162,8 +163,11 @@ namespace Tests
             Assert.True(mgr.CurrentProjects.Single(p => p.Name == "Dam").IsExpanded);
         }
 
+        /// <summary>
+        /// A renamed workspace is still the one loaded at the next start.
+        /// </summary>
         [Fact]
-        public void EditProjectRenamesItInTreeAndFile()
+        public void EditRenamesProjectAndWorkspaceInTreeAndFile()
         {
             string appData = NewAppData();
             RunProgram(appData, f =>
@@ -176,8 +180,18 @@ namespace Tests
                 });
                 Ui.Menu(f, "Edit Settings");
                 Assert.NotNull(Node(f.ProjectExplorer, "Project: Dam East"));
+                f.ProjectExplorer.SelectedNode = Node(f.ProjectExplorer, "Workspace: Site");
+                Ui.When<WorkspacePropertiesDialog>(d =>
+                {
+                    Ui.Field<TextBox>(d, "_nameField").Text = "Site North";
+                    Ui.Menu(d, "Save Settings");
+                });
+                Ui.Menu(f, "Edit Settings");
+                Assert.NotNull(Node(f.ProjectExplorer, "Workspace: Site North"));
             });
-            Assert.Equal("Dam East", WorkspaceManager.initializeConfiguration(appData + "Config.xml", appData + "Conversions.xml").CurrentProjects.Single().Name);
+            WorkspaceManager mgr = WorkspaceManager.initializeConfiguration(appData + "Config.xml", appData + "Conversions.xml");
+            Assert.Equal("Site North", mgr.CurrentWorkspace.Name);
+            Assert.Equal("Dam East", mgr.CurrentProjects.Single().Name);
         }
 
         [Fact]
