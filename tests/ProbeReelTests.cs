@@ -24,9 +24,9 @@ namespace Tests
             return folder;
         }
 
-        private static RemoteModuleConnection Connect(DeviceStandIn device, string library)
+        private static RemoteModuleConnection Connect(DeviceStandIn device, string library, HoleConfig hole = null)
         {
-            RemoteModuleConnection reel = new RemoteModuleConnection(library, null, device.Port);
+            RemoteModuleConnection reel = new RemoteModuleConnection(library, hole, device.Port);
             reel.StartProbeConnection();
             Ui.Check();
             return reel;
@@ -108,9 +108,7 @@ namespace Tests
             using (DeviceStandIn device = new DeviceStandIn("21.5", "400 6100D-M/SN9"))
             {
                 Ui.Answer("OK");
-                RemoteModuleConnection reel = new RemoteModuleConnection(NewProbeLibrary(), new HoleConfig("H1"), device.Port);
-                reel.StartProbeConnection();
-                Ui.Check();
+                RemoteModuleConnection reel = Connect(device, NewProbeLibrary(), new HoleConfig("H1"));
                 Assert.False(reel.IsConnected);
                 Assert.Equal(ComFailStat.UNITS_MISMATCH, reel.FailureStatus);
                 reel.Close();
