@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using BelveLio.Dialogs;
 using BelveLio.Settings.Project;
 using BelveLio.Settings.Sensor;
 using BelveLio.Settings.Workspace;
@@ -74,6 +75,51 @@ namespace Tests
             tree.SelectedNode = Node(tree, node);
             MenuItem menu = tree.ContextMenu.MenuItems.Cast<MenuItem>().SelectMany(m => new[] { m }.Concat(m.MenuItems.Cast<MenuItem>())).First(m => m.Text == item);
             menu.PerformClick();
+        }
+
+        /// <summary>
+        /// The first start asks for a name again when Select is pressed on an empty one, then
+        /// makes the named workspace in the folder given.
+        /// </summary>
+        [Fact]
+        public void FirstStartAsksForANameThenMakesTheWorkspace()
+        {
+            string appData = WorkspaceTests.NewFolder();
+            Ui.When<WorkspaceSelectionDialog>(d =>
+            {
+                Ui.Menu(d, "Select");
+                Assert.Equal("...Workspace Name", Ui.Field<Label>(d, "title").Text);
+                TextBox field = Ui.Field<TextBox>(d, "idField");
+                field.Text = "Site";
+                Ui.Menu(d, "Select");
+                field.Text = appData + "Workspaces/Site";
+                Ui.Menu(d, "Select");
+            });
+            RunProgram(appData, f => Assert.NotNull(Node(f.ProjectExplorer, "Workspace: Site")));
+        }
+
+        /// <summary>
+        /// A new name typed where the switch step shows its name field makes a workspace that is
+        /// still the current one at the next start.
+        /// </summary>
+        [Fact]
+        public void SwitchToATypedNewNameKeepsTheNewWorkspaceCurrent()
+        {
+            string appData = NewAppData();
+            RunProgram(appData, f =>
+            {
+                Ui.When<WorkspaceSelectionDialog>(d =>
+                {
+                    TextBox field = Ui.Field<TextBox>(d, "idField");
+                    d.GetChildAtPoint(field.Location + new System.Drawing.Size(5, 5)).Text = "Quarry";
+                    Ui.Menu(d, "Select");
+                    field.Text = appData + "Workspaces/Quarry";
+                    Ui.Menu(d, "Select");
+                });
+                TreeMenu(f.ProjectExplorer, "Workspace: Site", "Switch Workspace");
+                Assert.NotNull(Node(f.ProjectExplorer, "Workspace: Quarry"));
+            });
+            Assert.Equal("Quarry", WorkspaceManager.initializeConfiguration(appData + "Config.xml", appData + "Conversions.xml").CurrentWorkspace.Name);
         }
 
         [Fact]

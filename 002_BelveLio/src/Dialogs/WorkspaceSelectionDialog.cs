@@ -254,6 +254,7 @@ namespace BelveLio.Dialogs
 				idField.Left = workspaceNameCB.Left + ScaleX(2);
 				idField.Width = (workspaceNameCB.Width - (dropDownButtonWidth + ScaleX(2)));
 				idField.Height = workspaceNameCB.Height;
+				idField.BringToFront();
 				idField.Focus();
                 //Make sure that the ComboBox and TextBox are in sync - one cannot be changed without the other
                 //seems goofy but there is no way to make the ComboBox entry field look like a border, hence the 
@@ -280,11 +281,15 @@ namespace BelveLio.Dialogs
 		{
 			Cursor.Current = Cursors.WaitCursor;
 			//  Get new workspace name (or first time select)...
-			if (this.firstCall && this.idField.Text.Length > 0)
+			if (this.firstCall)
 			{
-				this._wrkspcName = this.idField.Text;
-				this.SetUpFolderSelection();
-				this.firstCall = false;
+				if (this.idField.Text.Length > 0)
+				{
+					this._wrkspcName = this.idField.Text;
+					this.SetUpFolderSelection();
+					this.firstCall = false;
+				}
+				Cursor.Current = Cursors.Default;
 				return;
 			}
 
@@ -431,7 +436,7 @@ namespace BelveLio.Dialogs
 			{
 				// No configuration in the folder: a new one is written there, using the typed
 				// name, and registered.
-				candidateWorkspace = new WorkspaceConfig("", this._wrkspcName, "", sCandidateFolderName, true);
+				candidateWorkspace = new WorkspaceConfig("", this._wrkspcName, "", sCandidateFolderName, false);
 				candidateWorkspace.saveAsNewConfiguration(sCandidateFolderName);
 				this._myWorkSpaceMgr.AddWorkspace(candidateWorkspace);
 			}
@@ -471,7 +476,7 @@ namespace BelveLio.Dialogs
 				this._wrkspcName);
 			this.lbWorkspace.Width = this.Width;
 			this.idField.Top = this.lbWorkspace.Bottom + this.ScaleY(5);
-			this.idField.Left = this.Left + this.ScaleX(20);
+			this.idField.Left = this.ScaleX(20);
 
 			// Each call adds one more browse button and one more handler. Only the first-run
 			// branch and an unknown name lead here, and both clear _selectingName.
