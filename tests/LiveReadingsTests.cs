@@ -101,6 +101,8 @@ namespace Tests
             ProgramTests.RunProgram(appData, f =>
             {
                 Program.Instance.WorkspaceMgr.Preferences.LastComPort = device.Port;
+                // The sensor first, so a screen for another node shows the selection moved on.
+                f.ProjectExplorer.SelectedNode = ProgramTests.Node(f.ProjectExplorer, "Sensor: VW1");
                 f.ProjectExplorer.SelectedNode = ProgramTests.Node(f.ProjectExplorer, node);
                 // Once the screen has set the remote module up, outside the wait of its Load.
                 Ui.When<T>(screen =>

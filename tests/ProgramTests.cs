@@ -210,10 +210,11 @@ namespace Tests
         }
 
         /// <summary>
-        /// A renamed workspace is still the one loaded at the next start.
+        /// A renamed workspace is still the one loaded at the next start; a renamed sensor shows
+        /// in the tree at once, still selected.
         /// </summary>
         [Fact]
-        public void EditRenamesProjectAndWorkspaceInTreeAndFile()
+        public void EditRenamesProjectWorkspaceAndSensorInTreeAndFile()
         {
             string appData = NewAppData();
             RunProgram(appData, f =>
@@ -234,6 +235,14 @@ namespace Tests
                 });
                 Ui.Menu(f, "Edit Settings");
                 Assert.NotNull(Node(f.ProjectExplorer, "Workspace: Site North"));
+                f.ProjectExplorer.SelectedNode = Node(f.ProjectExplorer, "Sensor: VW1");
+                Ui.When<SensorPropertiesDialog>(d =>
+                {
+                    Ui.Find<TextBox>(d, t => t.Text == "VW1").Text = "VW1b";
+                    Ui.Menu(d, "Save Settings");
+                });
+                Ui.Menu(f, "Edit Settings");
+                Assert.Equal("Sensor: VW1b", f.ProjectExplorer.CurrentNodeSelection.Text);
             });
             WorkspaceManager mgr = WorkspaceManager.initializeConfiguration(appData + "Config.xml", appData + "Conversions.xml");
             Assert.Equal("Site North", mgr.CurrentWorkspace.Name);

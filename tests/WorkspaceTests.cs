@@ -45,7 +45,7 @@ namespace Tests
             mgr.addProject(project);
             logger = new DataLoggerConfig(DataLoggerConfig.generateNewId(), "", DateTime.Now) { Model = DataLoggerModel.DataLoggerModels.GK405 };
             project.addDataLogger(logger);
-            SensorConfig sensor = new SensorConfig(SensorConfig.generateNewId()) { Name = "VW1" };
+            SensorConfig sensor = new SensorConfig(SensorConfig.generateNewId()) { Name = "VW1", Type = SensorType.Channel };
             sensor.GageFactor = 0.25;
             logger.addSensor(sensor);
             logger.Name = "VW1";

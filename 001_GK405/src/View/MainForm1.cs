@@ -142,6 +142,8 @@ namespace GK_405.View
                 if (logger != null && logger.SensorList.Count > 0)
                 {
                     logger.Name = logger.SensorList[logger.SensorList.Count - 1].Name;
+                    // The tree is drawn from the project's own loggers, not the one reloaded here.
+                    ((ProjectConfig)node.Parent.Tag).getDataLoggers().First(l => l.Id == logger.Id).Name = logger.Name;
                     logger.save();
                     ((ProjectConfig)node.Parent.Tag).save();
                 }

@@ -469,6 +469,8 @@ namespace GK_405.View
                     SelectedNode = _currentNodeSelection;
                     SelectedNode.ForeColor = SystemColors.HighlightText;
                     SelectedNode.BackColor = SystemColors.Highlight;
+                    // Mono draws those colours only while the tree has the focus.
+                    Focus();
 
                     // The painted node is remembered so the next successful selection can reset
                     // its colours.
@@ -577,6 +579,7 @@ namespace GK_405.View
                     _currentlyDisplaying = "Workspace";
                     _currentWorkspaceConfig = (WorkspaceConfig)bco;
                     _currentProjectConfig = null;
+                    Program.MainForm.LiveReadingsEnable = false;
                     _mnuAddProj.Enabled = true;
                     _mnuAddGage.Enabled = false;
                     _mnuSortElements.Enabled = true;
@@ -585,6 +588,7 @@ namespace GK_405.View
                 case ConfigurationType.PROJECT:
                     _currentlyDisplaying = "Project";
                     _currentProjectConfig = (ProjectConfig)bco;
+                    Program.MainForm.LiveReadingsEnable = false;
                     _mnuAddGage.Enabled = true;
                     _mnuAddProj.Enabled = false;
                     _mnuSortElements.Enabled = true;
