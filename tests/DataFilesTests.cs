@@ -18,17 +18,21 @@ namespace Tests
     public class DataFilesTests
     {
         /// <summary>
-        /// The workspace of ProgramTests whose sensor VW1 has saved one data file of two readings;
-        /// gives the file.
+        /// The workspace of ProgramTests whose sensor VW1 has saved one data file of two readings,
+        /// then saved again with nothing stored; gives the file.
         /// </summary>
         private static string NewAppDataWithFile(out string appData)
         {
             appData = ProgramTests.NewAppData();
             DataLoggerConfig logger = DataLoggerConfig.createFromConfiguration(WorkspaceManager.Instance.CurrentProjects.Single().getDataLoggers().Single().FullPath);
+            // As the tree's Add Sensor leaves it: each save is a new file.
+            logger.DataFileModeType = JallaNix.Workspace.Conversions.DataFileMode.Type.Periodic;
             Sensor sensor = new Sensor(logger, logger.SensorList.Single());
             sensor.StoreValue(new StoredRead(new DateTime(2026, 12, 14, 10, 20, 30).Ticks, new double[] { 6250, 0, 0, 0, 0, 0 }, "875.00", "21.5", "VW1"), true);
             sensor.StoreValue(new StoredRead(new DateTime(2026, 12, 14, 10, 21, 30).Ticks, new double[] { 6200, 0, 0, 0, 0, 0 }, "900.00", "21.6", "VW1"), true);
             sensor.SaveData();
+            sensor.DeleteData();
+            Assert.Equal(0, sensor.SaveData());
             return Directory.GetFiles(sensor.DataPath).Single();
         }
 
@@ -56,6 +60,23 @@ namespace Tests
                 });
                 Ui.Menu(f, "View");
             });
+        }
+
+        [Fact]
+        public void OnlyEmptyFilesAreNoDataFiles()
+        {
+            string appData = ProgramTests.NewAppData();
+            DataLoggerConfig logger = WorkspaceManager.Instance.CurrentProjects.Single().getDataLoggers().Single();
+            Directory.CreateDirectory(logger.FullPath + "data");
+            File.WriteAllText(logger.FullPath + "data/VW1_20261214_102030.dat", "");
+            bool told = false;
+            ProgramTests.RunProgram(appData, f =>
+            {
+                f.ProjectExplorer.SelectedNode = ProgramTests.Node(f.ProjectExplorer, "Sensor: VW1");
+                Ui.When<Form>(box => { told = true; Ui.Click(box, "OK"); }, box => box.GetType().Name == "MessageBoxForm" && box.Text == "Data Files");
+                Ui.Menu(f, "Export");
+            });
+            Assert.True(told);
         }
 
         [Fact]

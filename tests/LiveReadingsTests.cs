@@ -148,7 +148,7 @@ namespace Tests
         {
             using (DeviceStandIn device = new DeviceStandIn("21.5", "400"))
             {
-                RunReadings<LiveSensorReadings>(device, "Sensor: VW1", screen =>
+                string loggerFolder = RunReadings<LiveSensorReadings>(device, "Sensor: VW1", screen =>
                 {
                     Ui.When<AutoStoreSettingsDlg>(d =>
                     {
@@ -164,6 +164,9 @@ namespace Tests
                     viewer.Close();
                     Ui.Answer("No");
                 });
+                DataLoggerConfig saved = DataLoggerConfig.createFromConfiguration(loggerFolder);
+                Assert.False(saved.IsSingleIntervalEnabled);
+                Assert.Equal(1, saved.IntervalLength);
             }
         }
 

@@ -577,6 +577,8 @@ namespace GK_405.Model {
         /// </summary>
         /// <returns>The number of reads written to the datafile</returns>
         public int SaveData() {
+            // With nothing stored no file is written.
+            if (_myValues.Count == 0) return 0;
             // finish the save operation
             int arrayCounter         = 0;
             int idx                  = 1;             //start at 1 for a new datafile

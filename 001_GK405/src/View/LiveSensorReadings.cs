@@ -1104,6 +1104,10 @@ namespace GK_405.View
             }
             _autoStore = _currentSensor.AutoStoreEnable;
             _autoStoreInterval = _currentSensor.AutoStoreInterval;
+            // The choice is kept in the sensor's logger file for the next start.
+            _currentLoggerCfg.IsSingleIntervalEnabled = !_autoStore;
+            _currentLoggerCfg.IntervalLength = _autoStoreInterval;
+            _currentLoggerCfg.save();
             if (_autoStoreMutx == null)
             {
                 _autoStoreMutx = new Mutex();

@@ -208,12 +208,13 @@ namespace GK_405.View
         }
 
         /// <summary>
-        /// The selected sensor with its data files, newest first; none when it has no data folder.
+        /// The selected sensor with its data files that hold data, newest first; none when it has no
+        /// data folder.
         /// </summary>
         private string[] DataFiles(out Sensor sensor)
         {
             sensor = new Sensor(_projectExplorer.CurrentLoggerConfig, _currentGage);
-            string[] files = Directory.Exists(sensor.DataPath) ? Directory.GetFiles(sensor.DataPath) : new string[0];
+            string[] files = Directory.Exists(sensor.DataPath) ? Directory.GetFiles(sensor.DataPath).Where(f => new FileInfo(f).Length > 0).ToArray() : new string[0];
             if (files.Length == 0)
             {
                 MessageBox.Show("Sensor " + sensor.Name + " has no data files.", "Data Files");
