@@ -97,11 +97,21 @@ namespace Tests
                 Ui.Menu(d, "Save Settings");
             });
             Assert.Equal(DialogResult.OK, Ui.Run(sensors));
+            // A second add comes after the first sensor; ids are taken from the clock to the second.
+            System.Threading.Thread.Sleep(1000 - DateTime.Now.Millisecond);
+            Ui.When<SensorPropertiesDialog>(d =>
+            {
+                Ui.Find<TextBox>(d, t => t.Text == "Channel2").Text = "Tilt B";
+                typeof(Control).GetMethod("OnKeyPress", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(d, new object[] { new KeyPressEventArgs('>') });
+                Ui.Find<ComboBox>(d, c => c.Items.Contains("G(R0 - R1)")).Text = "G(R0 - R1)";
+                Ui.Menu(d, "Save Settings");
+            });
+            Assert.Equal(DialogResult.OK, Ui.Run(new SensorPropertiesDialog(node, added)));
 
             AddressableStringConfig read = ProjectConfig.createFromConfiguration(project.FullPath).FindString(added.Id);
             Assert.Equal("Hole 1", read.Name);
             Assert.Equal(JallaNix.Workspace.Conversions.DataFileMode.Type.WRITE_NEW, read.DataFileModeType);
-            Assert.Equal("Tilt A", read.SensorList.Single().Name);
+            Assert.Equal(new[] { "Tilt A", "Tilt B" }, read.SensorList.Select(s => s.Name));
         }
 
         [Fact]

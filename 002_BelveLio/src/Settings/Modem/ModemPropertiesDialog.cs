@@ -32,6 +32,8 @@ namespace BelveLio.Settings.Modem
       public ModemPropertiesDialog(TreeNode parentNode)
       {
          Text = "Add Modem";
+         menuCancel.Click += new EventHandler(menuCancel_Click);
+         menuSaveSettings.Click += new EventHandler(menuSave_Click);
       }
       #region Windows Form Designer generated code
 

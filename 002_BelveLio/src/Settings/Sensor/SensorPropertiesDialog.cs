@@ -68,7 +68,7 @@ namespace BelveLio.Settings.Sensor
     public SensorPropertiesDialog(
       TreeNode parentNode,
       AddressableStringConfig parentConfig)
-      : this(parentNode, parentConfig, 0)
+      : this(parentNode, parentConfig, int.MaxValue)
     {
       Text = "Add Sensor";
     }
