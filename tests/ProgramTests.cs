@@ -210,8 +210,24 @@ namespace Tests
         }
 
         /// <summary>
-        /// A renamed workspace is still the one loaded at the next start; a renamed sensor shows
-        /// in the tree at once, still selected.
+        /// Selects the node, renames it in its settings dialog through Edit Settings, and finds it
+        /// selected under its new name.
+        /// </summary>
+        private static void Edit<T>(MainForm1 f, string node, Action<T> rename, string renamed) where T : Form
+        {
+            f.ProjectExplorer.SelectedNode = Node(f.ProjectExplorer, node);
+            Ui.When<T>(d =>
+            {
+                rename(d);
+                Ui.Menu(d, "Save Settings");
+            });
+            Ui.Menu(f, "Edit Settings");
+            Assert.Equal(renamed, f.ProjectExplorer.CurrentNodeSelection.Text);
+        }
+
+        /// <summary>
+        /// Each renamed element shows in the tree at once, still selected; a renamed workspace is
+        /// still the one loaded at the next start.
         /// </summary>
         [Fact]
         public void EditRenamesProjectWorkspaceAndSensorInTreeAndFile()
@@ -219,30 +235,9 @@ namespace Tests
             string appData = NewAppData();
             RunProgram(appData, f =>
             {
-                f.ProjectExplorer.SelectedNode = Node(f.ProjectExplorer, "Project: Dam");
-                Ui.When<ProjectPropertiesDialog>(d =>
-                {
-                    Ui.Field<TextBox>(d, "_nameField").Text = "Dam East";
-                    Ui.Menu(d, "Save Settings");
-                });
-                Ui.Menu(f, "Edit Settings");
-                Assert.NotNull(Node(f.ProjectExplorer, "Project: Dam East"));
-                f.ProjectExplorer.SelectedNode = Node(f.ProjectExplorer, "Workspace: Site");
-                Ui.When<WorkspacePropertiesDialog>(d =>
-                {
-                    Ui.Field<TextBox>(d, "_nameField").Text = "Site North";
-                    Ui.Menu(d, "Save Settings");
-                });
-                Ui.Menu(f, "Edit Settings");
-                Assert.NotNull(Node(f.ProjectExplorer, "Workspace: Site North"));
-                f.ProjectExplorer.SelectedNode = Node(f.ProjectExplorer, "Sensor: VW1");
-                Ui.When<SensorPropertiesDialog>(d =>
-                {
-                    Ui.Find<TextBox>(d, t => t.Text == "VW1").Text = "VW1b";
-                    Ui.Menu(d, "Save Settings");
-                });
-                Ui.Menu(f, "Edit Settings");
-                Assert.Equal("Sensor: VW1b", f.ProjectExplorer.CurrentNodeSelection.Text);
+                Edit<ProjectPropertiesDialog>(f, "Project: Dam", d => Ui.Field<TextBox>(d, "_nameField").Text = "Dam East", "Project: Dam East");
+                Edit<WorkspacePropertiesDialog>(f, "Workspace: Site", d => Ui.Field<TextBox>(d, "_nameField").Text = "Site North", "Workspace: Site North");
+                Edit<SensorPropertiesDialog>(f, "Sensor: VW1", d => Ui.Find<TextBox>(d, t => t.Text == "VW1").Text = "VW1b", "Sensor: VW1b");
             });
             WorkspaceManager mgr = WorkspaceManager.initializeConfiguration(appData + "Config.xml", appData + "Conversions.xml");
             Assert.Equal("Site North", mgr.CurrentWorkspace.Name);
