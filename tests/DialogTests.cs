@@ -88,25 +88,20 @@ namespace Tests
             Assert.Equal(DialogResult.OK, Ui.Run(strings));
             AddressableStringConfig added = strings.AddrString;
 
-            SensorPropertiesDialog sensors = new SensorPropertiesDialog(node, added);
-            Ui.When<SensorPropertiesDialog>(d =>
+            // Each add comes after the sensors before it; ids are taken from the clock to the second.
+            foreach (string name in new[] { "Tilt A", "Tilt B" })
             {
-                Ui.Find<TextBox>(d, t => t.Text == "Channel1").Text = "Tilt A";
-                typeof(Control).GetMethod("OnKeyPress", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(d, new object[] { new KeyPressEventArgs('>') });
-                Ui.Find<ComboBox>(d, c => c.Items.Contains("G(R0 - R1)")).Text = "G(R0 - R1)";
-                Ui.Menu(d, "Save Settings");
-            });
-            Assert.Equal(DialogResult.OK, Ui.Run(sensors));
-            // A second add comes after the first sensor; ids are taken from the clock to the second.
-            System.Threading.Thread.Sleep(1000 - DateTime.Now.Millisecond);
-            Ui.When<SensorPropertiesDialog>(d =>
-            {
-                Ui.Find<TextBox>(d, t => t.Text == "Channel2").Text = "Tilt B";
-                typeof(Control).GetMethod("OnKeyPress", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(d, new object[] { new KeyPressEventArgs('>') });
-                Ui.Find<ComboBox>(d, c => c.Items.Contains("G(R0 - R1)")).Text = "G(R0 - R1)";
-                Ui.Menu(d, "Save Settings");
-            });
-            Assert.Equal(DialogResult.OK, Ui.Run(new SensorPropertiesDialog(node, added)));
+                System.Threading.Thread.Sleep(1000 - DateTime.Now.Millisecond);
+                string channel = "Channel" + (added.SensorList.Count + 1);
+                Ui.When<SensorPropertiesDialog>(d =>
+                {
+                    Ui.Find<TextBox>(d, t => t.Text == channel).Text = name;
+                    typeof(Control).GetMethod("OnKeyPress", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(d, new object[] { new KeyPressEventArgs('>') });
+                    Ui.Find<ComboBox>(d, c => c.Items.Contains("G(R0 - R1)")).Text = "G(R0 - R1)";
+                    Ui.Menu(d, "Save Settings");
+                });
+                Assert.Equal(DialogResult.OK, Ui.Run(new SensorPropertiesDialog(node, added)));
+            }
 
             AddressableStringConfig read = ProjectConfig.createFromConfiguration(project.FullPath).FindString(added.Id);
             Assert.Equal("Hole 1", read.Name);
