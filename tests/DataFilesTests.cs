@@ -55,10 +55,14 @@ namespace Tests
                 Ui.When<DataViewer>(v =>
                 {
                     DataTable table = (DataTable)Ui.Find<DataGridEx>(v, g => true).DataSource;
-                    Assert.Equal(new[] { "875.00", "900.00" }, table.Rows.Cast<DataRow>().Select(r => (string)r["VW Rdgs"]));
+                    // Under the file's own header, in the culture's decimals.
+                    Assert.Equal(new[] { "875,0", "900,0" }, table.Rows.Cast<DataRow>().Select(r => (string)r["VW Rdgs"]));
                     v.Close();
                 });
+                // In a culture with decimal commas, whose header takes ';'.
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
                 Ui.Menu(f, "View");
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
             });
         }
 

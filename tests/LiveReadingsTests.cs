@@ -162,6 +162,15 @@ namespace Tests
                     DataViewer viewer = Application.OpenForms.OfType<DataViewer>().Single();
                     Assert.True(((System.Data.DataTable)Ui.Find<BelveLio.utils.DataGridEx>(viewer, g => true).DataSource).Rows.Count >= 2);
                     viewer.Close();
+                    // A value stored while the save's message is up is kept for the next save.
+                    Sensor sensor = Ui.Field<Sensor>(screen, "_currentSensor");
+                    Ui.When<Form>(box =>
+                    {
+                        Assert.True(WaitFor(() => sensor.Arrays > 0));
+                        Ui.Click(box, "OK");
+                    }, box => box.GetType().Name == "MessageBoxForm" && box.Text == "Saved data");
+                    Ui.Menu(screen, "Save Stored Data");
+                    Assert.True(sensor.Arrays > 0);
                     Ui.Answer("No");
                 });
                 DataLoggerConfig saved = DataLoggerConfig.createFromConfiguration(loggerFolder);
@@ -259,6 +268,9 @@ namespace Tests
                 Feed(screen, "0400000 0000000 0000000 0000000 0000000 0000000 +21.5");
                 Assert.Equal("Possible gage failure in multi-cell sensor", Ui.Field<Label>(screen, "errorMessage").Text);
                 Assert.Equal("6250.00", Shown(screen, "_vwOut"));
+                // A frame with an empty field or an eighth field is dropped.
+                Feed(screen, "0400000  0500000 0000000 0000000 0000000 0000000 +21.5", "0500000 0500000 0000000 0000000 0000000 0000000 0000000 +21.5");
+                Assert.Equal("6250.00", Shown(screen, "_vwOut"));
             }
         }
 
@@ -273,9 +285,12 @@ namespace Tests
             config.InitialTemp = 68;
             config.TempFactor = 1;
             config.ConversionFactor = 1;
+            // Named otherwise than its logger, which the screen still finds.
+            config.Name = "Gage 1";
             config.save();
             using (LiveSensorReadings screen = new LiveSensorReadings(new Sensor(logger, config), new SerialPortConnection("none", 9600), "G"))
             {
+                Assert.Equal(logger.Id, ((DataLoggerConfig)Ui.Field<ComboBox>(screen, "_sensorNames").SelectedItem).Id);
                 StartDisplaying(screen);
                 // 21.5 °C is 70.7 °F; the correction is 1 x (21.5 - 20) on 875.
                 Feed(screen, "0400000 0000000 0000000 0000000 0000000 0000000 +21.5");
@@ -284,6 +299,9 @@ namespace Tests
                 Assert.False(Ui.Field<Label>(screen, "errorMessage").Visible);
                 Feed(screen, "0400000 0500000 0000000 0000000 0000000 0000000 +21.5");
                 Assert.Equal("Gage failure detected!", Ui.Field<Label>(screen, "errorMessage").Text);
+                string shown = Shown(screen, "_vwOut");
+                Feed(screen, "0500000  0000000 0000000 0000000 0000000 0000000 +21.5", "0500000 0000000 0000000 0000000 0000000 0000000 0000000 +21.5");
+                Assert.Equal(shown, Shown(screen, "_vwOut"));
             }
         }
     }

@@ -724,9 +724,11 @@ namespace GK_405.Model {
                         }
                     } catch (IOException e) {
                         Program.Log.Error("Error writing to file " + fos.Name + " - ", e);
+                        // The save fails, so its caller neither reports nor clears the reads.
+                        throw;
                     }
                 }
-            } catch (Exception ie) {
+            } catch (Exception ie) when (!(ie is IOException)) {
                 Program.Log.Warn("writeLine interrupted while waiting to acquire read lock" + ie.Message);
             }
         }

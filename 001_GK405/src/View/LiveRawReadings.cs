@@ -475,7 +475,8 @@ namespace GK_405.View
                             tmp++;
                 }
             }
-            catch (FormatException)
+            // A short field or a field past the six cells drops the frame as well.
+            catch (Exception ex) when (ex is FormatException || ex is ArgumentOutOfRangeException || ex is IndexOutOfRangeException)
             {
                 Program.Log.Debug("Error parsing sensor read: " + buf);
                 return; // abandon

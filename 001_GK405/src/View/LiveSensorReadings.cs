@@ -95,8 +95,8 @@ namespace GK_405.View
             foreach (DataLoggerConfig sensor in myPrj.getDataLoggers())
             {
                 _sensors.Add(sensor);
-                // Matched by name. If no logger matches, _loggerToDisplay stays null.
-                if (sensor.Name == _currentSensor.Name)
+                // Matched by id, so a sensor named otherwise than its logger still finds it.
+                if (sensor.Id == _currentLoggerCfg.Id)
                 {
                     _loggerToDisplay = sensor;
                 }
@@ -145,7 +145,15 @@ namespace GK_405.View
                                                        MessageBoxDefaultButton.Button1);
                 if (savData == DialogResult.Yes)
                 {
+                    if (_autoStoreMutx != null)
+                    {
+                        _autoStoreMutx.WaitOne();
+                    }
                     _currentSensor.SaveData();
+                    if (_autoStoreMutx != null)
+                    {
+                        _autoStoreMutx.ReleaseMutex();
+                    }
                     MessageBox.Show("Saved " + _currentSensor.Arrays + " stored values.", "Saved data");
                     found = true;
                 }
@@ -516,7 +524,16 @@ namespace GK_405.View
             }
             // The timestamp is DateTime ticks, in 100 ns units.
             var tmpStore = new StoredRead(DateTime.Now.Ticks, _lastSensorVals, _lastVwRead, _lastTempRead, idText);
+            // Under the auto-store mutex, which a save or a clear holds over the stored data.
+            if (_autoStoreMutx != null)
+            {
+                _autoStoreMutx.WaitOne();
+            }
             _currentSensor.StoreValue(tmpStore, true);
+            if (_autoStoreMutx != null)
+            {
+                _autoStoreMutx.ReleaseMutex();
+            }
             UpdateResponseText(_storedReadings, _currentSensor.Arrays.ToString());
             SystemSounds.Beep.Play();
         }
@@ -873,7 +890,8 @@ namespace GK_405.View
                     }
                 }
             }
-             catch (FormatException)
+             // A short field or a field past the six readings drops the reply as well.
+             catch (Exception ex) when (ex is FormatException || ex is ArgumentOutOfRangeException || ex is IndexOutOfRangeException)
             {
                 Program.Log.Debug("Error parsing sensor read: " + tmpStr);
                 return;
@@ -1032,8 +1050,8 @@ namespace GK_405.View
 
             if (_autoStoreMutx != null)
             {
-                // Same mutex as the save path. The auto-store thread blocks at its flag check
-                // while data is deleted.
+                // Same mutex as the save path. The auto-store thread blocks at its flag check or
+                // its store while data is deleted.
                 _autoStoreMutx.WaitOne();
             }
             _currentSensor.DeleteData();
@@ -1047,13 +1065,20 @@ namespace GK_405.View
         private void menuSaveData_Click(object sender, EventArgs e)
         {
             string outFile = _currentLoggerCfg.DataFileName;
-            // The auto-store thread takes this mutex only around reading its enable flag. Holding
-            // it here keeps that thread waiting at its flag check while the data is saved.
+            // The auto-store thread takes this mutex around reading its enable flag and storing a
+            // value. Holding it here keeps that thread waiting while the data is saved and cleared.
             if (_autoStoreMutx != null)
             {
                 _autoStoreMutx.WaitOne();
             }
             var numSaved = _currentSensor.SaveData();
+            // Stored values are cleared from memory only after a save that wrote at least one
+            // value.
+            if (numSaved > 0)
+            {
+                _currentSensor.DeleteData();
+                _storedReadings.Text = "0";
+            }
             if (_autoStoreMutx != null)
             {
                 _autoStoreMutx.ReleaseMutex();
@@ -1069,10 +1094,6 @@ namespace GK_405.View
                     mesStr = string.Format("Appended {0} stored values.", numSaved);
                 }
                 MessageBox.Show(mesStr, "Saved data", MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1);
-                // Stored values are cleared from memory only after a save that wrote at least one
-                // value.
-                _currentSensor.DeleteData();
-                _storedReadings.Text = "0";
             }
             else
             {

@@ -235,7 +235,8 @@ namespace GK_405.View
             }
             string header = "", unused = "";
             sensor.CreateHeader(ref header, ref unused, false);
-            string[] columns = header.Split(',');
+            // The header takes ';' where the culture writes decimal commas; the file keeps ','.
+            string[] columns = header.Split(',', ';');
             DataViewer viewer = new DataViewer(files[0], sensor.Name, columns, columns.Select(c => 45).ToArray());
             viewer.ShowDialog();
             viewer.Dispose();
