@@ -89,10 +89,12 @@ namespace Tests
             string appData;
             string file = NewAppDataWithFile(out appData);
             string plain = WorkspaceTests.NewFolder(), formatted = WorkspaceTests.NewFolder();
+            // The file exported into its own folder is kept as it is.
+            string own = Path.GetDirectoryName(file.Replace('\\', '/')) + "/", saved = File.ReadAllText(file);
             ProgramTests.RunProgram(appData, f =>
             {
                 f.ProjectExplorer.SelectedNode = ProgramTests.Node(f.ProjectExplorer, "Sensor: VW1");
-                foreach (string folder in new[] { plain, formatted })
+                foreach (string folder in new[] { plain, formatted, own })
                 {
                     Ui.When<DataExportDialog>(d =>
                     {
@@ -113,10 +115,11 @@ namespace Tests
                         }
                         Ui.Menu(d, "Export");
                     });
-                    Ui.Menu(f, folder == plain ? "Export" : "Export Formatted");
+                    Ui.Menu(f, folder == formatted ? "Export Formatted" : "Export");
                 }
             });
-            Assert.Equal(File.ReadAllText(file), File.ReadAllText(plain + Path.GetFileName(file)));
+            Assert.Equal(saved, File.ReadAllText(file));
+            Assert.Equal(saved, File.ReadAllText(plain + Path.GetFileName(file)));
             string[] lines = File.ReadAllLines(Directory.GetFiles(formatted).Single());
             Assert.Contains(lines, l => l.StartsWith("VW1,12/14/2026,10,20,30,875.00,21.5"));
             Assert.Contains(lines, l => l.Contains("VW Rdgs"));

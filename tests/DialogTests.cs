@@ -96,7 +96,7 @@ namespace Tests
                 Ui.When<SensorPropertiesDialog>(d =>
                 {
                     Ui.Find<TextBox>(d, t => t.Text == channel).Text = name;
-                    typeof(Control).GetMethod("OnKeyPress", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(d, new object[] { new KeyPressEventArgs('>') });
+                    ProgramTests.Press(d, '>');
                     Ui.Find<ComboBox>(d, c => c.Items.Contains("G(R0 - R1)")).Text = "G(R0 - R1)";
                     Ui.Menu(d, "Save Settings");
                 });
@@ -107,6 +107,95 @@ namespace Tests
             Assert.Equal("Hole 1", read.Name);
             Assert.Equal(JallaNix.Workspace.Conversions.DataFileMode.Type.WRITE_NEW, read.DataFileModeType);
             Assert.Equal(new[] { "Tilt A", "Tilt B" }, read.SensorList.Select(s => s.Name));
+        }
+
+        /// <summary>
+        /// A file whose rows carry their sensor's name and a two-digit year, under metadata of its
+        /// own, is formatted without the name in the layout chosen.
+        /// </summary>
+        [Fact]
+        public void ExtendedFormattingReadsEachFileByItsOwnMetadata()
+        {
+            string dir = WorkspaceTests.NewFolder();
+            File.WriteAllText(dir + "reads.dat", "VW1,03/15/21,10:20:30,875.00,21.5,1\n");
+            MetaData sensor = new MetaData(new string[0], "", "", "yyyy,ddd", "HH,mm,ss") { ObjectType = "Sensor", Delimiter = "," };
+            MetaData file = new MetaData(new string[0], "", "", "MM/dd/yy", "HH:mm:ss") { DataContainsName = true, Delimiter = "," };
+            ExtendedFormattingDlg dlg = new ExtendedFormattingDlg(new List<string> { dir + "reads.dat" }, new List<string> { dir + "out.dat" }, sensor);
+            dlg.SensorMetas = new List<MetaData> { file };
+            Ui.When<ExtendedFormattingDlg>(x =>
+            {
+                Ui.Find<CheckBox>(x, c => c.Text == "Include Sensor Name").Checked = false;
+                Ui.Find<ComboBox>(x, c => c.Items.Contains("MM/dd/yyyy")).Text = "MM/dd/yyyy";
+                Ui.Menu(x, "Save");
+            });
+            Ui.Run(dlg);
+            Assert.Contains("03/15/2021,10,20,30,875.00,21.5,1", File.ReadAllLines(dir + "out.CSV"));
+        }
+
+        /// <summary>
+        /// A new workspace, once a pasted '/' is taken out, or a renamed one, under a name the
+        /// manager has is refused with a message, and the dialog stays open.
+        /// </summary>
+        [Fact]
+        public void WorkspaceDialogRefusesANameInUse()
+        {
+            string dir = WorkspaceTests.NewFolder();
+            ProjectConfig project;
+            DataLoggerConfig logger;
+            JallaNix.Workspace.Manager.WorkspaceManager mgr = WorkspaceTests.NewWorkspace(dir, out project, out logger);
+            WorkspaceConfig quarry = new WorkspaceConfig("", "Quarry", "", dir + "Workspaces/Quarry", false);
+            quarry.saveAsNewConfiguration(dir + "Workspaces/Quarry");
+            mgr.AddWorkspace(quarry);
+            int told = 0;
+            foreach (string name in new[] { "Si/te", "Site" })
+            {
+                Ui.When<BelveLio.Settings.Workspace.WorkspacePropertiesDialog>(d =>
+                {
+                    Ui.Field<TextBox>(d, "_nameField").Text = name;
+                    Ui.When<Form>(box => { told++; Ui.Click(box, "OK"); }, box => box.GetType().Name == "MessageBoxForm" && box.Text == "Workspace problem");
+                    Ui.Menu(d, "Save Settings");
+                    Assert.True(d.Visible);
+                    Ui.Menu(d, "Cancel");
+                });
+                Ui.Run(name == "Si/te" ? new BelveLio.Settings.Workspace.WorkspacePropertiesDialog(new TreeNode("Workspaces")) : new BelveLio.Settings.Workspace.WorkspacePropertiesDialog(quarry, new TreeNode("Workspace: Quarry")));
+            }
+            Assert.Equal(2, told);
+            Assert.Equal(new[] { "Quarry", "Site" }, mgr.WorkspaceNames.OrderBy(n => n));
+        }
+
+        /// <summary>
+        /// A disabled sensor of a GK402 logger shows as disabled, and stays so when saved; a user
+        /// defined sensor of a GK405 keeps its sensors per gage when the box is left empty.
+        /// </summary>
+        [Fact]
+        public void SensorDialogKeepsWhatIsNotChanged()
+        {
+            foreach (var model in new[] { JallaNix.Workspace.Models.DataLoggerModel.DataLoggerModels.GK402, JallaNix.Workspace.Models.DataLoggerModel.DataLoggerModels.GK405 })
+            {
+                ProjectConfig project;
+                DataLoggerConfig logger;
+                WorkspaceTests.NewWorkspace(WorkspaceTests.NewFolder(), out project, out logger);
+                logger = DataLoggerConfig.createFromConfiguration(logger.FullPath);
+                logger.Model = model;
+                SensorConfig sensor = logger.SensorList.Single();
+                sensor.IsSensorEnabled = model == JallaNix.Workspace.Models.DataLoggerModel.DataLoggerModels.GK405;
+                sensor.OutputCalcType = JallaNix.Workspace.Models.OutputCalculation.Type.R0_MINUS_R1;
+                sensor.Type = JallaNix.Workspace.Models.SensorType.VIBRATING_WIRE;
+                sensor.Model = JallaNix.Workspace.Models.SensorModel.SensorModels.USER_DEFINED;
+                sensor.SensorsPerGage = 3;
+                logger.save();
+                Ui.When<SensorPropertiesDialog>(d =>
+                {
+                    Assert.Equal(sensor.IsSensorEnabled ? "Enabled" : "Disabled", Ui.Find<ComboBox>(d, c => c.Items.Contains("Disabled")).Text);
+                    Ui.Field<TextBox>(Ui.Find<GenericSensorPane>(d, p => true), "_sensorsPerGage").Text = "";
+                    ProgramTests.Press(d, '>');
+                    Ui.Menu(d, "Save Settings");
+                });
+                Ui.Run(new SensorPropertiesDialog(new TreeNode("Sensor: VW1") { Tag = logger }, logger, 0));
+                SensorConfig saved = SensorConfig.createFromConfiguration(logger.FullPath + sensor.Id);
+                Assert.Equal(sensor.IsSensorEnabled, saved.IsSensorEnabled);
+                Assert.Equal(3, logger.SensorList.Single().SensorsPerGage);
+            }
         }
 
         [Fact]
@@ -143,6 +232,37 @@ namespace Tests
         }
 
         /// <summary>
+        /// The font shrinks until the text fits, and no further than half a point.
+        /// </summary>
+        [Fact]
+        public void CheckTextForFitStopsAtTheSmallestFont()
+        {
+            Label label = new Label { Text = new string('W', 400), Font = new Font("Tahoma", 9) };
+            Utils.CheckTextForFit(label, new Panel { Width = 20 });
+            Assert.Equal(0.5f, label.Font.Size);
+        }
+
+        /// <summary>
+        /// An opaque button whose image has a see-through corner paints, over all of its size after
+        /// it grows.
+        /// </summary>
+        [Fact]
+        public void ImageButtonPaintsItsWholeSizeAfterItGrows()
+        {
+            ImageButton button = new ImageButton(false, new Bitmap(10, 10));
+            Bitmap screen = new Bitmap(40, 40);
+            foreach (int size in new[] { 20, 40 })
+            {
+                button.Size = new Size(size, size);
+                using (Graphics g = Graphics.FromImage(screen))
+                {
+                    typeof(ImageButton).GetMethod("OnPaint", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(button, new object[] { new PaintEventArgs(g, button.ClientRectangle) });
+                }
+            }
+            Assert.Equal(255, screen.GetPixel(35, 35).A);
+        }
+
+        /// <summary>
         /// Three frames of one colour each, once round: the control ends on the first frame.
         /// </summary>
         [Fact]
@@ -170,6 +290,10 @@ namespace Tests
                     g.CopyFromScreen(animation.PointToScreen(new Point(5, 5)), Point.Empty, screen.Size);
                 }
                 shown = screen.GetPixel(0, 0);
+                // Disposed while it animates, it stops.
+                animation.StartAnimation(strip, 10, 50, -1, false);
+                animation.Dispose();
+                stopped &= !animation.Running;
                 form.Close();
             };
             Ui.Run(form);

@@ -28,10 +28,25 @@ namespace Tests
 
         public DeviceStandIn(string temperature, string periods)
         {
+            _socat = Start("mono " + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Device.exe") + " " + temperature + " " + periods);
+        }
+
+        /// <summary>
+        /// A module of other answers: a bash script reading the commands, each ending in CR.
+        /// </summary>
+        public DeviceStandIn(string script)
+        {
+            string file = WorkspaceTests.NewFolder() + "device.sh";
+            File.WriteAllText(file, script);
+            _socat = Start("bash " + file);
+        }
+
+        private Process Start(string command)
+        {
             Port = WorkspaceTests.NewFolder() + "COM5";
-            string device = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Device.exe");
-            _socat = Process.Start(new ProcessStartInfo("socat", "pty,raw,echo=0,link=" + Port + " EXEC:\"mono " + device + " " + temperature + " " + periods + "\"") { UseShellExecute = false });
+            Process socat = Process.Start(new ProcessStartInfo("socat", "pty,raw,echo=0,link=" + Port + " EXEC:\"" + command + "\"") { UseShellExecute = false });
             for (int i = 0; i < 100 && !File.Exists(Port); i++) Thread.Sleep(50);
+            return socat;
         }
 
         public string Port { get; private set; }

@@ -91,6 +91,47 @@ namespace Tests
         }
 
         /// <summary>
+        /// A module that answers the gage query as neither a digital nor an analog reel connects
+        /// to nothing; a tiltmeter whose version query goes unanswered connects with no version.
+        /// </summary>
+        [Fact]
+        public void ModulesOfOtherAnswers()
+        {
+            using (DeviceStandIn device = new DeviceStandIn("while IFS= read -r -d $'\\r' c; do printf 'E2 VER 1.0\\r\\n'; done"))
+            {
+                RemoteModuleConnection reel = Connect(device, NewProbeLibrary());
+                Assert.False(reel.IsConnected);
+                reel.Close();
+            }
+            using (DeviceStandIn device = new DeviceStandIn("while IFS= read -r -d $'\\r' c; do case \"$c\" in G) r='GT:1A ZR:0.000000 GF:1.000000 GO:0.000000 GT:1B ZR:0.000000 GF:1.000000 GO:0.000000';; '#') r='6101D-E,SN7';; *) r='?';; esac; printf '%s\\r\\n' \"$r\"; done"))
+            {
+                RemoteModuleConnection reel = Connect(device, "");
+                Assert.True(reel.IsConnected);
+                Assert.Equal(ProbeType.DIG_TILTMTR, reel.CurrentProbe.Type);
+                Assert.Null(reel.ProbeVersion);
+                reel.Close();
+            }
+        }
+
+        /// <summary>
+        /// A pressure probe edited under a hole, not a probe library, is saved to its own file.
+        /// </summary>
+        [Fact]
+        public void ProbeDialogSavesAProbeOutsideALibrary()
+        {
+            string folder = WorkspaceTests.NewFolder();
+            new ProbeConfig("PRB1") { Name = "Gauge", Type = ProbeType.Pressure }.saveAsNewConfiguration(folder);
+            Ui.When<ProbePropertiesDialog>(d =>
+            {
+                Ui.Find<TextBox>(d, t => t.Text == "Gauge").Text = "Gauge 2";
+                typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Ui.Find<ImageButton>(d, b => b.Enabled), new object[] { EventArgs.Empty });
+                Ui.Menu(d, "Save Settings");
+            });
+            Assert.Equal(DialogResult.OK, Ui.Run(new ProbePropertiesDialog(new HoleConfig("H1"), ProbeConfig.createFromConfiguration(folder))));
+            Assert.Equal("Gauge 2", ProbeConfig.createFromConfiguration(folder).Name);
+        }
+
+        /// <summary>
         /// An analog reel answers "?" to the gage query and reports its own version; a metric
         /// probe on a hole in feet is refused.
         /// </summary>
@@ -103,6 +144,7 @@ namespace Tests
                 Assert.True(reel.IsConnected);
                 Assert.Equal(ProbeType.ANALOG, reel.CurrentProbe.Type);
                 Assert.Equal("V1.3.1", reel.ReelVersion.ToString());
+                Assert.Equal("V1.3.1", new BelveLio.utils.SoftwareVersion(reel.ReelVersion + " USB").ToString());
                 reel.Close();
             }
             using (DeviceStandIn device = new DeviceStandIn("21.5", "400 6100D-M/SN9"))

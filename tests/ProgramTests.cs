@@ -51,6 +51,14 @@ namespace Tests
             Ui.Check();
         }
 
+        /// <summary>
+        /// Types the key on the dialog, as '>' and '<' step through a settings dialog's panes.
+        /// </summary>
+        public static void Press(Form dialog, char key)
+        {
+            typeof(Control).GetMethod("OnKeyPress", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dialog, new object[] { new KeyPressEventArgs(key) });
+        }
+
         public static TreeNode Node(ProjectExplorer tree, string text)
         {
             return All(tree.Nodes).First(n => n.Text == text);
@@ -148,9 +156,17 @@ namespace Tests
             {
                 Ui.When<SensorPropertiesDialog>(d =>
                 {
-                    Ui.Find<TextBox>(d, t => t.Text == "Channel1").Text = "VW2";
-                    typeof(Control).GetMethod("OnKeyPress", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(d, new object[] { new KeyPressEventArgs('>') });
+                    // '<' on the first pane and '>' on the last keep their pane; a pasted '/' is
+                    // taken out of the name.
+                    Press(d, '<');
+                    Ui.Find<TextBox>(d, t => t.Text == "Channel1").Text = "V/W2";
+                    Press(d, '>');
                     Ui.Find<ComboBox>(d, c => c.Items.Contains("G(R0 - R1)")).Text = "G(R0 - R1)";
+                    Press(d, '>');
+                    Press(d, '>');
+                    // An initial temperature left blank stays unset.
+                    Ui.Field<TextBox>(Ui.Find<TemperatureCorrectionPane>(d, p => true), "_initialTemp").Text = "";
+                    Press(d, '>');
                     Ui.Menu(d, "Save Settings");
                 });
                 TreeMenu(f.ProjectExplorer, "Project: Dam", "Add Sensor");
@@ -163,6 +179,7 @@ namespace Tests
             Assert.Equal(new[] { "VW1", "VW2" }, project.getDataLoggers().Select(l => l.Name).OrderBy(n => n));
             DataLoggerConfig added = DataLoggerConfig.createFromConfiguration(project.getDataLoggers().First(l => l.Name == "VW2").FullPath);
             Assert.Equal(JallaNix.Workspace.Models.OutputCalculation.Type.R0_MINUS_R1, added.SensorList.Single().OutputCalcType);
+            Assert.True(double.IsNaN(added.SensorList.Single().InitialTemp));
             Assert.Equal(2, Directory.GetDirectories(project.FullPath).Length);
         }
     

@@ -259,7 +259,7 @@ namespace BelveLio {
                 newPadY = newPadYOffset;
                 y1 = PadY;
                 totHite = _HeightAllStatFlds + (newPadY * (num - 1 + (newPadYOffset - 1)));
-            } else if (newPadY == 10) {
+            } else if (newPadY == PadY) {
                 // we start at the no bias period.  For now, this means half the free space above, and half below
                 y1 = (hiteClient - (_HeightAllStatFlds + (newPadY * (num - 1)))) / 2;
             } else {
@@ -367,13 +367,15 @@ namespace BelveLio {
             Control valRight;
 
             Rectangle ctlImg;
+            // One Graphics measures every row, and is released after them.
+            Graphics g = this.CreateGraphics();
 
             //set and save the max width of the strings
             foreach (StatusField curStat in statusFields) {
                 hite1 = curStat.Label;
                 valRight = curStat.ControlRight;
 
-                txtSize = this.CreateGraphics().MeasureString(hite1.Text, this.Font);
+                txtSize = g.MeasureString(hite1.Text, this.Font);
                 hite1.Width = (int)txtSize.Width + colSpacer;
                 _maxLabelWid = Math.Max(_maxLabelWid, hite1.Width);
 
@@ -387,7 +389,7 @@ namespace BelveLio {
                         maxRightWidth = Math.Max(maxRightWidth, recSize.Width);
                         valRight.Height = recSize.Height;
                     } else {
-                        txtSize = this.CreateGraphics().MeasureString(valRight.Text, this.Font);
+                        txtSize = g.MeasureString(valRight.Text, this.Font);
                         maxRightWidth = Math.Max(maxRightWidth, (int)txtSize.Width);
                         valRight.Height = (int)txtSize.Height;
                     }
@@ -395,6 +397,7 @@ namespace BelveLio {
                     valRight.Height = hite1.Height;
                 }
             }
+            g.Dispose();
 
             foreach (StatusField curStat in statusFields) {
                 // Make the data column width uniform over all the rows

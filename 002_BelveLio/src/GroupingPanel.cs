@@ -299,12 +299,12 @@ namespace BelveLio
         #region Designer stuff
 
         /// <summary>
-        /// Runs the overridden Dispose(bool) through the base, then skips the finalizer because
-        /// cleanup is already done.
+        /// Runs the overridden Dispose(bool), then skips the finalizer because cleanup is already
+        /// done.
         /// </summary>
         public void Dispose()
         {
-            base.Dispose(true);
+            Dispose(true);
             GC.SuppressFinalize(this);
         }
 

@@ -194,8 +194,10 @@ namespace BelveLio
             {
                 return _backColor;
             }
-            Bitmap imageBmp = new Bitmap(image);
-            return imageBmp.GetPixel(0, 0);
+            using (Bitmap imageBmp = new Bitmap(image))
+            {
+                return imageBmp.GetPixel(0, 0);
+            }
         }
 
         private void ImageButton_LostFocus(object sender, EventArgs e)
@@ -237,10 +239,10 @@ namespace BelveLio
         {
             Graphics g;
             Rectangle r = _imageRect;
-            // The buffer is created once at the first paint's client size, so a later resize still
-            // paints into the old size.
-            if (null == m_bmpOffscreen)
+            // The buffer is made again when the client size has changed since the last paint.
+            if (null == m_bmpOffscreen || m_bmpOffscreen.Size != this.ClientSize)
             {
+                if (m_bmpOffscreen != null) m_bmpOffscreen.Dispose();
                 m_bmpOffscreen = new Bitmap(this.ClientSize.Width, this.ClientSize.Height);
             }
             g = Graphics.FromImage(m_bmpOffscreen);
@@ -327,9 +329,9 @@ namespace BelveLio
                 else
                 {
                     g.DrawImage(_image, r, new Rectangle(0, 0, _image.Width, _image.Height), GraphicsUnit.Pixel);
-                    // An opaque image makes its keyed colour the control's BackColor, which the
-                    // next paint clears the buffer with.
-                    this.BackColor = this.BackgroundImageColor(_image);
+                    // An opaque image makes its keyed colour, without its transparency, the
+                    // control's BackColor, which the next paint clears the buffer with.
+                    this.BackColor = Color.FromArgb(255, this.BackgroundImageColor(_image));
                 }
                 if (_myText != "")
                 {

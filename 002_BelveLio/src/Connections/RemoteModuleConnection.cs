@@ -127,6 +127,11 @@ namespace BelveLio.Connections
                 _currentProbe = new ProbeConfig("ANA_PROBE");
                 _currentProbe.Type = ProbeType.ANALOG;
             }
+            else
+            {
+                // Neither a digital nor an analog reply: there is no probe to connect to.
+                return;
+            }
             // get firmware version
             if (!WaitForStatusChange(ref _prevStatus, ProbeStatus.CONNECTED, 60))
             {
@@ -146,8 +151,6 @@ namespace BelveLio.Connections
             if ((idx = _probeResponse.ToUpper().IndexOf("VER")) >= 0)
             {
                 _firmwareVersion = _probeResponse;
-                // _currentProbe is null here if the "G" reply was neither "GT:" nor "?". In that
-                // case this dereference throws.
                 if (_currentProbe.Type == ProbeType.DIGITAL)
                 {
                     _logger.Debug("Digital probe firmware version: " + _firmwareVersion);
@@ -169,7 +172,10 @@ namespace BelveLio.Connections
                 // A tiltmeter answers "?" to "4", so its version is read with "V" instead. There
                 // is no separate reel version.
                 _probeVersion = GetDigitalReelVersion();
-                _logger.Debug("Digital tiltmeter probe version: " + _probeVersion.ToString());
+                if (_probeVersion != null)
+                {
+                    _logger.Debug("Digital tiltmeter probe version: " + _probeVersion.ToString());
+                }
                 _reelVersion = null;
             }
             _isConnected = true;
@@ -417,6 +423,10 @@ namespace BelveLio.Connections
         }
         public void StartProbeConnection()
         {
+            // A new connection starts from no status, as the first one did.
+            _prevStatus = ProbeStatus.IDLE;
+            _timerTicks = 0;
+            _isConnected = false;
             try
             {
                 _logger.Debug("Opening connection...");

@@ -39,6 +39,9 @@ namespace BelveLio.CustomControls
                 {
                     components.Dispose();
                 }
+                // The timer stops with the control, and nothing draws on it afterwards.
+                _timer.Dispose();
+                _graphics.Dispose();
             }
             base.Dispose(disposing);
         }

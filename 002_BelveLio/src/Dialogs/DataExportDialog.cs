@@ -178,9 +178,13 @@ namespace BelveLio.Dialogs
             {
                 // input and output are filled together, so index k pairs a source with its target.
                 // An existing target is deleted first because File.Copy without overwrite throws
-                // when the target exists.
+                // when the target exists; a file exported onto itself is already there.
                 for (int k = 0; k < output.Count; k++)
                 {
+                    if (Path.GetFullPath(output[k]).Replace('\\', '/') == Path.GetFullPath(input[k]).Replace('\\', '/'))
+                    {
+                        continue;
+                    }
                     if (System.IO.File.Exists(output[k]))
                     {
                         System.IO.File.Delete(output[k]);

@@ -34,8 +34,12 @@ namespace BelveLio.Dialogs
 			InitializeComponent();         
 			// DpiX and DpiY give the factors below; at 192 Dpi both come to 2.0, so ScaleX(50)
 			// returns 100.
-			float dpiX = this.CreateGraphics().DpiX;
-			float dpiY = this.CreateGraphics().DpiY;
+			float dpiX, dpiY;
+			using (System.Drawing.Graphics g = this.CreateGraphics())
+			{
+				dpiX = g.DpiX;
+				dpiY = g.DpiY;
+			}
 			if (dpiX > 96 || dpiY > 96)
 			{
 				_hiRes = true;

@@ -256,7 +256,7 @@ namespace BelveLio.Dialogs
         // create raw date/time for given array. Use meta data format values,
         // not the checkbox text values to create the raw format.
         //-----------------------------------------------------------------------
-        private DateTime CreateRawDateTime(string[] sourceArray, ref int arrayIdx)
+        private DateTime CreateRawDateTime(string[] sourceArray, ref int arrayIdx, MetaData metaData)
         {
             int yeardd = 0, mm = 0, dd = 0;
             int hh = 0, mins = 0, ss = 0;
@@ -264,11 +264,10 @@ namespace BelveLio.Dialogs
 
             // create raw date/time
             dateTime = new DateTime();
-            // The source layout always comes from the _metaData passed to the constructor, even
-            // when the caller's metaData is _altMetaData or a _sensorMetas entry. A date format
-            // not listed here leaves dateTime at DateTime.MinValue, and only the time is added to
-            // it.
-            switch (_metaData.DateFormat)
+            // The source layout comes from the metaData of the file's rows, as their header does.
+            // A date format not listed here leaves dateTime at DateTime.MinValue, and only the
+            // time is added to it.
+            switch (metaData.DateFormat)
             {
                 case "yyyy,ddd":
                     yeardd = int.Parse(sourceArray[arrayIdx++]);
@@ -305,10 +304,10 @@ namespace BelveLio.Dialogs
                 case "MM.dd.yy":
                     // Fixed offsets assume two-digit month and day fields with a one-character
                     // separator. For example, "03/15/2021" gives month 3, day 15 and year 2021. A
-                    // two-digit year such as "21" is taken literally as year 21.
+                    // two-digit year such as "21" is taken as 2021.
                     mm = int.Parse(sourceArray[arrayIdx].Substring(0, 2));
                     dd = int.Parse(sourceArray[arrayIdx].Substring(3, 2));
-                    yeardd = int.Parse(sourceArray[arrayIdx++].Substring(6));
+                    yeardd = EnglishCulture.Calendar.ToFourDigitYear(int.Parse(sourceArray[arrayIdx++].Substring(6)));
                     dateTime = new DateTime(yeardd, mm, dd);
                     break;
 
@@ -320,12 +319,12 @@ namespace BelveLio.Dialogs
                 case "dd.MM.yy":
                     dd = int.Parse(sourceArray[arrayIdx].Substring(0, 2));
                     mm = int.Parse(sourceArray[arrayIdx].Substring(3, 2));
-                    yeardd = int.Parse(sourceArray[arrayIdx++].Substring(6));
+                    yeardd = EnglishCulture.Calendar.ToFourDigitYear(int.Parse(sourceArray[arrayIdx++].Substring(6)));
                     dateTime = new DateTime(yeardd, mm, dd);
                     break;
             } // end of date format switch
 
-            switch (_metaData.TimeFormat)
+            switch (metaData.TimeFormat)
             {
                 case "HH:mm:ss":
                     hh = int.Parse(sourceArray[arrayIdx].Substring(0, 2));
@@ -373,17 +372,18 @@ namespace BelveLio.Dialogs
             // sensor name at start of data array.
             if (_arraysContainSensorName.Checked)
             {
-                // The source row is read for the name only when _metaData says rows carry one.
-                // When the name checkbox is off and rows carry a name, arrayIdx stays 0, so the
-                // date parse below starts on the name cell.
-                if (_metaData.DataContainsName)
+                // The source row is read for the name only when metaData says rows carry one.
+                if (metaData.DataContainsName)
                     formattedList.Add(sourceArray[arrayIdx++]);
                 else
                     formattedList.Add(metaData.ObjectName);
             }
+            // Without the name column, a name the rows carry is skipped before the date.
+            else if (metaData.DataContainsName)
+                arrayIdx++;
 
             // create raw date/time
-            dateTime = CreateRawDateTime(sourceArray, ref arrayIdx);
+            dateTime = CreateRawDateTime(sourceArray, ref arrayIdx, metaData);
 
             //add formatted date/time array items
             dateTime = ReformatDateTime(formattedList, dateTime);

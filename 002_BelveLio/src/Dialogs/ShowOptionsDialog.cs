@@ -152,6 +152,7 @@ namespace BelveLio.Dialogs
 			};
 
 			// Buttons stack down from the label, each 6 scaled pixels below the previous one.
+			Graphics g = this.CreateGraphics();
 			for (int i = 0; i < buttonCnt; i++)
 			{
 				this._myButtons[i] = new Button();
@@ -159,7 +160,7 @@ namespace BelveLio.Dialogs
 				this._myButtons[i].Text = buttonsText[i];
 				// Measures every caption so all buttons can share the widest width, plus 20 scaled
 				// pixels of padding.
-				maxWidth = Math.Max(maxWidth, (int)this.CreateGraphics().MeasureString(buttonsText[i], this.Font).Width);
+				maxWidth = Math.Max(maxWidth, (int)g.MeasureString(buttonsText[i], this.Font).Width);
 
 				this._myButtons[i].Tag = buttonResults[i];
 				this.Controls.Add(this._myButtons[i]);
@@ -169,6 +170,7 @@ namespace BelveLio.Dialogs
 				this._myButtons[i].Click+=new EventHandler(ShowOptionsDialog_Click);
 				prevControl = this._myButtons[i];
 			}
+			g.Dispose();
 			for (int j = 0; j < buttonCnt; j++)
 			{
 				this._myButtons[j].Width = maxWidth + ScaleX(20);

@@ -419,12 +419,12 @@ namespace BelveLio.Dialogs
 					}
 					catch (Exception er)
 					{
-						// After a failed add, execution still reaches the code below, which sets
-						// the current workspace and closes with OK.
+						// A failed add closes with Cancel, leaving the current workspace as it was.
 						log.Error("Error adding workspace: " + er.Message);
 						Cursor.Current = Cursors.Default;
 						this.DialogResult = DialogResult.Cancel;
 						this.Close();
+						return;
 					}
 				}
 				else

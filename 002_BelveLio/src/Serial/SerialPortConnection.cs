@@ -126,7 +126,8 @@ namespace BelveLio.Serial
             // now start new thread for serial port receives:
             try
             {
-                if (_receiveThread == null)
+                // A receive thread that ended when the port dropped is started anew.
+                if (_receiveThread == null || !_receiveThread.IsAlive)
                 {
                     _receiveThread = new Thread(Receive);
                     _receiveThread.Start();
@@ -306,11 +307,13 @@ namespace BelveLio.Serial
             }
 
             // clear serial port buffer:
+            bool held = false;
             try
             {
                 // The mutex is held while SendLine acquires it again. A Mutex is re-entrant on the
                 // same thread, and each WaitOne is paired with its own release.
                 _mutx.WaitOne();
+                held = true;
                 _responseString = _responseString.Remove(0, _responseString.Length);
                 _responseText = _responseText.Remove(0, _responseText.Length);
                 _responseCounter = 0;
@@ -330,6 +333,7 @@ namespace BelveLio.Serial
                 }
 
                 _mutx.ReleaseMutex();
+                held = false;
 
                 // sending going:  start checking for response!
                 EnableResponseChecking();
@@ -338,6 +342,9 @@ namespace BelveLio.Serial
             {
                 var blah = e.Message;
                 _logger.Debug("Exception sending command: " + message + " - " + blah);
+                // A failed send gives the mutex back, so the receive thread and the timer go on.
+                if (held)
+                    _mutx.ReleaseMutex();
                 throw;
             }
 
@@ -464,12 +471,16 @@ namespace BelveLio.Serial
                 return;
 
             _inResponseCheckTimer = true;
+            Mutex mutx = _mutx;
+            bool held = false;
 
             try
             {
-                // A tick that comes after CloseConnection finds no mutex; it fails here and still
-                // clears _inResponseCheckTimer, on which the next connection's sends wait.
-                _mutx.WaitOne();
+                // A tick that comes after CloseConnection finds no mutex, or a closed one; it
+                // fails here and still clears _inResponseCheckTimer, on which the next
+                // connection's sends wait.
+                mutx.WaitOne();
+                held = true;
 
                 // keep count of seconds since last serial chars received
                 _responseCounter++;
@@ -518,9 +529,13 @@ namespace BelveLio.Serial
                 _logger.Debug("_responseCheckTimer error: " + sLines);
             }
 
-            // _mutx can be nulled by CloseConnection while a tick is running.
-            if (_mutx != null)
-                _mutx.ReleaseMutex();
+            // Only a tick that holds the mutex releases it; CloseConnection can close it meanwhile.
+            try
+            {
+                if (held)
+                    mutx.ReleaseMutex();
+            }
+            catch (ObjectDisposedException) { }
 
             _inResponseCheckTimer = false;
         }

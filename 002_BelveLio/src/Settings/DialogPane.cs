@@ -189,6 +189,7 @@ namespace BelveLio.Settings
             }
          }
          catch (ObjectDisposedException) { }
+         base.Dispose(disposing);
       }
 
       /// <summary>
@@ -277,7 +278,8 @@ namespace BelveLio.Settings
          {
             if (0 <= _nameField.Text.IndexOfAny(BelveLio.utils.Constants.VERBOTEN_CHARS))
             {
-               int ss = _nameField.SelectionStart - 1;
+               // The forbidden character is removed wherever it was typed or pasted.
+               int ss = _nameField.Text.IndexOfAny(BelveLio.utils.Constants.VERBOTEN_CHARS);
                _nameField.Text = _nameField.Text.Remove(ss, 1);
                _nameField.SelectionStart = ss;
                _nameField.SelectionLength = 0;

@@ -124,15 +124,14 @@ namespace BelveLio.Settings
 
             try
             {
-                // These are characters not allowed in file names, plus '!'. The code assumes the
-                // offending character is the one just typed before the caret and removes only that
-                // one. Setting Text raises TextChanged again, and the second pass finds nothing to
-                // remove.
+                // These are characters not allowed in file names, plus '!'. The first one is
+                // removed, wherever it was typed or pasted. Setting Text raises TextChanged again,
+                // and the next pass removes the next one.
                 char[] charTrap = new char[] { '\\', '/', ':', '*', '?', '"', '<', '>', '|', '!' };
 
                 if (tb.Text.IndexOfAny(charTrap) >= 0)
                 {
-                    int pos = tb.SelectionStart - 1;
+                    int pos = tb.Text.IndexOfAny(charTrap);
                     tb.Text = tb.Text.Remove(pos, 1);
                     tb.SelectionStart = pos;
                     tb.SelectionLength = 0;

@@ -25,8 +25,9 @@ namespace BelveLio.utils
             // Null or empty input leaves both revisions at -99 and the IO type at USB.
             if (String.IsNullOrEmpty(version)) return;
             string[] parts = version.Split(' ');
-            // Only the text before the first space is parsed; the trailing word is ignored.
-            string[] verParts = parts[0].Split('.');
+            // Only the text before the first space is parsed, without its "V"; the trailing word
+            // is ignored.
+            string[] verParts = parts[0].TrimStart('V', 'v').Split('.');
             // Defaults to RS232 (value 1) when the version has no third part.
             _ioType = parseIOType("1");
             for (int i = 0; i < verParts.Length; i++)

@@ -238,8 +238,8 @@ namespace BelveLio.utils
                 // The white line next to each black one gives the divider a raised look.
                 gxtemp.DrawLine(new Pen(Color.White), x + 1, 0, x + 1, this.Height);
 
-                // Increment x with width + 1 so that you always have a border between cells.
-                x = x + (head.Width + 1);
+                // Increment x with width + separator so that the titles keep to their columns.
+                x = x + (head.Width + _sepWid);
             }
 
             // Draw the border of this control

@@ -23,8 +23,7 @@ namespace BelveLio.utils
 
         /// <summary>
         /// This shrinks the font in 0.5 pt steps until the text is narrower than the container
-        /// minus 5 px, e.g. 9 → 8.5 → 8.0. There is no lower bound, and Font rejects a size of zero
-        /// or less.
+        /// minus 5 px, e.g. 9 → 8.5 → 8.0, and no further than 0.5 pt.
         /// </summary>
         public static void CheckTextForFit(Control labelName, Panel myContainer)
         {
@@ -35,8 +34,12 @@ namespace BelveLio.utils
             while (true)
             {
                 // The measurement uses the reassigned font, so each pass tests the new size.
-                int width = (int)myContainer.CreateGraphics().MeasureString(testString, labelName.Font).Width;
-                if (width < panelWidth)
+                int width;
+                using (Graphics g = myContainer.CreateGraphics())
+                {
+                    width = (int)g.MeasureString(testString, labelName.Font).Width;
+                }
+                if (width < panelWidth || fontSize <= 0.5f)
                 {
                     break;
                 }

@@ -81,6 +81,7 @@ namespace BelveLio.Settings.Probe
          _gageFactorB.Text = _probe.GageFactorB.ToString();
          _gageOffset.Text = _probe.GageOffsetA.ToString();
          _gageOffsetB.Text = _probe.GageOffsetB.ToString();
+         _interval.Text = _probe.Interval.ToString();
 
          _myPane.AddPropertyDisplayRow("Zero Shift A:", _zeroReading);
          _myPane.AddPropertyDisplayRow("Zero Shift B:", _zeroReadingB);
@@ -188,8 +189,8 @@ namespace BelveLio.Settings.Probe
          _probe.GageOffsetA = Math.Round(double.Parse(_gageOffset.Text), 4);
          _probe.GageOffsetB = Math.Round(double.Parse(_gageOffsetB.Text), 4);
 
-         // Interval is written only for pressure probes. Its text box is never filled or shown
-         // here, so this parse gets an empty string.
+         // Interval is written only for pressure probes. Its text box is not shown, so it keeps
+         // the probe's own interval.
          if (_probe.Type == JallaNix.Workspace.Models.ProbeType.Pressure)
          {
             _probe.Interval = double.Parse(_interval.Text);

@@ -360,7 +360,8 @@ namespace BelveLio.Settings.Probe
 
             Cursor.Current = Cursors.WaitCursor; ;
             _sensorPane.UpdateSettings();
-            ProbeConfig newProbe = null;
+            // Under a parent that is no probe library, the probe itself is saved.
+            ProbeConfig newProbe = _probe;
 
             if (string.IsNullOrEmpty(_probe.Name))
             {

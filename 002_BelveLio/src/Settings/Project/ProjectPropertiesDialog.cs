@@ -131,6 +131,8 @@ namespace BelveLio.Settings.Project
                 }
                 catch (CaltetixConfigurationException)
                 {
+                    // Not added: the next save makes it anew.
+                    _project = null;
                     return;
                 }
                 this.DialogResult = DialogResult.OK;

@@ -132,7 +132,7 @@ namespace BelveLio.Settings.Sensor
 
             // Branch for the logger-specific case. Without a logger config the else branch shows a
             // single fixed type and locks both combos.
-            if (IsGK405 && _dataLoggerCfg != null)
+            if (_dataLoggerCfg != null)
             {
                 switch (_dataLoggerCfg.Model)
                 {
@@ -366,11 +366,12 @@ namespace BelveLio.Settings.Sensor
             _sensor.Description = _descriptionField.Text;
             _sensor.Type = SensorModel.GetType(_typeCB.Text);
             _sensor.Model = SensorModel.GetEnum(_modelCB.Text);
-            // SensorsPerGage is read back only for user-defined models. int.Parse throws on empty
-            // or non-numeric text.
-            if (_sensor.Model == SensorModel.SensorModels.USER_DEFINED)
+            // SensorsPerGage is read back only for user-defined models. Empty or non-numeric text
+            // keeps the count it had.
+            int sensorsPerGage;
+            if (_sensor.Model == SensorModel.SensorModels.USER_DEFINED && int.TryParse(_sensorsPerGage.Text, out sensorsPerGage))
             {
-                _sensor.SensorsPerGage = int.Parse(_sensorsPerGage.Text);
+                _sensor.SensorsPerGage = sensorsPerGage;
             }
         }
 

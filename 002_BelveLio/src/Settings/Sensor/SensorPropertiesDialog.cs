@@ -158,6 +158,11 @@ namespace BelveLio.Settings.Sensor
 
     private void DisplayNextPane()
     {
+      // The last pane has none after it, and stays.
+      if (_sensorPane.GetType() == typeof(TemperatureCorrectionPane))
+      {
+        return;
+      }
       TabPage tp = UpdateAndRemovePage();
 
       if (_sensorPane.GetType() == typeof(GenericSensorPane))
@@ -183,6 +188,11 @@ namespace BelveLio.Settings.Sensor
 
     private void DisplayPreviousPane()
     {
+      // The first pane has none before it, and stays.
+      if (_sensorPane.GetType() == typeof(GenericSensorPane))
+      {
+        return;
+      }
       // As on a tab change, the stored temperatures follow a change of units before the pane's
       // own values are taken.
       if (_sensorPane.GetType() == typeof(TemperatureCorrectionPane)

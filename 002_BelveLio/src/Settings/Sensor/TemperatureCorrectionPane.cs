@@ -375,13 +375,13 @@ namespace BelveLio.Settings.Sensor
         }
 
         /// <summary>
-        /// Double.Parse throws on empty or non-numeric text. An initial temperature left blank, as
-        /// shown for NaN, therefore stops this method before the later fields are written.
+        /// An initial temperature left blank, as shown for NaN, stays NaN. Double.Parse throws on
+        /// an empty or non-numeric thermal factor.
         /// </summary>
         public override void UpdateSettings()
         {
             _sensor.IsApplyTempCorrection = _tempCorrectCB.Text == "Enabled";
-            _sensor.InitialTemp = Double.Parse(_initialTemp.Text);
+            _sensor.InitialTemp = ParseDouble(_initialTemp.Text);
             _sensor.TempFactor = Double.Parse(_thermalFactor.Text);
             _sensor.IsConvertTempToF = _tempConvertCB.Text == "Fahrenheit";
             if (IsGK405)

@@ -88,7 +88,11 @@ namespace BelveLio.Settings.Workspace
 
         private void menuSaveSettings_Click(object sender, EventArgs e)
         {
-            saveWorkspace();
+            // A failed save keeps the dialog open, to try again or cancel.
+            if (!saveWorkspace())
+            {
+                return;
+            }
             this.DialogResult = DialogResult.OK;
             this.Close();
         }
@@ -96,9 +100,9 @@ namespace BelveLio.Settings.Workspace
         /// <summary>
         /// With no workspace, this creates and registers a new one using the ID field, which starts
         /// empty in Add mode. Otherwise only the name and description are updated and saved.
-        /// Failures are ignored and the dialog closes anyway.
+        /// A failure is shown and gives false.
         /// </summary>
-        protected void saveWorkspace()
+        protected bool saveWorkspace()
         {
             if (_workspace == null)
             { // Add Workspace
@@ -107,17 +111,33 @@ namespace BelveLio.Settings.Workspace
                 {
                     WorkspaceManager.getInstance().AddWorkspace(_workspace);
                 }
-                catch (Exception) { }
+                catch (Exception ex)
+                {
+                    // Not added: the next save makes it anew.
+                    _workspace = null;
+                    MessageBox.Show("Problem adding workspace: " + ex.Message, "Workspace problem");
+                    return false;
+                }
             }
             else
             {
                 string oldName = _workspace.Name;
+                // The configuration lists workspaces by name, so another workspace's name is refused.
+                if (_nameField.Text != oldName && WorkspaceManager.getInstance().GetWorkspacePath(_nameField.Text) != "")
+                {
+                    MessageBox.Show("A workspace named " + _nameField.Text + " exists already.", "Workspace problem");
+                    return false;
+                }
                 _workspace.UpdateParams(_nameField.Text, _descriptionField.Text);
                 try
                 {
                     _workspace.save();
                 }
-                catch (CaltetixConfigurationException) { }
+                catch (CaltetixConfigurationException ex)
+                {
+                    MessageBox.Show("Problem saving workspace: " + ex.Message, "Workspace problem");
+                    return false;
+                }
                 // The configuration lists workspaces by name, so a renamed one is listed anew.
                 if (oldName != _workspace.Name)
                 {
@@ -125,7 +145,7 @@ namespace BelveLio.Settings.Workspace
                     WorkspaceManager.getInstance().AddWorkspace(_workspace);
                 }
             }
-            
+            return true;
         }
 
         /// <summary>
