@@ -75,6 +75,146 @@ namespace Tests
             Assert.Empty(Directory.GetFileSystemEntries(dir, "*", SearchOption.AllDirectories).Where(p => p.Contains("\\") || p.Contains("file:")));
         }
 
+        /// <summary>
+        /// Projects stored under one ordinal all load; the single-file start reads every
+        /// workspace; selecting the current one keeps it current; an unsaved workspace refuses a
+        /// project.
+        /// </summary>
+        [Fact]
+        public void WorkspacesAndTheirProjectsLoadWhole()
+        {
+            string dir = NewFolder();
+            ProjectConfig project;
+            DataLoggerConfig logger;
+            WorkspaceManager mgr = NewWorkspace(dir, out project, out logger);
+            foreach (string name in new[] { "Spillway", "Intake" })
+            {
+                mgr.addProject(new ProjectConfig("proj_" + name) { Name = name });
+            }
+            foreach (ProjectConfig p in mgr.CurrentProjects.Where(p => p.Name != "Spillway"))
+            {
+                Xmlconfig file = ConfigUtils.getConfiguration(p.FullPath, ".proj");
+                file.Settings["ordinalPosition"].Value = "2";
+                file.Commit();
+            }
+            WorkspaceConfig quarry = new WorkspaceConfig("", "Quarry", "", dir + "Workspaces/Quarry", false);
+            quarry.saveAsNewConfiguration(dir + "Workspaces/Quarry");
+            mgr.AddWorkspace(quarry);
+            mgr.SetCurrentWorkspace("Site");
+            Assert.True(WorkspaceConfig.IsCurrentWorkspace(mgr.GetWorkspacePath("Site")));
+
+            // The single-file start takes the file in the working folder.
+            string working = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = dir;
+            WorkspaceManager again = WorkspaceManager.initializeConfiguration("Config.xml");
+            Environment.CurrentDirectory = working;
+            Assert.Equal(new[] { "Quarry", "Site" }, again.WorkspaceNames.OrderBy(n => n));
+            Assert.Equal("Site", again.CurrentWorkspace.Name);
+            Assert.Equal(new[] { "Dam", "Intake", "Spillway" }, again.CurrentProjects.Select(p => p.Name).OrderBy(n => n));
+            Assert.Throws<CaltetixConfigurationException>(() => new WorkspaceConfig("W").addProject(new ProjectConfig("P") { Name = "P" }));
+        }
+
+        /// <summary>
+        /// A project keeps its modems and strings through a save, moves its children one place,
+        /// deletes a string or a modem for good, and loads without a logger whose file is gone.
+        /// </summary>
+        [Fact]
+        public void ProjectChildrenMoveDeleteAndReload()
+        {
+            ProjectConfig project;
+            DataLoggerConfig logger;
+            NewWorkspace(NewFolder(), out project, out logger);
+            ModemConfig modem = new ModemConfig("MDM1") { Name = "Modem" };
+            project.AddModem(modem);
+            AddressableStringConfig addr = new AddressableStringConfig("STR1") { Name = "String" };
+            project.AddString(addr);
+            HoleConfig hole = new HoleConfig("H1") { Name = "Hole" };
+            project.AddHole(hole);
+            project.moveChildNodeUp(hole);
+            project.moveChildNodeDown(modem);
+            project.save();
+            Assert.Equal(new[] { logger.Id, "H1", "MDM1", "STR1" }, project.getOrderedChildList().Select(c => c.Id));
+
+            project.delete(addr);
+            ProjectConfig read = ProjectConfig.createFromConfiguration(project.FullPath);
+            Assert.Equal("MDM1", read.Modems.Single().Id);
+            Assert.Empty(read.AddrStrings);
+            read.delete(read.Modems.Single());
+            File.Delete(logger.FullPath + ".logger");
+            read = ProjectConfig.createFromConfiguration(project.FullPath);
+            Assert.Empty(read.Modems);
+            Assert.Equal("H1", read.Holes.Single().Id);
+            Assert.Empty(read.getDataLoggers());
+        }
+
+        /// <summary>
+        /// A new network lists its loggers in the order they are moved to, and reloads them all.
+        /// </summary>
+        [Fact]
+        public void NetworkKeepsItsLoggersInOrder()
+        {
+            string dir = NewFolder();
+            NetworkConfig network = new NetworkConfig("NET1");
+            network.saveAsNewConfiguration(dir);
+            DataLoggerConfig[] loggers = Enumerable.Range(0, 3).Select(i => new DataLoggerConfig("LC" + i, "", DateTime.Now) { Name = "L" + i, Model = DataLoggerModel.DataLoggerModels.GK405 }).ToArray();
+            foreach (DataLoggerConfig logger in loggers) network.addDataLogger(logger);
+            network.save();
+            network.moveDataLoggerUp(loggers[2]);
+            network.moveDataLoggerDown(loggers[0]);
+            network.save();
+            Assert.Equal(new[] { "LC2", "LC0", "LC1" }, network.getDataLoggers().Select(l => l.Id));
+            Assert.Equal(new[] { "LC0", "LC1", "LC2" }, NetworkConfig.createFromConfiguration(dir).getDataLoggers().Select(l => l.Id).OrderBy(i => i));
+        }
+
+        /// <summary>
+        /// A hole saved as new elsewhere, and copies of a hole or a probe under another id, leave
+        /// the original's file as it was.
+        /// </summary>
+        [Fact]
+        public void CopiesKeepTheOriginalsFile()
+        {
+            string dir = NewFolder();
+            new HoleConfig("H1") { Name = "Hole 1" }.saveAsNewConfiguration(dir + "H1");
+            HoleConfig loaded = HoleConfig.createFromConfiguration(dir + "H1");
+            loaded.Name = "Hole 2";
+            loaded.saveAsNewConfiguration(dir + "H2");
+            HoleConfig copy = loaded.Clone("H3");
+            copy.Name = "Hole 3";
+            copy.save();
+            copy.saveAsNewConfiguration(dir + "H3");
+            new ProbeConfig("PRB1") { Name = "Probe 1" }.saveAsNewConfiguration(dir + "PRB1");
+            ProbeConfig probe = ProbeConfig.createFromConfiguration(dir + "PRB1").Clone("PRB2");
+            probe.Name = "Probe 2";
+            probe.save();
+
+            Assert.Equal(new[] { "Hole 1", "Hole 2", "Hole 3" }, new[] { "H1", "H2", "H3" }.Select(h => HoleConfig.createFromConfiguration(dir + h).Name));
+            Assert.Equal("Probe 1", ProbeConfig.createFromConfiguration(dir + "PRB1").Name);
+        }
+
+        /// <summary>
+        /// A new library takes its first probes; one whose file is lost leaves a gap that lookups
+        /// pass over and a save closes; gage parameters given B first fill channel B, then A.
+        /// </summary>
+        [Fact]
+        public void ProbeLibraryAndGageParameters()
+        {
+            string folder = NewFolder();
+            ProbeLibConfig library = new ProbeLibConfig("", "Probes", "", folder, true);
+            library.saveAsNewConfiguration(folder);
+            library.AddProbe(new ProbeConfig("PRB1") { Name = "One", SerialNumber = "S1", Type = ProbeType.DIGITAL });
+            library.AddProbe(new ProbeConfig("PRB2") { Name = "Two", SerialNumber = "S2", Type = ProbeType.DIGITAL });
+            File.Delete(ProbeLibConfig.createFromConfiguration(folder).GetProbe("PRB1").FullPath + ".probe");
+            ProbeLibConfig read = ProbeLibConfig.createFromConfiguration(folder);
+            Assert.Equal("PRB2", read.GetProbeWithSerialNum("S2").Id);
+            Assert.Equal("PRB2", read.GetProbeId("Two"));
+            read.save();
+            Assert.Equal(new[] { "PRB2" }, read.Probes.Select(p => p.Id));
+            Assert.Equal(0, read.Probes[0].OrdinalPosition);
+
+            ProbeConfig probe = ProbeConfig.CreateFromProbeParameters("GT:1B ZR:2.000000 GF:3.000000 GO:0.000000 GT:1A ZR:4.000000 GF:5.000000 GO:0.000000", "S3", "6100D-E");
+            Assert.Equal(new[] { 4.0, 2.0 }, new[] { probe.ZeroReadingA, probe.ZeroReadingB });
+        }
+
         [Fact]
         public void PreferencesSurviveSavePreferences()
         {
@@ -101,6 +241,7 @@ namespace Tests
             UnitConversion conversion = mgr.Conversions.Single();
             Assert.Equal(MeasurementType.DISTANCE, conversion.Type);
             Assert.Equal(0.3048, conversion.Factor);
+            Assert.Equal(new[] { "8", "9" }, new[] { DateFormat.getCode(DateFormat.Type.VDV), DateFormat.getCode(DateFormat.Type.INVALID) });
         }
 
         [Fact]
@@ -122,6 +263,7 @@ namespace Tests
             Assert.Equal("", config.Settings["missing"].GetAttributeValue("name"));
             config.Settings["word"].Value = "abc";
             Assert.Throws<FormatException>(() => config.Settings["word"].IntValue);
+            Assert.Equal(5, ConfigUtils.GetConfigInteger(config.Settings["configuration"], "absent", 5));
 
             config.Settings["configuration"].RemoveChildren();
             Assert.Empty(config.Settings["list"].GetNamedChildren("item"));

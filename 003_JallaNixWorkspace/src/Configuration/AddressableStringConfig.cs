@@ -297,9 +297,8 @@ namespace JallaNix.Workspace.Configuration
         /// 
         public override bool delete(BaseConfigObject childObject)
         {
-            // Same type rule as the workspace delete: only SensorConfig or a base type is
-            // accepted.
-            if (childObject.GetType().IsAssignableFrom(typeof(SensorConfig)))
+            // Only a SensorConfig is accepted.
+            if (childObject is SensorConfig)
             {
                 SensorConfig sensorConfig = (SensorConfig)childObject;
 

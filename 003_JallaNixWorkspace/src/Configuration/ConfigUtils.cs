@@ -95,8 +95,8 @@ namespace JallaNix.Workspace.Configuration
         }
 
         /// <summary>
-        /// The default covers only a value that cannot be parsed (FormatException). A missing field
-        /// still fails at children[0], and duplicates throw.
+        /// The default covers a missing field and a value that cannot be parsed (FormatException);
+        /// duplicates throw.
         /// </summary>
         public static double GetConfigDouble(ConfigSetting settings, String param, double defaultVal)
         {
@@ -104,6 +104,10 @@ namespace JallaNix.Workspace.Configuration
             if (children.Count > 1)
             {
                 throw new System.ApplicationException(settings.Name + " Configuration Error: cannot have more than one " + param + " field per configuration!");
+            }
+            if (children.Count == 0)
+            {
+                return defaultVal;
             }
             try
             {
@@ -116,7 +120,8 @@ namespace JallaNix.Workspace.Configuration
         }
 
         /// <summary>
-        /// Same rules as GetConfigDouble: the default applies only when the value will not parse.
+        /// Same rules as GetConfigDouble: the default applies when the field is missing or its value
+        /// will not parse.
         /// </summary>
         public static int GetConfigInteger(ConfigSetting settings, String param, int defaultVal)
         {
@@ -124,6 +129,10 @@ namespace JallaNix.Workspace.Configuration
             if (children.Count > 1)
             {
                 throw new System.ApplicationException(settings.Name + " Configuration Error: cannot have more than one " + param + " field per configuration!");
+            }
+            if (children.Count == 0)
+            {
+                return defaultVal;
             }
             try
             {
@@ -136,7 +145,8 @@ namespace JallaNix.Workspace.Configuration
         }
 
         /// <summary>
-        /// Same rules as GetConfigDouble: the default applies only when the value will not parse.
+        /// Same rules as GetConfigDouble: the default applies when the field is missing or its value
+        /// will not parse.
         /// </summary>
         public static bool GetConfigBoolean(ConfigSetting settings, String param, bool defaultVal)
         {
@@ -144,6 +154,10 @@ namespace JallaNix.Workspace.Configuration
             if (children.Count > 1)
             {
                 throw new System.ApplicationException(settings.Name + " Configuration Error: cannot have more than one " + param + " field per configuration!");
+            }
+            if (children.Count == 0)
+            {
+                return defaultVal;
             }
             try
             {

@@ -235,7 +235,8 @@ namespace JallaNix.Workspace.Configuration
 
     public void saveAsNewConfiguration(string sensorConfigPath)
     {
-      if (this._holeConfig == null)
+      // A hole loaded from another folder gets a file of its own in the given one.
+      if (this._holeConfig == null || this._holeConfig.GetPath().TrimEnd('\\', '/') != sensorConfigPath.TrimEnd('\\', '/'))
       {
         this._holeConfig =
           ConfigUtils.createNewConfiguration(sensorConfigPath, BaseConfigObject.HOLE_CONFIG_FILE, "configuration");
@@ -262,14 +263,18 @@ namespace JallaNix.Workspace.Configuration
     }
 
     /// <summary>
-    /// Copies the values under a new id but shares the same settings object, so saving either
-    /// writes the same file; the ordinal is not copied.
+    /// Copies the values under a new id; a copy under the same id shares the settings object, so
+    /// saving either writes the same file, and one under another id is saved as new. The ordinal is
+    /// not copied.
     /// </summary>
     public HoleConfig Clone(string newId)
     {
       HoleConfig config = new HoleConfig(newId);
 
-      config._holeConfig = this._holeConfig;
+      if (newId == this.Id)
+      {
+        config._holeConfig = this._holeConfig;
+      }
 
       config.Name = this.Name;
       config.Description = this.Description;

@@ -128,13 +128,14 @@ namespace JallaNix.Workspace.Configuration
             networkConfiguration.Clean();
             setProperties(networkConfiguration);
 
-            // Logger entries are cleared and not written back here; on load they are read from
+            // Logger entries are written anew in list order; on load they are read from
             // "dataLoggers".
             networkConfiguration.Settings["dataLoggers"].RemoveChildren();
             int position = 0;
             foreach (DataLoggerConfig logger in _orderedList)
             {
                 logger.SetOrdinal(position++);
+                networkConfiguration.Settings["dataLoggers/dataLogger##"]["id"].Value = logger.Id;
             }
 
             try
@@ -148,14 +149,13 @@ namespace JallaNix.Workspace.Configuration
         }
 
         /// <summary>
-        /// When the configuration is first loaded here and getConfiguration returns null, the
-        /// following calls fail.
+        /// Creates the network file if none exists, otherwise clears it.
         /// </summary>
         public void saveAsNewConfiguration(string dataLoggerConfigPath)
         {
             if (networkConfiguration == null)
             {
-                this.networkConfiguration = ConfigUtils.getConfiguration(dataLoggerConfigPath, NETWORK_CONFIG_FILE);
+                this.networkConfiguration = ConfigUtils.createNewConfiguration(dataLoggerConfigPath, NETWORK_CONFIG_FILE, "configuration");
             }
             else
             {
@@ -271,22 +271,24 @@ namespace JallaNix.Workspace.Configuration
         }
 
         /// <summary>
-        /// Lowers the ordinal by one and re-appends the logger. The list is not re-sorted here, so
-        /// the visible order depends on a later sort.
+        /// Lowers the ordinal by one and puts the logger one place up in the list, which save
+        /// numbers the loggers by.
         /// </summary>
         public void moveDataLoggerUp(DataLoggerConfig projectConfig)
         {
             if (projectConfig.OrdinalPosition > 0)
             {
+                int index = _orderedList.IndexOf(projectConfig);
                 _orderedList.Remove(projectConfig);
                 int newOrdinal = projectConfig.OrdinalPosition - 1;
                 projectConfig.SetOrdinal(newOrdinal);
-                _orderedList.Add(projectConfig);
+                _orderedList.Insert(Math.Max(index - 1, 0), projectConfig);
             }
         }
 
         /// <summary>
-        /// Raises the ordinal by one with no upper bound. The list is not re-sorted here either.
+        /// Raises the ordinal by one with no upper bound, and puts the logger one place down in
+        /// the list, or last when it already was.
         /// </summary>
         public void moveDataLoggerDown(DataLoggerConfig loggerConfig)
         {
@@ -295,10 +297,11 @@ namespace JallaNix.Workspace.Configuration
                 try
                 {
                     ProjectChildConfig child = loggerConfig;
+                    int index = _orderedList.IndexOf(loggerConfig);
                     _orderedList.Remove((DataLoggerConfig)child);
                     int newOrdinal = loggerConfig.OrdinalPosition + 1;
                     loggerConfig.SetOrdinal(newOrdinal);
-                    _orderedList.Add(loggerConfig);
+                    _orderedList.Insert(Math.Min(index + 1, _orderedList.Count), loggerConfig);
                 }
                 catch (IndexOutOfRangeException)
                 {

@@ -167,13 +167,16 @@ namespace JallaNix.Workspace.Configuration
         }
 
         /// <summary>
-        /// This copies every stored field under a new id. The copy points to the same configuration
-        /// file object as this one.
+        /// This copies every stored field under a new id. A copy under the same id points to the
+        /// same configuration file object as this one; one under another id is saved as new.
         /// </summary>
         public ProbeConfig Clone(string newId)
         {
             ProbeConfig nuProbe = new ProbeConfig(newId);
-            nuProbe._probeConfig = _probeConfig;
+            if (newId == Id)
+            {
+                nuProbe._probeConfig = _probeConfig;
+            }
             nuProbe.Name = Name;
             nuProbe.Description = Description;
             nuProbe.DateCreated = DateCreated;
@@ -366,7 +369,11 @@ namespace JallaNix.Workspace.Configuration
                     // for channel B. For example "3A" gives 30 and "3B" gives 31. If neither
                     // letter is present, the gage type is left as it was.
                     if (chanAStartIndex >= 0)
+                    {
+                        // An A channel goes into slot A, also after a first block that was B.
+                        sensorNumber = GAGE_A;
                         _gageType[sensorNumber] = int.Parse(temp.Substring(0, chanAStartIndex)) * 10;
+                    }
                     else if (chanBStartIndex >= 0)
                     {
                         // When the first block is a B channel, its values go into slot B instead

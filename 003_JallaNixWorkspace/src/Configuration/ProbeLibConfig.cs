@@ -192,18 +192,19 @@ namespace JallaNix.Workspace.Configuration
         {
             // Goes over the ordered list and returns the first name match, or an empty string when
             // nothing matches.
-            foreach (ProbeConfig probe in _orderedList)
+            foreach (ProbeConfig probe in Probes)
             {
-                if (probe.Name == name) return probe.Id;
+                if (probe != null && probe.Name == name) return probe.Id;
             }
             return "";
         }
 
         public ProbeConfig GetProbeWithSerialNum(String serNum)
         {
-            foreach (ProbeConfig probe in _orderedList)
+            // A probe whose file failed to load leaves an empty slot, which is passed over.
+            foreach (ProbeConfig probe in Probes)
             {
-                if (probe.SerialNumber == serNum) return probe;
+                if (probe != null && probe.SerialNumber == serNum) return probe;
             }
             return null;
         }
@@ -345,6 +346,8 @@ namespace JallaNix.Workspace.Configuration
                         probe.save();
                     }
                 }
+                // Empty slots are dropped, so each ordinal is again the probe's index.
+                this._orderedList = Array.FindAll(this._orderedList, probe => probe != null);
             }            
             try
             {
@@ -358,6 +361,10 @@ namespace JallaNix.Workspace.Configuration
 
         public void AddProbe(ProbeConfig probe) 
         {
+            // A library not yet saved has no file to list the probe in.
+            if (this._prbLibConfiguration == null)
+                throw new CaltetixConfigurationException("Invalid add operation.  Configuration does not exist for this probe library.");
+
             // Ids must be non-empty and unique, and names non-empty and unique, before anything is
             // written to disk.
             if (probe.Id == null || probe.Id.Length==0)
@@ -384,7 +391,7 @@ namespace JallaNix.Workspace.Configuration
             probe.saveAsNewConfiguration(this.FullPath + probe.Id);
             _probes.Add(probe.Id, probe);
 
-            ProbeConfig[] newList = new ProbeConfig[this._orderedList.Length + 1];
+            ProbeConfig[] newList = new ProbeConfig[this.Probes.Length + 1];
             int idx;
             for (idx = 0; idx < this._orderedList.Length; idx++)
             {

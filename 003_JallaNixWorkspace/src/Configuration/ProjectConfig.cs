@@ -76,6 +76,11 @@ namespace JallaNix.Workspace.Configuration
           string path = FullPath + id;
 
           Xmlconfig sensorConfig = ConfigUtils.getConfiguration(path, BaseConfigObject.DATA_LOGGER_CONFIG_FILE);
+          // A logger whose file cannot be read is left out, as a hole or string is.
+          if (sensorConfig == null)
+          {
+            continue;
+          }
 
           string loggerName = sensorConfig.Settings[CFG_NAME].Value;
           string loggerDescription = sensorConfig.Settings[CFG_DESCRIPTION].Value;
@@ -162,6 +167,19 @@ namespace JallaNix.Workspace.Configuration
             Log.Error("Error initializing project: " + this.Name + " - invalid string ordinal position." + e.Message);
             _orderedList.Add(addr);
           }
+        }
+      }
+
+      // get the modems
+      //
+
+      foreach (ConfigSetting modemSetting in projectConfiguration.Settings["modems"].GetNamedChildren("modem"))
+      {
+        ModemConfig modem = ModemConfig.createFromConfiguration(FullPath + ConfigUtils.GetConfigString(modemSetting, "id"));
+        if (modem != null)
+        {
+          _modemList.Add(modem.Id, modem);
+          _orderedList.Add(modem);
         }
       }
 
@@ -463,6 +481,23 @@ namespace JallaNix.Workspace.Configuration
           }
           break;
 
+        case ConfigurationType.ADDR_STRING:
+          try
+          {
+            AddressableStringConfig addr = (AddressableStringConfig)childObject;
+
+            _stringList.Remove(addr.Id);
+
+            _orderedList.Remove(addr);
+
+            this.save();
+          }
+          catch (CaltetixConfigurationException ex)
+          {
+            Log.Error("String delete failed: " + ex.Message);
+          }
+          break;
+
         case ConfigurationType.NETWORK:
           break;
 
@@ -609,20 +644,22 @@ namespace JallaNix.Workspace.Configuration
     }
 
     /// <summary>
-    /// Lowers the ordinal by one and re-appends the child; the list is not re-sorted here, so
-    /// display order follows only after a later sort or save.
+    /// Lowers the ordinal by one and puts the child one place up in the list, which save numbers
+    /// the children by.
     /// </summary>
     public void moveChildNodeUp(ProjectChildConfig childConfig)
     {
       if (childConfig.OrdinalPosition > 0)
       {
+        int index = _orderedList.IndexOf(childConfig);
+
         _orderedList.Remove(childConfig);
 
         int newPosition = childConfig.OrdinalPosition - 1;
 
         childConfig.SetOrdinal(newPosition);
 
-        _orderedList.Add(childConfig);
+        _orderedList.Insert(Math.Max(index - 1, 0), childConfig);
       }
     }
 
@@ -647,7 +684,8 @@ namespace JallaNix.Workspace.Configuration
 
           childConfig.SetOrdinal(index);
 
-          _orderedList.Add(childConfig);
+          // One place down in the list, or last when it already was.
+          _orderedList.Insert(Math.Min(index, _orderedList.Count), childConfig);
         }
         catch (IndexOutOfRangeException)
         {
@@ -745,6 +783,8 @@ namespace JallaNix.Workspace.Configuration
       _projectConfiguration.Settings["dataLoggers"].RemoveChildren();
       _projectConfiguration.Settings["networks"].RemoveChildren();
       _projectConfiguration.Settings["Holes"].RemoveChildren();
+      _projectConfiguration.Settings["modems"].RemoveChildren();
+      _projectConfiguration.Settings["Strings"].RemoveChildren();
 
       int orderPosition = 0;
 
@@ -771,6 +811,12 @@ namespace JallaNix.Workspace.Configuration
 
             child.save();
 
+            break;
+          case ConfigurationType.MODEM:
+            AddNewChild("modems/modem##", "id", child.Id);
+            break;
+          case ConfigurationType.ADDR_STRING:
+            AddNewChild("Strings/String##", "id", child.Id);
             break;
         }
 

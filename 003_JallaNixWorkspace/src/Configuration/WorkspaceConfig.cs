@@ -139,23 +139,17 @@ namespace JallaNix.Workspace.Configuration
         {
             int index = project.OrdinalPosition;
 
-            // An ordinal beyond the array length falls back to the first empty slot from the
-            // start.
-            if (index > orderedList.Count())
+            // Don't overwrite projects already added: the first free slot from the ordinal on.
+            while (index < orderedList.Count() && orderedList[index] != null)
+                index++;
+            // An ordinal beyond the array, or with every slot from it on taken, falls back to the
+            // first empty slot from the start.
+            if (index >= orderedList.Count())
             {
                 int lastIndx = 0;
                 while (orderedList[lastIndx++] != null)
                     ;
                 index = lastIndx - 1;
-            }
-            else
-            {
-                // Don't overwrite projects already added
-                while (index < orderedList.Count() && orderedList[index++] != null)
-                    ;
-                // The loop steps one past the free slot it finds, so step back. If every slot from
-                // the ordinal onward is taken this leaves the last index, overwriting it.
-                index--;
             }
 
             orderedList[index] = project;
@@ -182,6 +176,10 @@ namespace JallaNix.Workspace.Configuration
         /// <param name="project"></param>
         public void addProject(ProjectConfig project)
         {
+            // A workspace not yet saved has no file to list the project in.
+            if (workspaceConfiguration == null)
+                throw new CaltetixConfigurationException("Invalid add operation.  Configuration does not exist for this workspace.");
+
             // A null or empty id is rejected with the same duplicate message as an existing id.
             if (project.Id == null || project.Id.Length == 0 || projects.ContainsKey(project.Id))
                 throw new CaltetixConfigurationException("Project with this ID already exists");

@@ -48,8 +48,7 @@ namespace JallaNix.Workspace.Conversions
         public static int  DEFAULT = MEDIUM;
 
         /// <summary>
-        /// Only nine codes for ten Type members, so getCode(Type.INVALID) runs past the end of the
-        /// array.
+        /// One code for each Type member; INVALID has "9", as in TimeFormat.
         /// </summary>
         private static string[] _codes = {
           "0",
@@ -60,6 +59,7 @@ namespace JallaNix.Workspace.Conversions
           "5",
           "6",
           "7",
+          "8",
           "9"};
 
         private string _type = "";

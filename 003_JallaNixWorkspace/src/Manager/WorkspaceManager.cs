@@ -385,7 +385,8 @@ namespace JallaNix.Workspace.Manager
 				try
 				{
 					_currentWorkspace.save();
-					if (oldWorkspace != null)
+					// The workspace that was current already is not marked otherwise.
+					if (oldWorkspace != null && oldWorkspace.FullPath != _currentWorkspace.FullPath)
 					{
 						oldWorkspace.IsCurrent = false;
 						oldWorkspace.save();
@@ -561,8 +562,7 @@ namespace JallaNix.Workspace.Manager
 			string tmp_name = "";
             _configuration = logViewConfiguration;
 
-		    // The single-file constructor stops reading workspace entries at the first valid
-		    // current one, so entries listed after it are never added to _workspaces.
+		    // Every entry is read; the first valid current one becomes the current workspace.
 		    List<ConfigSetting> workspaceConfigurations = logViewConfiguration.Settings["workspaces"].GetNamedChildren("workspace");
 
             // This section will load all the workspace paths configured, and will only load the one's
@@ -604,8 +604,10 @@ namespace JallaNix.Workspace.Manager
                             // ensure that the loaded project contains content that validates as if it is actually been configured.
                             if ((tmp_name == project.Name) && (project.Name != "") && (project.Id != ""))
                             {
-                                _currentWorkspace = project;
-                                break;
+                                if (_currentWorkspace == null)
+                                {
+                                    _currentWorkspace = project;
+                                }
                             }
                             else
                             {
@@ -638,9 +640,8 @@ namespace JallaNix.Workspace.Manager
 
         private WorkspaceManager(Xmlconfig logViewConfig, Xmlconfig logViewConvert)
         {
-            // The second constructor keeps the first valid current workspace but, unlike the
-            // single-file constructor, does not break out of the loop, so every existing workspace
-            // directory stays in _workspaces.
+            // The first valid current workspace is kept, and every existing workspace directory
+            // stays in _workspaces.
             string tmp_path = "";
             string tmp_name = "";
             _configuration = logViewConfig;
