@@ -138,6 +138,10 @@ namespace Tests
             {
                 Ui.When<ProjectPropertiesDialog>(d =>
                 {
+                    // A name the workspace has is not added, and the dialog stays for another.
+                    Ui.Field<TextBox>(d, "_nameField").Text = "Dam";
+                    Ui.Menu(d, "Save Settings");
+                    Assert.True(d.Visible);
                     Ui.Field<TextBox>(d, "_nameField").Text = "Spillway";
                     Ui.Menu(d, "Save Settings");
                 });
