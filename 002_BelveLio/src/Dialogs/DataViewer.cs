@@ -272,6 +272,7 @@ namespace BelveLio.Dialogs
                                 // The rest of setup is skipped, so the grid gets no data
                                 // source, and the viewer closes as soon as it shows.
                                 _initFail = true;
+                                Activated += DataFileViewer_Activated;
                                 return;
                             }
                         }
