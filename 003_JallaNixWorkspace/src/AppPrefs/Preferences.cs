@@ -35,12 +35,12 @@ namespace JallaNix.Workspace.AppPrefs
         /// Throws if a preference has no name attribute. A repeated generic name throws from
         /// Dictionary.Add, while a repeated known name simply keeps the last value.
         /// </summary>
-        public Preferences(Xmlconfig unitConversionConfiguration)
+        public Preferences(Xmlconfig configuration)
         {
             String name = "";
-            _myXmlConfig = unitConversionConfiguration;
+            _myXmlConfig = configuration;
 
-            IList<ConfigSetting> children = unitConversionConfiguration.Settings[CFG_PREFERENCES].GetNamedChildren(CFG_PREF);
+            IList<ConfigSetting> children = configuration.Settings[CFG_PREFERENCES].GetNamedChildren(CFG_PREF);
             foreach (ConfigSetting setting in children)
             {
                 try
@@ -129,9 +129,9 @@ namespace JallaNix.Workspace.AppPrefs
 
         /// <summary>
         /// Surrounding spaces are trimmed before parsing. A missing or non-numeric value gives
-        /// deFault, but a value too large for an int throws OverflowException.
+        /// defaultValue, but a value too large for an int throws OverflowException.
         /// </summary>
-        public int GetIntPreference(String name, int deFault)
+        public int GetIntPreference(String name, int defaultValue)
         {
             if (_genericPrefs.ContainsKey(name))
             {
@@ -146,16 +146,16 @@ namespace JallaNix.Workspace.AppPrefs
                     // We're just going to be tolerant of this exception
                 }
             }
-            return deFault;
+            return defaultValue;
         }
 
-        public String GetPreference(String name, String deFault)
+        public String GetPreference(String name, String defaultValue)
         {
             if (_genericPrefs.ContainsKey(name))
             {
                 return _genericPrefs[name].Trim();
             }
-            return deFault;
+            return defaultValue;
         }
 
         /// <summary>

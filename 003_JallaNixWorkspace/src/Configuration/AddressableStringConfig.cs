@@ -87,11 +87,10 @@ namespace JallaNix.Workspace.Configuration
                 _dataFileMode = DataFileMode.Type.APPEND; }
 
             // truncate sensors if over limit
-            int channelLimit = CHANNEL_COUNT;
             // Keeps the first CHANNEL_COUNT sensors in file order, e.g. 300 loaded sensors are cut
             // to 256.
-            if (_sensorList.Count > channelLimit)
-                _sensorList.RemoveRange(channelLimit, _sensorList.Count - channelLimit);
+            if (_sensorList.Count > CHANNEL_COUNT)
+                _sensorList.RemoveRange(CHANNEL_COUNT, _sensorList.Count - CHANNEL_COUNT);
         }
 
         /// <summary>
@@ -263,11 +262,11 @@ namespace JallaNix.Workspace.Configuration
         /// </summary>
         public AddressableStringConfig Copy(String newId)
         {
-            AddressableStringConfig newPrb = new AddressableStringConfig(newId);
-            newPrb.Description = Description;
-            newPrb.DateCreated = DateCreated;
-            newPrb._dataFileMode = _dataFileMode;
-            return newPrb;
+            AddressableStringConfig newString = new AddressableStringConfig(newId);
+            newString.Description = Description;
+            newString.DateCreated = DateCreated;
+            newString._dataFileMode = _dataFileMode;
+            return newString;
         }
 
         /// <summary>
@@ -309,9 +308,9 @@ namespace JallaNix.Workspace.Configuration
                     _sensorList.Remove(sensorConfig);
                     save();
                 }
-                catch (CaltetixConfigurationException gce)
+                catch (CaltetixConfigurationException e)
                 {
-                    Log.Error("Sensor delete failed: " + gce.Message);
+                    Log.Error("Sensor delete failed: " + e.Message);
                     return false;
                 }
             }
@@ -338,9 +337,9 @@ namespace JallaNix.Workspace.Configuration
         {   // validate id 
             if (name == null || name == "") return null;
 
-            foreach (SensorConfig sp in _sensorList)
-                if (sp.Name == name)
-                    return sp;
+            foreach (SensorConfig sensor in _sensorList)
+                if (sensor.Name == name)
+                    return sensor;
             return null;
         }
 
@@ -348,9 +347,9 @@ namespace JallaNix.Workspace.Configuration
         {   // validate id 
             if (id == null || id == "") return null;
 
-            foreach (SensorConfig sp in _sensorList)
-                if (sp.Id == id)
-                    return sp;
+            foreach (SensorConfig sensor in _sensorList)
+                if (sensor.Id == id)
+                    return sensor;
             return null;
         }
 
@@ -390,9 +389,9 @@ namespace JallaNix.Workspace.Configuration
             {
                 _addrStringConfiguration.Save(_addrStringConfiguration.GetPath() + _addrStringConfiguration.GetFile());
             }
-            catch (CaltetixConfigurationException gce)
+            catch (CaltetixConfigurationException e)
             {
-                Log.Error("Error saving existing IpiString configuration: " + gce);
+                Log.Error("Error saving existing IpiString configuration: " + e);
             }
         }
 

@@ -215,13 +215,13 @@ namespace JallaNix.Workspace.Configuration
         }
 
         /// <summary>
-        /// Busy-waits for delay milliseconds: one millisecond is 10000 ticks, so 50 gives 500000.
+        /// Busy-waits for delay milliseconds, counted in ticks.
         /// Thread.Sleep(0) only yields, so the loop keeps the CPU busy.
         /// </summary>
         public static void Sleep(int delay)
         {
             var cur = DateTime.Now.Ticks;
-            var diff = delay * 10000;
+            var diff = delay * TimeSpan.TicksPerMillisecond;
             while (DateTime.Now.Ticks - cur < diff) Thread.Sleep(0);
         }
     }

@@ -1,10 +1,10 @@
 namespace JallaNix.Workspace.Configuration
 {
+    /// <summary>
+    /// Type tag passed to the base configuration object by each configuration class.
+    /// </summary>
     public enum ConfigurationType
     {   /** type flag for workspace configurations */
-        /// <summary>
-        /// Type tag passed to the base configuration object by each configuration class.
-        /// </summary>
         WORKSPACE,
         /** type flag for project configurations */
         PROJECT,

@@ -1,10 +1,10 @@
 namespace JallaNix.Workspace.Configuration
 {
+    /// <summary>
+    /// How a logger is reached; UNKNOWN and INVALID are separate values.
+    /// </summary>
     public enum ConnectionType
     {   /** connection type - serial port passthrough */
-        /// <summary>
-        /// How a logger is reached; UNKNOWN and INVALID are separate values.
-        /// </summary>
         SERIAL_PORT_CONNECTION,
         /** connection type - modem passthrough */
         MODEM_CONNECTION,

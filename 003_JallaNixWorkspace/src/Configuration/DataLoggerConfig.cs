@@ -63,7 +63,7 @@ namespace JallaNix.Workspace.Configuration
         private static string CFG_MEMORY_WRAPPING = "useMemoryWrapping";
         private static string CFG_FILE_HEADERS = "useFileHeaders";
 
-        private static string CFG_EXPORT_SEPARACTOR_CHAR = "exportSeparatorCharacter";
+        private static string CFG_EXPORT_SEPARATOR_CHAR = "exportSeparatorCharacter";
         private static string CFG_EXPORT_META_DATA = "exportMetaData";
         private static string CFG_EXPORT_LOCATION = "exportLocation";
         private static string CFG_EXPORT_ORDINAL_DATE = "exportOrdinalDate";
@@ -206,8 +206,8 @@ namespace JallaNix.Workspace.Configuration
             Name = dataLoggerConfiguration.Settings[CFG_NAME].Value;
             Description = dataLoggerConfiguration.Settings[CFG_DESCRIPTION].Value;
 
-            String modelType = dataLoggerConfiguration.Settings[CFG_MODEL].Value;
-            _model = DataLoggerModel.fromString(modelType);
+            String settingValue = dataLoggerConfiguration.Settings[CFG_MODEL].Value;
+            _model = DataLoggerModel.fromString(settingValue);
 
 
             this.isSingleIntervalEnabled = dataLoggerConfiguration.Settings[CFG_SINGLE_INTERVAL_ENABLED].BoolValue;
@@ -222,8 +222,8 @@ namespace JallaNix.Workspace.Configuration
             // An unknown or missing data file mode falls back to APPEND. Matching ignores case.
             try
             {
-                modelType = dataLoggerConfiguration.Settings[CFG_DATA_FILE_MODE].Value;
-                this._dataFileMode = (DataFileMode.Type) Enum.Parse(typeof(DataFileMode.Type), modelType, true);
+                settingValue = dataLoggerConfiguration.Settings[CFG_DATA_FILE_MODE].Value;
+                this._dataFileMode = (DataFileMode.Type) Enum.Parse(typeof(DataFileMode.Type), settingValue, true);
             }
             catch (Exception e)
             {
@@ -234,16 +234,16 @@ namespace JallaNix.Workspace.Configuration
 
             try
             {
-                modelType = dataLoggerConfiguration.Settings[CFG_TIME_FORMAT].Value;
+                settingValue = dataLoggerConfiguration.Settings[CFG_TIME_FORMAT].Value;
                 // An empty value maps straight to the default. Any other value that does not name
                 // a member is also caught and mapped to the default.
-                if (modelType == "")
+                if (settingValue == "")
                 {
                     this.TimeFormatType = TimeFormat.Type.TF0_HHMM;
                 }
                 else
                 {
-                    this.TimeFormatType = (TimeFormat.Type) Enum.Parse(typeof(TimeFormat.Type), modelType, true);
+                    this.TimeFormatType = (TimeFormat.Type) Enum.Parse(typeof(TimeFormat.Type), settingValue, true);
                 }
             }
             catch (Exception ex)
@@ -253,14 +253,14 @@ namespace JallaNix.Workspace.Configuration
 
             try
             {
-                modelType = dataLoggerConfiguration.Settings[CFG_DATE_FORMAT].Value;
-                if (modelType == "")
+                settingValue = dataLoggerConfiguration.Settings[CFG_DATE_FORMAT].Value;
+                if (settingValue == "")
                 {
                     this.DateFormatType = DateFormat.Type.F0;
                 }
                 else
                 {
-                    this.DateFormatType = (DateFormat.Type) Enum.Parse(typeof(DateFormat.Type), modelType, true);
+                    this.DateFormatType = (DateFormat.Type) Enum.Parse(typeof(DateFormat.Type), settingValue, true);
                 }
             }
             catch (Exception ex)
@@ -271,14 +271,14 @@ namespace JallaNix.Workspace.Configuration
             //load the output stuff
             try
             {
-                modelType = dataLoggerConfiguration.Settings[CFG_OUTPUT_DATE_FORMAT].Value;
-                if (modelType == "")
+                settingValue = dataLoggerConfiguration.Settings[CFG_OUTPUT_DATE_FORMAT].Value;
+                if (settingValue == "")
                 {
                     this.OutputDateFormat = DateFormat.Type.F0;
                 }
                 else
                 {
-                    this.OutputDateFormat = (DateFormat.Type) Enum.Parse(typeof(DateFormat.Type), modelType, true);
+                    this.OutputDateFormat = (DateFormat.Type) Enum.Parse(typeof(DateFormat.Type), settingValue, true);
                 }
             }
             catch (Exception ex)
@@ -288,14 +288,14 @@ namespace JallaNix.Workspace.Configuration
 
             try
             {
-                modelType = dataLoggerConfiguration.Settings[CFG_OUTPUT_DATE_SEPARATOR].Value;
-                if (modelType == "")
+                settingValue = dataLoggerConfiguration.Settings[CFG_OUTPUT_DATE_SEPARATOR].Value;
+                if (settingValue == "")
                 {
                     this.OutputDateSeparator = DateSeparator.Type.SLASH;
                 }
                 else
                 {
-                    this.OutputDateSeparator = (DateSeparator.Type) Enum.Parse(typeof(DateSeparator.Type), modelType, true);
+                    this.OutputDateSeparator = (DateSeparator.Type) Enum.Parse(typeof(DateSeparator.Type), settingValue, true);
                 }
             }
             catch (Exception ex)
@@ -305,14 +305,14 @@ namespace JallaNix.Workspace.Configuration
             
             try
             {
-                modelType = dataLoggerConfiguration.Settings[CFG_OUTPUT_TIME_FORMAT].Value;
-                if (modelType == "")
+                settingValue = dataLoggerConfiguration.Settings[CFG_OUTPUT_TIME_FORMAT].Value;
+                if (settingValue == "")
                 {
                     this.OutputTimeFormat = TimeFormat.Type.TF0_HHMM;
                 }
                 else
                 {
-                    this.OutputTimeFormat = (TimeFormat.Type) Enum.Parse(typeof(TimeFormat.Type), modelType, true);
+                    this.OutputTimeFormat = (TimeFormat.Type) Enum.Parse(typeof(TimeFormat.Type), settingValue, true);
                 }
             }
             catch (Exception ex)
@@ -348,13 +348,13 @@ namespace JallaNix.Workspace.Configuration
             // A missing key yields CSV, and a missing separator yields the name COMMA, not a
             // literal comma.
             this._exportFileFormat = dataLoggerConfiguration.Settings[CFG_EXPORT_FILE_FORMAT].StringValue(CFG_EXPORT_FILE_FORMAT_CSV);
-            this._exportSeparatorChar = dataLoggerConfiguration.Settings[CFG_EXPORT_SEPARACTOR_CHAR].StringValue(COMMA);
+            this._exportSeparatorChar = dataLoggerConfiguration.Settings[CFG_EXPORT_SEPARATOR_CHAR].StringValue(COMMA);
             this._exportMetaData = dataLoggerConfiguration.Settings[CFG_EXPORT_META_DATA].BoolValue;
 
             try
             {
-                modelType = dataLoggerConfiguration.Settings[CFG_TOTAL_READINGS].Value;
-                this._totalReadings = TotalReadings.fromString(modelType);
+                settingValue = dataLoggerConfiguration.Settings[CFG_TOTAL_READINGS].Value;
+                this._totalReadings = TotalReadings.fromString(settingValue);
             }
             catch (Exception ex)
             {
@@ -363,8 +363,8 @@ namespace JallaNix.Workspace.Configuration
 
             try
             {
-                modelType = dataLoggerConfiguration.Settings[CFG_DATA_COLLECTION_TYPE].Value;
-                this._dataCollectionType = DataCollection.fromString(modelType);
+                settingValue = dataLoggerConfiguration.Settings[CFG_DATA_COLLECTION_TYPE].Value;
+                this._dataCollectionType = DataCollection.fromString(settingValue);
             }
             catch (Exception ex)
             {
@@ -479,7 +479,7 @@ namespace JallaNix.Workspace.Configuration
                 dataLoggerConfiguration.Settings[CFG_EXPORT_ORDINAL_DATE].BoolValue = this.isExportDateOrdinal;
 
                 dataLoggerConfiguration.Settings[CFG_EXPORT_FILE_FORMAT].Value = this._exportFileFormat;
-                dataLoggerConfiguration.Settings[CFG_EXPORT_SEPARACTOR_CHAR].Value = this._exportSeparatorChar;
+                dataLoggerConfiguration.Settings[CFG_EXPORT_SEPARATOR_CHAR].Value = this._exportSeparatorChar;
                 dataLoggerConfiguration.Settings[CFG_EXPORT_META_DATA].BoolValue = this._exportMetaData;
 
                 // Names is indexed by the enum's integer value, so the order of

@@ -177,12 +177,12 @@ namespace JallaNix.Workspace.Configuration
     /// <summary>
     /// Returns null when the hole file cannot be read.
     /// </summary>
-    public static HoleConfig createFromConfiguration(string sensorConfigFile)
+    public static HoleConfig createFromConfiguration(string holeConfigFile)
     {
       HoleConfig holeConfig = null;
 
       Xmlconfig holeConfiguration =
-          ConfigUtils.getConfiguration(sensorConfigFile, BaseConfigObject.HOLE_CONFIG_FILE);
+          ConfigUtils.getConfiguration(holeConfigFile, BaseConfigObject.HOLE_CONFIG_FILE);
 
       if (holeConfiguration == null)
       {
@@ -233,13 +233,13 @@ namespace JallaNix.Workspace.Configuration
       }
     }
 
-    public void saveAsNewConfiguration(string sensorConfigPath)
+    public void saveAsNewConfiguration(string holeConfigPath)
     {
       // A hole loaded from another folder gets a file of its own in the given one.
-      if (this._holeConfig == null || this._holeConfig.GetPath().TrimEnd('\\', '/') != sensorConfigPath.TrimEnd('\\', '/'))
+      if (this._holeConfig == null || this._holeConfig.GetPath().TrimEnd('\\', '/') != holeConfigPath.TrimEnd('\\', '/'))
       {
         this._holeConfig =
-          ConfigUtils.createNewConfiguration(sensorConfigPath, BaseConfigObject.HOLE_CONFIG_FILE, "configuration");
+          ConfigUtils.createNewConfiguration(holeConfigPath, BaseConfigObject.HOLE_CONFIG_FILE, "configuration");
       }
       else
       {
@@ -315,33 +315,33 @@ namespace JallaNix.Workspace.Configuration
       DateCreated = nuDate;
     }
 
-    private void setFullPath(Xmlconfig sensorConfiguration)
+    private void setFullPath(Xmlconfig holeConfiguration)
     {
-      FullPath = sensorConfiguration.GetPath();
+      FullPath = holeConfiguration.GetPath();
     }
 
     private void setProperties
-       (Xmlconfig sensorConfig)
+       (Xmlconfig holeConfig)
     {
-      sensorConfig.Settings[CFG_ID].Value = Id;
-      sensorConfig.Settings[CFG_NAME].Value = Name;
-      sensorConfig.Settings[CFG_DESCRIPTION].Value = Description;
-      sensorConfig.Settings[CFG_CREATION_DATE].Value = DateCreated;
-      sensorConfig.Settings[CFG_PROBE].SetAttributeValue("ID", this._probeId);
+      holeConfig.Settings[CFG_ID].Value = Id;
+      holeConfig.Settings[CFG_NAME].Value = Name;
+      holeConfig.Settings[CFG_DESCRIPTION].Value = Description;
+      holeConfig.Settings[CFG_CREATION_DATE].Value = DateCreated;
+      holeConfig.Settings[CFG_PROBE].SetAttributeValue("ID", this._probeId);
 
-      sensorConfig.Settings[CFG_ORDINAL_POSITION].IntValue = this.OrdinalPosition;
+      holeConfig.Settings[CFG_ORDINAL_POSITION].IntValue = this.OrdinalPosition;
 
       // Units are stored by their name, looked up by enum value.
-      sensorConfig.Settings[CFG_INPUT_UNITS].Value = UnitType._units[(int)this._inputUnits];
-      sensorConfig.Settings[CFG_OUTPUT_UNITS].Value = UnitType._units[(int)this._outputUnits];
+      holeConfig.Settings[CFG_INPUT_UNITS].Value = UnitType._units[(int)this._inputUnits];
+      holeConfig.Settings[CFG_OUTPUT_UNITS].Value = UnitType._units[(int)this._outputUnits];
 
-      sensorConfig.Settings[CFG_INCREMENT].DoubleValue = this._increment;
+      holeConfig.Settings[CFG_INCREMENT].DoubleValue = this._increment;
 
-      sensorConfig.Settings[CFG_INITIAL_DEPTH].DoubleValue = this._initialDepth;
-      sensorConfig.Settings[CFG_AUTO_INC_SFX].IntValue = this._autoIncSfx;
+      holeConfig.Settings[CFG_INITIAL_DEPTH].DoubleValue = this._initialDepth;
+      holeConfig.Settings[CFG_AUTO_INC_SFX].IntValue = this._autoIncSfx;
 
-      sensorConfig.Settings[CFG_TOP_ELEVATION].DoubleValue = this._topElevation;
-      sensorConfig.Settings[CFG_AZIMUTH_ANGLE].DoubleValue = this._azimuthAngle;
+      holeConfig.Settings[CFG_TOP_ELEVATION].DoubleValue = this._topElevation;
+      holeConfig.Settings[CFG_AZIMUTH_ANGLE].DoubleValue = this._azimuthAngle;
     }
   }
 }

@@ -56,12 +56,11 @@ namespace JallaNix.Workspace.Configuration
 					_stringList.Add(ipiString);
 				}
 			}
-			// no more than 6 strings
-			if (_stringList.Count > 6)
+			// no more than MaxStringCount strings
+			if (_stringList.Count > MaxStringCount)
 			{
-				// Keeps the first six strings in file order and drops the rest, matching
-				// MaxStringCount.
-				_stringList.RemoveRange(6,_stringList.Count - 6);
+				// Keeps the first six strings in file order and drops the rest.
+				_stringList.RemoveRange(MaxStringCount,_stringList.Count - MaxStringCount);
 			}
 		}
 
@@ -119,32 +118,32 @@ namespace JallaNix.Workspace.Configuration
 		/// When resetList is true, both the in-memory list and the stored id entries are cleared
 		/// before the new string is added.
 		/// </summary>
-		public void AddString(AddressableStringConfig sensor, bool resetList)
+		public void AddString(AddressableStringConfig ipiString, bool resetList)
 		{
 			if(resetList)
 			{
 				_stringList.Clear();
 				_modemConfiguration.Settings["ipiStrings"].RemoveChildren();
 			}
-			AddString(sensor);
+			AddString(ipiString);
 		}
 
 		/// <summary>
 		/// Saves the string's own file first, then adds its id to the modem file and commits. A
 		/// failed commit is only logged, and the string stays in the list.
 		/// </summary>
-		public void AddString(AddressableStringConfig sensor)
+		public void AddString(AddressableStringConfig ipiString)
 		{
-			if (sensor.Id == null  ||  sensor.Id.Length == 0) {
-				throw new System.Exception("Invalid string ID: " + sensor.Id);
+			if (ipiString.Id == null  ||  ipiString.Id.Length == 0) {
+				throw new System.Exception("Invalid string ID: " + ipiString.Id);
 			}
 			//save new logger here - no longer create a string subfolder
-			sensor.saveAsNewConfiguration(FullPath + sensor.Id);
-			_stringList.Add(sensor);
+			ipiString.saveAsNewConfiguration(FullPath + ipiString.Id);
+			_stringList.Add(ipiString);
 
 			//save holder XML for settings
 			ConfigSetting newStringSetting = _modemConfiguration.Settings["ipiStrings/ipiString##"];
-			newStringSetting["id"].Value = sensor.Id;
+			newStringSetting["id"].Value = ipiString.Id;
 			try
 			{
 				_modemConfiguration.Commit();
@@ -158,9 +157,9 @@ namespace JallaNix.Workspace.Configuration
 		/// Only adds the string to the in-memory list; the id argument is not used, and nothing is
 		/// written to disk.
 		/// </summary>
-		public void AddString(string id, AddressableStringConfig sensor)
+		public void AddString(string id, AddressableStringConfig ipiString)
 		{
-			_stringList.Add(sensor);
+			_stringList.Add(ipiString);
 		}
 
 		/// <summary>
@@ -249,12 +248,12 @@ namespace JallaNix.Workspace.Configuration
 
 			//strings are treated like files, not nodes
 			_modemConfiguration.Settings["ipiStrings"].RemoveChildren();
-			foreach(AddressableStringConfig sensor in _stringList)
+			foreach(AddressableStringConfig ipiString in _stringList)
 			{
-				if (sensor != null)
+				if (ipiString != null)
 				{
 					ConfigSetting newStringSetting = _modemConfiguration.Settings["ipiStrings/ipiString##"];
-					newStringSetting["id"].Value = sensor.Id;
+					newStringSetting["id"].Value = ipiString.Id;
 					try
 					{
 						_modemConfiguration.Commit();
@@ -264,7 +263,7 @@ namespace JallaNix.Workspace.Configuration
 						Log.Error("ERROR saving new child in modem configuration: ", ex);
 						continue;
 					}
-					sensor.save();
+					ipiString.save();
 				}
 			}
 			try

@@ -76,16 +76,16 @@ namespace JallaNix.Workspace.Configuration
         /// <summary>
         /// Returns null when the ".net" file cannot be read.
         /// </summary>
-        public static NetworkConfig createFromConfiguration(string dataLoggerConfigFile)
+        public static NetworkConfig createFromConfiguration(string networkConfigFile)
         {
-            NetworkConfig ndcc = null;
+            NetworkConfig networkConfig = null;
 
-            Xmlconfig gconfig = ConfigUtils.getConfiguration(dataLoggerConfigFile, NETWORK_CONFIG_FILE);
+            Xmlconfig gconfig = ConfigUtils.getConfiguration(networkConfigFile, NETWORK_CONFIG_FILE);
             if (gconfig != null)
             {
-                ndcc = new NetworkConfig(gconfig);
+                networkConfig = new NetworkConfig(gconfig);
             }
-            return ndcc;
+            return networkConfig;
         }
 
         public void setName(String name)
@@ -151,11 +151,11 @@ namespace JallaNix.Workspace.Configuration
         /// <summary>
         /// Creates the network file if none exists, otherwise clears it.
         /// </summary>
-        public void saveAsNewConfiguration(string dataLoggerConfigPath)
+        public void saveAsNewConfiguration(string networkConfigPath)
         {
             if (networkConfiguration == null)
             {
-                this.networkConfiguration = ConfigUtils.createNewConfiguration(dataLoggerConfigPath, NETWORK_CONFIG_FILE, "configuration");
+                this.networkConfiguration = ConfigUtils.createNewConfiguration(networkConfigPath, NETWORK_CONFIG_FILE, "configuration");
             }
             else
             {
@@ -179,15 +179,15 @@ namespace JallaNix.Workspace.Configuration
         /// <summary>
         /// Any failure while writing properties is only logged at debug level.
         /// </summary>
-        private void setProperties(Xmlconfig dataLoggerConfiguration)
+        private void setProperties(Xmlconfig networkConfiguration)
         {
             try
             {
-                dataLoggerConfiguration.Settings[CFG_ID].Value = this._id;
-                dataLoggerConfiguration.Settings[CFG_NAME].Value = this.Name;
-                dataLoggerConfiguration.Settings[CFG_DESCRIPTION].Value = this.description;
-                dataLoggerConfiguration.Settings[CFG_CREATION_DATE].Value = this.dateCreated;
-                dataLoggerConfiguration.Settings[CFG_ORDINAL_POSITION].IntValue = ordinalPosition;
+                networkConfiguration.Settings[CFG_ID].Value = this._id;
+                networkConfiguration.Settings[CFG_NAME].Value = this.Name;
+                networkConfiguration.Settings[CFG_DESCRIPTION].Value = this.description;
+                networkConfiguration.Settings[CFG_CREATION_DATE].Value = this.dateCreated;
+                networkConfiguration.Settings[CFG_ORDINAL_POSITION].IntValue = ordinalPosition;
             }
             catch (Exception e)
             {
@@ -198,9 +198,9 @@ namespace JallaNix.Workspace.Configuration
         /*
          * Sets this instances full path based on the last received configuration
          */
-        private void setFullPath(Xmlconfig dataLoggerConfiguration)
+        private void setFullPath(Xmlconfig networkConfiguration)
         {
-            FullPath = dataLoggerConfiguration.GetPath();
+            FullPath = networkConfiguration.GetPath();
         }
 
         /// <summary>
@@ -209,10 +209,10 @@ namespace JallaNix.Workspace.Configuration
         /// </summary>
         public NetworkConfig copy(String newId)
         {
-            NetworkConfig newinfo = new NetworkConfig(newId);
-            newinfo.description = this.description;
-            newinfo.dateCreated = this.dateCreated;
-            return newinfo;
+            NetworkConfig newNetwork = new NetworkConfig(newId);
+            newNetwork.description = this.description;
+            newNetwork.dateCreated = this.dateCreated;
+            return newNetwork;
         }
 
         public String getPath()
@@ -266,23 +266,23 @@ namespace JallaNix.Workspace.Configuration
             }
 
             dataLogger.saveAsNewConfiguration(FullPath + dataLogger.Id);
-            _loggerList.Add(dataLogger.Id, (DataLoggerConfig)dataLogger);
-            _orderedList.Add((DataLoggerConfig)dataLogger);
+            _loggerList.Add(dataLogger.Id, dataLogger);
+            _orderedList.Add(dataLogger);
         }
 
         /// <summary>
         /// Lowers the ordinal by one and puts the logger one place up in the list, which save
         /// numbers the loggers by.
         /// </summary>
-        public void moveDataLoggerUp(DataLoggerConfig projectConfig)
+        public void moveDataLoggerUp(DataLoggerConfig loggerConfig)
         {
-            if (projectConfig.OrdinalPosition > 0)
+            if (loggerConfig.OrdinalPosition > 0)
             {
-                int index = _orderedList.IndexOf(projectConfig);
-                _orderedList.Remove(projectConfig);
-                int newOrdinal = projectConfig.OrdinalPosition - 1;
-                projectConfig.SetOrdinal(newOrdinal);
-                _orderedList.Insert(Math.Max(index - 1, 0), projectConfig);
+                int index = _orderedList.IndexOf(loggerConfig);
+                _orderedList.Remove(loggerConfig);
+                int newOrdinal = loggerConfig.OrdinalPosition - 1;
+                loggerConfig.SetOrdinal(newOrdinal);
+                _orderedList.Insert(Math.Max(index - 1, 0), loggerConfig);
             }
         }
 
@@ -296,9 +296,8 @@ namespace JallaNix.Workspace.Configuration
             {
                 try
                 {
-                    ProjectChildConfig child = loggerConfig;
                     int index = _orderedList.IndexOf(loggerConfig);
-                    _orderedList.Remove((DataLoggerConfig)child);
+                    _orderedList.Remove(loggerConfig);
                     int newOrdinal = loggerConfig.OrdinalPosition + 1;
                     loggerConfig.SetOrdinal(newOrdinal);
                     _orderedList.Insert(Math.Min(index + 1, _orderedList.Count), loggerConfig);

@@ -153,7 +153,7 @@ namespace JallaNix.Workspace.Configuration
         /// </summary>
         public static ProbeConfig createFromConfiguration(string probeConfigFile)
         {
-            ProbeConfig spConfig = null;
+            ProbeConfig probeConfig = null;
 
             Xmlconfig config = ConfigUtils.getConfiguration(probeConfigFile, PROBE_CONFIG_FILE);
             if (config == null)
@@ -161,9 +161,9 @@ namespace JallaNix.Workspace.Configuration
                 Log.Debug("ERROR: load failure due to invalid probe configuration.");
                 return null;
             }
-            spConfig = new ProbeConfig(config);
+            probeConfig = new ProbeConfig(config);
 
-            return spConfig;
+            return probeConfig;
         }
 
         /// <summary>
@@ -427,9 +427,9 @@ namespace JallaNix.Workspace.Configuration
             DateCreated = _probeConfig.Settings[CFG_CREATION_DATE].Value;
             _lastEdited = _probeConfig.Settings[CFG_LAST_EDIT_DATE].Value;
 
-            // A missing or unknown stored type is read as 100. Values not defined in ProbeType
+            // A missing or unknown stored type is read as INVALID. Values not defined in ProbeType
             // become INVALID.
-            int type = _probeConfig.Settings[CFG_TYPE].ValueToInt(100);
+            int type = _probeConfig.Settings[CFG_TYPE].ValueToInt((int)ProbeType.INVALID);
             _type = Enum.IsDefined(typeof(ProbeType), type)
                               ? (ProbeType) type
                               : ProbeType.INVALID;
@@ -451,31 +451,31 @@ namespace JallaNix.Workspace.Configuration
         private void InitProbeVars(int count)
         {
         }
-        private void SetFullPath(Xmlconfig sensorConfiguration)
+        private void SetFullPath(Xmlconfig probeConfiguration)
         {
-            FullPath = sensorConfiguration.GetPath(); // Set the full path of the file.
+            FullPath = probeConfiguration.GetPath(); // Set the full path of the file.
         }
         /// <summary>
         /// Every field is written on each save, including both channels whatever the probe type is.
         /// </summary>
-        private void SetProperties(Xmlconfig sensorConfig)
+        private void SetProperties(Xmlconfig probeConfig)
         {
-            sensorConfig.Settings[CFG_ID].Value = Id;
+            probeConfig.Settings[CFG_ID].Value = Id;
 
-            sensorConfig.Settings[CFG_TYPE].IntValue = (int)_type;
-            sensorConfig.Settings[CFG_NAME].Value = Name;
-            sensorConfig.Settings[CFG_DESCRIPTION].Value = Description;
-            sensorConfig.Settings[CFG_CREATION_DATE].Value = DateCreated;
-            sensorConfig.Settings[CFG_LAST_EDIT_DATE].Value = _lastEdited;
-            sensorConfig.Settings[CFG_MODEL_NUM].Value = ModelNum;
-            sensorConfig.Settings[CFG_SERIAL_NUM].Value = SerialNumber;
+            probeConfig.Settings[CFG_TYPE].IntValue = (int)_type;
+            probeConfig.Settings[CFG_NAME].Value = Name;
+            probeConfig.Settings[CFG_DESCRIPTION].Value = Description;
+            probeConfig.Settings[CFG_CREATION_DATE].Value = DateCreated;
+            probeConfig.Settings[CFG_LAST_EDIT_DATE].Value = _lastEdited;
+            probeConfig.Settings[CFG_MODEL_NUM].Value = ModelNum;
+            probeConfig.Settings[CFG_SERIAL_NUM].Value = SerialNumber;
 
-            sensorConfig.Settings[CFG_ZERO_READING_A].DoubleValue = ZeroReadingA;
-            sensorConfig.Settings[CFG_ZERO_READING_B].DoubleValue = ZeroReadingB;
-            sensorConfig.Settings[CFG_GAGE_FACTOR_A].DoubleValue = GageFactorA;
-            sensorConfig.Settings[CFG_GAGE_FACTOR_B].DoubleValue = GageFactorB;
-            sensorConfig.Settings[CFG_GAGE_OFFSET_A].DoubleValue = GageOffsetA;
-            sensorConfig.Settings[CFG_GAGE_OFFSET_B].DoubleValue = GageOffsetB;
+            probeConfig.Settings[CFG_ZERO_READING_A].DoubleValue = ZeroReadingA;
+            probeConfig.Settings[CFG_ZERO_READING_B].DoubleValue = ZeroReadingB;
+            probeConfig.Settings[CFG_GAGE_FACTOR_A].DoubleValue = GageFactorA;
+            probeConfig.Settings[CFG_GAGE_FACTOR_B].DoubleValue = GageFactorB;
+            probeConfig.Settings[CFG_GAGE_OFFSET_A].DoubleValue = GageOffsetA;
+            probeConfig.Settings[CFG_GAGE_OFFSET_B].DoubleValue = GageOffsetB;
         }
     }
 }

@@ -403,12 +403,12 @@ namespace JallaNix.Workspace.Configuration
             probe.SetOrdinal(idx);
             
 
-            ConfigSetting _probeListEntry = _prbLibConfiguration.Settings["probes/probe##"];
-            _probeListEntry["id"].Value = probe.Id;
-            _probeListEntry["path"].Value = probe.Id;
+            ConfigSetting probeListEntry = _prbLibConfiguration.Settings["probes/probe##"];
+            probeListEntry["id"].Value = probe.Id;
+            probeListEntry["path"].Value = probe.Id;
             // A failed commit is only logged; the probe stays in memory and the list entry may be
             // missing from the file.
-            _probeListEntry["isOpen"].BoolValue = false;
+            probeListEntry["isOpen"].BoolValue = false;
             try
             {
                 _prbLibConfiguration.Commit();
@@ -452,47 +452,47 @@ namespace JallaNix.Workspace.Configuration
             }
         }
 
-        private void setProperties(Xmlconfig workspaceConfiguration)
+        private void setProperties(Xmlconfig probeLibConfiguration)
         {
-            workspaceConfiguration.Settings[CFG_ID].Value = this.Id;
-            workspaceConfiguration.Settings[CFG_NAME].Value = this.Name;
-            workspaceConfiguration.Settings[CFG_DESCRIPTION].Value = this.Description;
-            workspaceConfiguration.Settings[CFG_CURRENT].BoolValue = this._isCurrent;
-            workspaceConfiguration.Settings[CFG_CREATION_DATE].Value = this.DateCreated;
+            probeLibConfiguration.Settings[CFG_ID].Value = this.Id;
+            probeLibConfiguration.Settings[CFG_NAME].Value = this.Name;
+            probeLibConfiguration.Settings[CFG_DESCRIPTION].Value = this.Description;
+            probeLibConfiguration.Settings[CFG_CURRENT].BoolValue = this._isCurrent;
+            probeLibConfiguration.Settings[CFG_CREATION_DATE].Value = this.DateCreated;
         }
 
         #endregion
 
         #region order managment
 
-        public void moveProbeUp(ProbeConfig projectConfig)
+        public void moveProbeUp(ProbeConfig probeConfig)
         {
             // The probe at position 0 stays where it is. Otherwise it swaps places with the one
             // above, and both ordinals are updated.
-            if (projectConfig.OrdinalPosition > 0)
+            if (probeConfig.OrdinalPosition > 0)
             {
-                int priorPosition = projectConfig.OrdinalPosition - 1;
-                this._orderedList[projectConfig.OrdinalPosition] = this._orderedList[priorPosition];
-                this._orderedList[projectConfig.OrdinalPosition].SetOrdinal(projectConfig.OrdinalPosition);
+                int priorPosition = probeConfig.OrdinalPosition - 1;
+                this._orderedList[probeConfig.OrdinalPosition] = this._orderedList[priorPosition];
+                this._orderedList[probeConfig.OrdinalPosition].SetOrdinal(probeConfig.OrdinalPosition);
 
-                this._orderedList[priorPosition] = projectConfig;
-                projectConfig.SetOrdinal( priorPosition);
+                this._orderedList[priorPosition] = probeConfig;
+                probeConfig.SetOrdinal( priorPosition);
             }
         }
-        public void moveProbeDown(ProbeConfig projectConfig)
+        public void moveProbeDown(ProbeConfig probeConfig)
         {
             // Moving the last probe down goes past the end of the array; the exception is caught
             // and the order is unchanged.
-            if (projectConfig.OrdinalPosition >= 0)
+            if (probeConfig.OrdinalPosition >= 0)
             {
                 try
                 {
-                    int nextPosition = projectConfig.OrdinalPosition + 1;
-                    this._orderedList[projectConfig.OrdinalPosition] = this._orderedList[nextPosition];
-                    this._orderedList[projectConfig.OrdinalPosition].SetOrdinal(projectConfig.OrdinalPosition);
+                    int nextPosition = probeConfig.OrdinalPosition + 1;
+                    this._orderedList[probeConfig.OrdinalPosition] = this._orderedList[nextPosition];
+                    this._orderedList[probeConfig.OrdinalPosition].SetOrdinal(probeConfig.OrdinalPosition);
 
-                    this._orderedList[nextPosition] = projectConfig;
-                    projectConfig.SetOrdinal(nextPosition);
+                    this._orderedList[nextPosition] = probeConfig;
+                    probeConfig.SetOrdinal(nextPosition);
                 }
                 catch (IndexOutOfRangeException) { } // ignore this exception
             }

@@ -75,16 +75,16 @@ namespace JallaNix.Workspace.Configuration
         {
           string path = FullPath + id;
 
-          Xmlconfig sensorConfig = ConfigUtils.getConfiguration(path, BaseConfigObject.DATA_LOGGER_CONFIG_FILE);
+          Xmlconfig loggerConfig = ConfigUtils.getConfiguration(path, BaseConfigObject.DATA_LOGGER_CONFIG_FILE);
           // A logger whose file cannot be read is left out, as a hole or string is.
-          if (sensorConfig == null)
+          if (loggerConfig == null)
           {
             continue;
           }
 
-          string loggerName = sensorConfig.Settings[CFG_NAME].Value;
-          string loggerDescription = sensorConfig.Settings[CFG_DESCRIPTION].Value;
-          string loggerModel = sensorConfig.Settings[CFG_MODEL].Value;
+          string loggerName = loggerConfig.Settings[CFG_NAME].Value;
+          string loggerDescription = loggerConfig.Settings[CFG_DESCRIPTION].Value;
+          string loggerModel = loggerConfig.Settings[CFG_MODEL].Value;
 
           _loggerList.Add(id, loggerName);
 
@@ -292,43 +292,43 @@ namespace JallaNix.Workspace.Configuration
     /// <summary>
     /// Same rules as for holes: non-empty unique id and unique name.
     /// </summary>
-    public void AddModem(ModemConfig hole)
+    public void AddModem(ModemConfig modem)
     {
       //check that the modem ID is set
-      if (hole.Id == null || hole.Id.Length == 0)
+      if (modem.Id == null || modem.Id.Length == 0)
       {
         throw new CaltetixConfigurationException("Invalid Modem ID!");
       }
 
       // check that the modem ID is unique
 
-      if (_modemList.ContainsKey(hole.Id))
+      if (_modemList.ContainsKey(modem.Id))
       {
-        throw new CaltetixConfigurationException("Modem with ID: " + hole.Id + " already exists");
+        throw new CaltetixConfigurationException("Modem with ID: " + modem.Id + " already exists");
       }
 
       foreach (ModemConfig existing in _modemList.Values)
       {
-        if (existing.Name.Equals(hole.Name))
+        if (existing.Name.Equals(modem.Name))
         {
-          throw new CaltetixConfigurationException("Modem with name: " + hole.Name + " already exists");
+          throw new CaltetixConfigurationException("Modem with name: " + modem.Name + " already exists");
         }
       }
 
       // save the new modem configuration
       //
 
-      hole.saveAsNewConfiguration(this.FullPath + hole.Id);
+      modem.saveAsNewConfiguration(this.FullPath + modem.Id);
 
-      _modemList.Add(hole.Id, hole);
+      _modemList.Add(modem.Id, modem);
 
       int position = _orderedList.Count;
-      _orderedList.Add(hole);
+      _orderedList.Add(modem);
 
-      hole.SetOrdinal(position);
+      modem.SetOrdinal(position);
 
-      ConfigSetting holeSetting = _projectConfiguration.Settings["modems/modem##"];
-      holeSetting["id"].Value = hole.Id;
+      ConfigSetting modemSetting = _projectConfiguration.Settings["modems/modem##"];
+      modemSetting["id"].Value = modem.Id;
 
       try
       {
@@ -378,8 +378,8 @@ namespace JallaNix.Workspace.Configuration
 
       addr.SetOrdinal(position);
 
-      ConfigSetting holeSetting = _projectConfiguration.Settings["Strings/String##"];
-      holeSetting["id"].Value = addr.Id;
+      ConfigSetting stringSetting = _projectConfiguration.Settings["Strings/String##"];
+      stringSetting["id"].Value = addr.Id;
 
       try
       {
@@ -581,7 +581,7 @@ namespace JallaNix.Workspace.Configuration
         {
           case ConfigurationType.DATA_LOGGER:
             {
-              if (((DataLoggerConfig)child).Id.Equals(loggerID))
+              if (child.Id.Equals(loggerID))
               {
                 retLogger = (DataLoggerConfig)child;
                 found = true;
@@ -617,7 +617,7 @@ namespace JallaNix.Workspace.Configuration
 
       foreach (ProjectChildConfig child in this._orderedList)
       {
-        if (child.ConfigType == ConfigurationType.HOLE && ((HoleConfig)child).Id == holeID)
+        if (child.ConfigType == ConfigurationType.HOLE && child.Id == holeID)
         {
           config = (HoleConfig)child;
           break;
@@ -633,7 +633,7 @@ namespace JallaNix.Workspace.Configuration
 
       foreach (ProjectChildConfig child in this._orderedList)
       {
-        if (child.ConfigType == ConfigurationType.ADDR_STRING && ((AddressableStringConfig)child).Id == stringID)
+        if (child.ConfigType == ConfigurationType.ADDR_STRING && child.Id == stringID)
         {
           config = (AddressableStringConfig)child;
           break;
@@ -670,8 +670,6 @@ namespace JallaNix.Workspace.Configuration
       {
         try
         {
-          ProjectChildConfig node = childConfig;
-
           // IndexOf gives -1 for an absent child, which becomes 0 after the increment.
           int index = _orderedList.IndexOf(childConfig);
 
@@ -680,7 +678,7 @@ namespace JallaNix.Workspace.Configuration
             index += 1;
           }
 
-          _orderedList.Remove(node);
+          _orderedList.Remove(childConfig);
 
           childConfig.SetOrdinal(index);
 
@@ -698,17 +696,17 @@ namespace JallaNix.Workspace.Configuration
     {
       get
       {
-        List<HoleConfig> _holeConfigList = new List<HoleConfig>(this._orderedList.Count);
+        List<HoleConfig> holeList = new List<HoleConfig>(this._orderedList.Count);
 
         foreach (ProjectChildConfig child in this._orderedList)
         {
           if (child.ConfigType == ConfigurationType.HOLE)
           {
-            _holeConfigList.Add((HoleConfig)child);
+            holeList.Add((HoleConfig)child);
           }
         }
 
-        return _holeConfigList;
+        return holeList;
       }
     }
 	
@@ -716,17 +714,17 @@ namespace JallaNix.Workspace.Configuration
     {
       get
       {
-        List<ModemConfig> _holeConfigList = new List<ModemConfig>(this._orderedList.Count);
+        List<ModemConfig> modemList = new List<ModemConfig>(this._orderedList.Count);
 
         foreach (ProjectChildConfig child in this._orderedList)
         {
           if (child.ConfigType == ConfigurationType.MODEM)
           {
-            _holeConfigList.Add((ModemConfig)child);
+            modemList.Add((ModemConfig)child);
           }
         }
 
-        return _holeConfigList;
+        return modemList;
       }
     }
 	
@@ -734,17 +732,17 @@ namespace JallaNix.Workspace.Configuration
     {
       get
       {
-        List<AddressableStringConfig> _stringList = new List<AddressableStringConfig>(this._orderedList.Count);
+        List<AddressableStringConfig> stringList = new List<AddressableStringConfig>(this._orderedList.Count);
 
         foreach (ProjectChildConfig child in this._orderedList)
         {
           if (child.ConfigType == ConfigurationType.ADDR_STRING)
           {
-            _stringList.Add((AddressableStringConfig)child);
+            stringList.Add((AddressableStringConfig)child);
           }
         }
 
-        return _stringList;
+        return stringList;
       }
     }
 	

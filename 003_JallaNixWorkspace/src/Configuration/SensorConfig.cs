@@ -31,10 +31,10 @@ namespace JallaNix.Workspace.Configuration
 		private const string CFG_CONVERT_TEMP_TO_FAHRENHEIT = "convertTempToFahrenheit";
 	
 		private const string CFG_THERMISTOR_TYPE = "thermistorType";
-		private const string CFG_THERMISTER_COEF_A = "thermCoefA";
-		private const string CFG_THERMISTER_COEF_B = "thermCoefB";
-		private const string CFG_THERMISTER_COEF_C = "thermCoefC";
-		private const string CFG_THERMISTER_COEF_D = "thermCoefD";
+		private const string CFG_THERMISTOR_COEF_A = "thermCoefA";
+		private const string CFG_THERMISTOR_COEF_B = "thermCoefB";
+		private const string CFG_THERMISTOR_COEF_C = "thermCoefC";
+		private const string CFG_THERMISTOR_COEF_D = "thermCoefD";
 	
 		private const string CFG_SENSOR_ENABLED = "sensorEnabled";
 		private const string CFG_SENSOR_INDEX = "sensorIndex";
@@ -141,10 +141,10 @@ namespace JallaNix.Workspace.Configuration
 			// The first thermistor text is used as the default name when the setting is absent.
 			_thermistorType = Models.SensorModel.GetThermEnum(sensorConfig.Settings[CFG_THERMISTOR_TYPE].StringValue(_defThermType));
 	
-			_thermCoefA = sensorConfig.Settings[CFG_THERMISTER_COEF_A].ValueToDouble(0);
-			_thermCoefB = sensorConfig.Settings[CFG_THERMISTER_COEF_B].ValueToDouble(0);
-			_thermCoefC = sensorConfig.Settings[CFG_THERMISTER_COEF_C].ValueToDouble(0);
-			_thermCoefD = sensorConfig.Settings[CFG_THERMISTER_COEF_D].ValueToDouble(0);
+			_thermCoefA = sensorConfig.Settings[CFG_THERMISTOR_COEF_A].ValueToDouble(0);
+			_thermCoefB = sensorConfig.Settings[CFG_THERMISTOR_COEF_B].ValueToDouble(0);
+			_thermCoefC = sensorConfig.Settings[CFG_THERMISTOR_COEF_C].ValueToDouble(0);
+			_thermCoefD = sensorConfig.Settings[CFG_THERMISTOR_COEF_D].ValueToDouble(0);
 	
 			isEnabled = sensorConfig.Settings[CFG_SENSOR_ENABLED].BoolValue;
 			sensorIndex = sensorConfig.Settings[CFG_SENSOR_INDEX].ValueToInt(0);
@@ -495,10 +495,10 @@ namespace JallaNix.Workspace.Configuration
 			sensorConfig.Settings[CFG_CONVERT_TEMP_TO_FAHRENHEIT].BoolValue = _isConversionToFahrenheitEnabled;
 	
 			sensorConfig.Settings[CFG_THERMISTOR_TYPE].Value = Models.SensorModel.ThermText[(int)_thermistorType];
-			sensorConfig.Settings[CFG_THERMISTER_COEF_A].DoubleValue = _thermCoefA;
-			sensorConfig.Settings[CFG_THERMISTER_COEF_B].DoubleValue = _thermCoefB;
-			sensorConfig.Settings[CFG_THERMISTER_COEF_C].DoubleValue = _thermCoefC;
-			sensorConfig.Settings[CFG_THERMISTER_COEF_D].DoubleValue = _thermCoefD;
+			sensorConfig.Settings[CFG_THERMISTOR_COEF_A].DoubleValue = _thermCoefA;
+			sensorConfig.Settings[CFG_THERMISTOR_COEF_B].DoubleValue = _thermCoefB;
+			sensorConfig.Settings[CFG_THERMISTOR_COEF_C].DoubleValue = _thermCoefC;
+			sensorConfig.Settings[CFG_THERMISTOR_COEF_D].DoubleValue = _thermCoefD;
 	
 			sensorConfig.Settings[CFG_SENSOR_ENABLED].BoolValue = isEnabled;
 			sensorConfig.Settings[CFG_SENSOR_INDEX].IntValue = sensorIndex;

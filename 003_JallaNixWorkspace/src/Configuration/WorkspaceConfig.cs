@@ -64,8 +64,8 @@ namespace JallaNix.Workspace.Configuration
 
             // Same trailing-separator rule as the other constructor, applied to the folder the XML
             // file was loaded from.
-            var workathingy = workspaceConfiguration.GetPath();
-            FullPath = workathingy.EndsWith("\\") ? workathingy : workathingy + "\\";
+            var workspacePath = workspaceConfiguration.GetPath();
+            FullPath = workspacePath.EndsWith("\\") ? workspacePath : workspacePath + "\\";
             Name = workspaceConfiguration.Settings[CFG_NAME].Value;
             Description = workspaceConfiguration.Settings[CFG_DESCRIPTION].Value;
             DateCreated = workspaceConfiguration.Settings[CFG_CREATION_DATE].Value;
@@ -287,9 +287,9 @@ namespace JallaNix.Workspace.Configuration
                     // deleted entry from the file.
                     save();
                 }
-                catch (CaltetixConfigurationException gce)
+                catch (CaltetixConfigurationException e)
                 {
-                    Log.Error("Workspace delete failed: " + gce.Message);
+                    Log.Error("Workspace delete failed: " + e.Message);
                     return false;
                 }
             }
@@ -437,9 +437,9 @@ namespace JallaNix.Workspace.Configuration
             {
                 workspaceConfiguration.Save(workspaceConfiguration.GetPath() + workspaceConfiguration.GetFile());
             }
-            catch(CaltetixConfigurationException gce)
+            catch(CaltetixConfigurationException e)
             {
-                Log.Log( LogLevel.Error, "Error saving new project configuration: " + gce.Message);
+                Log.Log( LogLevel.Error, "Error saving new project configuration: " + e.Message);
             }
         }
 
@@ -492,10 +492,10 @@ namespace JallaNix.Workspace.Configuration
             {}
         }
 
-        public void UpdateParams(String name, String desciption)
+        public void UpdateParams(String name, String description)
         {
             Name = name;
-            Description = desciption;
+            Description = description;
         }
     }
 
@@ -515,11 +515,11 @@ namespace JallaNix.Workspace.Configuration
         /// Arguments are compared in reverse, so an order of 1 sorts newest first and -1 oldest
         /// first; dates must match "MM/dd/yyyy HH:mm:ss" or ParseExact throws.
         /// </summary>
-        public int Compare(BaseConfigObject hc1, BaseConfigObject hc2)
+        public int Compare(BaseConfigObject x, BaseConfigObject y)
         {
             return
-                DateTime.ParseExact(hc2.DateCreated, "MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture)
-                .CompareTo(DateTime.ParseExact(hc1.DateCreated, "MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture))
+                DateTime.ParseExact(y.DateCreated, "MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture)
+                .CompareTo(DateTime.ParseExact(x.DateCreated, "MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture))
                  * sortOrder;
         }
     }

@@ -1,10 +1,10 @@
 namespace JallaNix.Workspace.Conversions
 {
+    /// <summary>
+    /// DEFAULT is the first value, so it is what an unset field of this type holds.
+    /// </summary>
     public enum MeasurementType
     {   /** measurement type enum - default */
-        /// <summary>
-        /// DEFAULT is the first value, so it is what an unset field of this type holds.
-        /// </summary>
         DEFAULT,
         /** measurement type enum - pressure */
         PRESSURE,

@@ -33,7 +33,7 @@ namespace JallaNix.Workspace.Manager
         private Xmlconfig _converts;
 		private Preferences _preferences;
         
-        private static WorkspaceManager _pmInstance = null;
+        private static WorkspaceManager _instance = null;
 
         /// <summary>
         /// Creates an empty manager.
@@ -51,12 +51,12 @@ namespace JallaNix.Workspace.Manager
 		    // The lazy instance is created through the empty constructor, so it has no
 		    // configuration and only empty collections. The check is not synchronised across
 		    // threads.
-		    if (_pmInstance == null)
+		    if (_instance == null)
 		    {
-                _pmInstance = new WorkspaceManager(); 
+                _instance = new WorkspaceManager(); 
 		    }
 
-		    return _pmInstance;
+		    return _instance;
 		}
 
 		/// <summary>
@@ -73,8 +73,8 @@ namespace JallaNix.Workspace.Manager
 				return null;
 			}
 
-			_pmInstance = new WorkspaceManager(logViewConfig);
-			return _pmInstance;
+			_instance = new WorkspaceManager(logViewConfig);
+			return _instance;
 		}
 
         /// <summary>
@@ -123,8 +123,8 @@ namespace JallaNix.Workspace.Manager
                 return null;
             }
 
-            _pmInstance = new WorkspaceManager(configuration, conversions);
-	        return _pmInstance;
+            _instance = new WorkspaceManager(configuration, conversions);
+	        return _instance;
 	    }
         /// <summary>
         /// This method loads the preferences from the specified config file for Gage Tender (the Logview configuration app).
@@ -159,12 +159,12 @@ namespace JallaNix.Workspace.Manager
             // If the constructor throws, the error is logged and the previous instance is returned
             // unchanged, which may be null.
             try {
-                _pmInstance = new WorkspaceManager(configuration); }
+                _instance = new WorkspaceManager(configuration); }
             catch (Exception e)
             {
                 Log.Error("Error creating new workspace configuration: " + e.Message);
             }
-            return _pmInstance;
+            return _instance;
 	    }
 
         /// <summary>
@@ -189,13 +189,13 @@ namespace JallaNix.Workspace.Manager
 
             try
             {
-                _pmInstance = new WorkspaceManager(configuration, conversions);
+                _instance = new WorkspaceManager(configuration, conversions);
             }
             catch (Exception e)
             {
                 Log.Error("Error creating new workspace configuration: " + e.Message);
             }
-            return _pmInstance;
+            return _instance;
         }
 
 		/// <summary>
@@ -287,7 +287,7 @@ namespace JallaNix.Workspace.Manager
 		/// <returns></returns>
 		public static WorkspaceManager Instance
 		{
-            get { return _pmInstance; }
+            get { return _instance; }
 		}
 		
 		public Preferences Preferences
@@ -597,22 +597,22 @@ namespace JallaNix.Workspace.Manager
                     if (WorkspaceConfig.IsCurrentWorkspace(tmp_path))
                     {
                         // create the config and load it if a configuration exists
-                        WorkspaceConfig project = WorkspaceConfig.createFromConfiguration(tmp_path);
+                        WorkspaceConfig workspace = WorkspaceConfig.createFromConfiguration(tmp_path);
 
-                        if (project != null)
+                        if (workspace != null)
                         {
-                            // ensure that the loaded project contains content that validates as if it is actually been configured.
-                            if ((tmp_name == project.Name) && (project.Name != "") && (project.Id != ""))
+                            // ensure that the loaded workspace contains content that validates as if it is actually been configured.
+                            if ((tmp_name == workspace.Name) && (workspace.Name != "") && (workspace.Id != ""))
                             {
                                 if (_currentWorkspace == null)
                                 {
-                                    _currentWorkspace = project;
+                                    _currentWorkspace = workspace;
                                 }
                             }
                             else
                             {
                                 const string ERROR = "Workspace problem, Config name: {0}, Workspace name: {1}, ID: {2}";
-                                Log.Debug(string.Format(ERROR, tmp_name, project.Name, project.Id));
+                                Log.Debug(string.Format(ERROR, tmp_name, workspace.Name, workspace.Id));
                                 _workspaces.Remove(tmp_name);
                             }
                         }
@@ -668,22 +668,22 @@ namespace JallaNix.Workspace.Manager
                     if (WorkspaceConfig.IsCurrentWorkspace(tmp_path))
                     {
                         // create the config and load it if a configuration exists
-                        WorkspaceConfig project = WorkspaceConfig.createFromConfiguration(tmp_path);
+                        WorkspaceConfig workspace = WorkspaceConfig.createFromConfiguration(tmp_path);
 
-                        if (project != null)
+                        if (workspace != null)
                         {
-                            // ensure that the loaded project contains content that validates as if it is actually been configured.
-                            if ((tmp_name == project.Name) && (project.Name != "") && (project.Id != ""))
+                            // ensure that the loaded workspace contains content that validates as if it is actually been configured.
+                            if ((tmp_name == workspace.Name) && (workspace.Name != "") && (workspace.Id != ""))
                             {
                                 if (_currentWorkspace == null)
                                 {
-                                    _currentWorkspace = project;
+                                    _currentWorkspace = workspace;
                                 }
                             }
                             else
                             {
                                 const string ERROR = "Workspace problem, Config name: {0}, Workspace name: {1}, ID: {2}";
-                                Log.Debug(string.Format(ERROR, tmp_name, project.Name, project.Id));
+                                Log.Debug(string.Format(ERROR, tmp_name, workspace.Name, workspace.Id));
                                 _workspaces.Remove(tmp_name);
                             }
                         }

@@ -1,11 +1,11 @@
 namespace JallaNix.Workspace.Models
 {
+    /// <summary>
+    /// Declaration order gives the values 0 to 8; INVALID is pinned to 100 so new types can be
+    /// added before it without changing it.
+    /// </summary>
     public enum ProbeType
     {   /** wire stretch */
-        /// <summary>
-        /// Declaration order gives the values 0 to 8; INVALID is pinned to 100 so new types can be
-        /// added before it without changing it.
-        /// </summary>
         ANALOG,
         /** most gauges have or plan to have a digital highspeed model 8002 over rs485 (attached to addressable string) */
         DIGITAL,
