@@ -234,7 +234,7 @@ namespace BelveLio {
             // container.
             int totHite = 0;
 
-            int hitePanel = this.Width;
+            int panelWidth = this.Width;
             int hiteClient = this.Height;
             int num = statusFields.Count;
             int y = this.titleLabel.Height;
@@ -269,21 +269,21 @@ namespace BelveLio {
             }
             y += y1;
 
-            Label hite1;
+            Label label;
             Control valRight;
 
             //Set the size heights, widths, positions, then add to the container
             foreach (StatusField curStat in statusFields) {
-                hite1 = curStat.Label;
+                label = curStat.Label;
                 valRight = curStat.ControlRight;
 
-                hite1.Top = y;
+                label.Top = y;
                 valRight.Top = y;
 
                 // Labels are right-aligned to a shared column edge, so values all start at the
                 // same x.
-                hite1.Left = padX2 + (_maxLabelWid - hite1.Width);
-                valRight.Left = hite1.Right + padX2;
+                label.Left = padX2 + (_maxLabelWid - label.Width);
+                valRight.Left = label.Right + padX2;
 
                 // The row advance uses the value control's height, because multi-line values can
                 // be taller than their labels.
@@ -294,7 +294,7 @@ namespace BelveLio {
                 // several rows have a null Tag, the last one processed ends up with the button.
                 if (valRight is ComboBox) {
                     if (valRight.Tag == null) {
-                        valRight.Width = this.Width - (hite1.Right + (3 * padX2) + this._imageButton1.Width);
+                        valRight.Width = this.Width - (label.Right + (3 * padX2) + this._imageButton1.Width);
                         this._imageButton1.Left = valRight.Right + padX2;
                         this._imageButton1.Top = valRight.Top;
                         // The button's Tag holds the combo, so the click handler can read which
@@ -302,13 +302,13 @@ namespace BelveLio {
                         this._imageButton1.Tag = valRight;
                         this._imageButton1.Visible = true;
                     } else {
-                        valRight.Width = this.Width - (hite1.Right + (2 * padX2));
+                        valRight.Width = this.Width - (label.Right + (2 * padX2));
                     }
                 }
             }
 
             // See if any pairs go off the side of the panel, if so make it scroll
-            if (_maxPairWid > hitePanel) {
+            if (_maxPairWid > panelWidth) {
                 this.AutoScroll = true;
             }
 
@@ -363,7 +363,7 @@ namespace BelveLio {
             _maxLabelWid = 0;
             _HeightAllStatFlds = 0;
 
-            Label hite1;
+            Label label;
             Control valRight;
 
             Rectangle ctlImg;
@@ -372,12 +372,12 @@ namespace BelveLio {
 
             //set and save the max width of the strings
             foreach (StatusField curStat in statusFields) {
-                hite1 = curStat.Label;
+                label = curStat.Label;
                 valRight = curStat.ControlRight;
 
-                txtSize = g.MeasureString(hite1.Text, this.Font);
-                hite1.Width = (int)txtSize.Width + colSpacer;
-                _maxLabelWid = Math.Max(_maxLabelWid, hite1.Width);
+                txtSize = g.MeasureString(label.Text, this.Font);
+                label.Width = (int)txtSize.Width + colSpacer;
+                _maxLabelWid = Math.Max(_maxLabelWid, label.Width);
 
                 // An empty value has nothing to measure, so it takes the label's height instead of
                 // collapsing to zero.
@@ -394,7 +394,7 @@ namespace BelveLio {
                         valRight.Height = (int)txtSize.Height;
                     }
                 } else {
-                    valRight.Height = hite1.Height;
+                    valRight.Height = label.Height;
                 }
             }
             g.Dispose();
@@ -424,16 +424,16 @@ namespace BelveLio {
         public int AddStatusField(string label, string value, bool multiLine) {
             //add label+value pair passed to "statusFields"
             int newHite = 0;
-            int theFlds = 0;
+            int fieldIndex = 0;
             StatusField newStatusField = new StatusField(label, value, this.titleLabel.Height, multiLine);
             this.Controls.Add(newStatusField.Label);
             this.Controls.Add(newStatusField.ControlRight);
             // attach event handler
             newStatusField.ControlRight.MouseUp += new MouseEventHandler(this.ControlRight_Click);
-            theFlds = statusFields.Add(newStatusField);
+            fieldIndex = statusFields.Add(newStatusField);
             // The Tag stores the row's index, which ControlRight_Click uses to find the row. Rows
             // are only ever appended, so the indexes stay valid.
-            newStatusField.ControlRight.Tag = theFlds;
+            newStatusField.ControlRight.Tag = fieldIndex;
             //realign - adjusting heights accordingly
             this.SizeFields();
             newHite = this.AlignFields();
@@ -465,14 +465,14 @@ namespace BelveLio {
         // This one for true text boxes, the one above stays for combo boxes
         public int AddStatusField(string label, string value, bool multiLine, bool editControl) {
             int newHite = 0;
-            int theFlds = 0;
+            int fieldIndex = 0;
             StatusField newStatusField = new StatusField(label, value, this.titleLabel.Height, multiLine, editControl);
             this.Controls.Add(newStatusField.Label);
             this.Controls.Add(newStatusField.ControlRight);
             // attach event handler
             newStatusField.ControlRight.MouseUp += new MouseEventHandler(this.ControlRight_Click);
-            theFlds = statusFields.Add(newStatusField);
-            newStatusField.ControlRight.Tag = theFlds;
+            fieldIndex = statusFields.Add(newStatusField);
+            newStatusField.ControlRight.Tag = fieldIndex;
             //realign - adjusting heights accordingly
             this.SizeFields();
             newHite = this.AlignFields();
@@ -518,8 +518,8 @@ namespace BelveLio {
             string typeOfClick = ((Control)sender).Text;
             // The Tag must be the int index set when the row was added. Rows whose Tag holds
             // anything else would throw here.
-            int faddress = (int)((Control)sender).Tag;
-            StatusField stf = (StatusField)statusFields[faddress];
+            int fieldIndex = (int)((Control)sender).Tag;
+            StatusField stf = (StatusField)statusFields[fieldIndex];
             Label lab = stf.Label;
             name = lab.Text;
             StatusEventArgs evArgs = new StatusEventArgs(name, typeOfClick);

@@ -359,8 +359,8 @@ namespace BelveLio
 
                 // Scale relative to 96 DPI. At 192 DPI the factor is 2, so the 8-pixel title
                 // offset becomes 16.
-                float hres = (float)(g.DpiX / (float)96);
-                float vres = (float)(g.DpiY / (float)96);
+                float hres = g.DpiX / 96F;
+                float vres = g.DpiY / 96F;
 
                 #endregion
 
@@ -426,65 +426,65 @@ namespace BelveLio
         /// </summary>
         private Point[] CalculateRoundedRectanglePts(Rectangle rc, double radius)
         {
-            List<Point> _pts = new List<Point>(22);
-            List<Point> _pts2 = new List<Point>(360);
+            List<Point> cornerPts = new List<Point>(22);
+            List<Point> outlinePts = new List<Point>(360);
 
-            int _x = 0, _y = 0;
-            double _incAngle = (Math.PI / 2D) / (double)22;
-            double _angle = 0D;
+            int x = 0, y = 0;
+            double incAngle = (Math.PI / 2D) / 22D;
+            double angle = 0D;
 
-            while (_angle < Math.PI / 2D)
+            while (angle < Math.PI / 2D)
             {
-                _y = (int)(Math.Sin(_angle) * radius);
-                _x = (int)(Math.Cos(_angle) * radius);
-                _pts.Add(new Point(_x, _y));
-                _angle += _incAngle;
+                y = (int)(Math.Sin(angle) * radius);
+                x = (int)(Math.Cos(angle) * radius);
+                cornerPts.Add(new Point(x, y));
+                angle += incAngle;
             }
 
-            foreach (Point pt in _pts)
+            foreach (Point pt in cornerPts)
             {
-                _x = rc.Left + (int)radius - pt.X;
-                _y = rc.Top + (int)radius - pt.Y;
-                _pts2.Add(new Point(_x, _y));
+                x = rc.Left + (int)radius - pt.X;
+                y = rc.Top + (int)radius - pt.Y;
+                outlinePts.Add(new Point(x, y));
             }
 
-            _pts2.Add(new Point(rc.Left + (int)radius, rc.Top));
-            _pts2.Add(new Point(rc.Right - (int)radius, rc.Top));
+            outlinePts.Add(new Point(rc.Left + (int)radius, rc.Top));
+            outlinePts.Add(new Point(rc.Right - (int)radius, rc.Top));
 
-            for (int i = _pts.Count - 1; i >= 0; i--)
+            for (int i = cornerPts.Count - 1; i >= 0; i--)
             {
-                Point pt = _pts[i];
-                _x = rc.Right - ((int)radius - pt.X);
-                _y = rc.Top + ((int)radius - pt.Y);
-                _pts2.Add(new Point(_x, _y));
+                Point pt = cornerPts[i];
+                x = rc.Right - ((int)radius - pt.X);
+                y = rc.Top + ((int)radius - pt.Y);
+                outlinePts.Add(new Point(x, y));
             }
 
-            _pts2.Add(new Point(rc.Right, rc.Bottom - (int)radius));
+            outlinePts.Add(new Point(rc.Right, rc.Bottom - (int)radius));
 
-            foreach (Point pt in _pts)
+            foreach (Point pt in cornerPts)
             {
-                _x = rc.Right - ((int)radius - pt.X);
-                _y = rc.Bottom - ((int)radius - pt.Y);
-                _pts2.Add(new Point(_x, _y));
+                x = rc.Right - ((int)radius - pt.X);
+                y = rc.Bottom - ((int)radius - pt.Y);
+                outlinePts.Add(new Point(x, y));
             }
 
-            _pts2.Add(new Point(rc.Right - (int)radius, rc.Bottom));
-            _pts2.Add(new Point(rc.Left + (int)radius, rc.Bottom));
+            outlinePts.Add(new Point(rc.Right - (int)radius, rc.Bottom));
+            outlinePts.Add(new Point(rc.Left + (int)radius, rc.Bottom));
 
-            for (int i = _pts.Count - 1; i >= 0; i--)
+            for (int i = cornerPts.Count - 1; i >= 0; i--)
             {
-                Point pt = _pts[i];
-                _x = rc.Left + ((int)radius - pt.X);
-                _y = rc.Bottom - ((int)radius - pt.Y);
-                _pts2.Add(new Point(_x, _y));
+                Point pt = cornerPts[i];
+                x = rc.Left + ((int)radius - pt.X);
+                y = rc.Bottom - ((int)radius - pt.Y);
+                outlinePts.Add(new Point(x, y));
             }
 
-            _pts2.Add(new Point(rc.Left, rc.Bottom - (int)radius));
-            _pts2.Add(new Point(rc.Left, rc.Top + (int)radius));
+            outlinePts.Add(new Point(rc.Left, rc.Bottom - (int)radius));
+            outlinePts.Add(new Point(rc.Left, rc.Top + (int)radius));
 
-            Point[] res = _pts2.ToArray();
-            _pts2.Clear();
-            _pts.Clear();
+            Point[] res = outlinePts.ToArray();
+            outlinePts.Clear();
+            cornerPts.Clear();
             return res;
         }
 

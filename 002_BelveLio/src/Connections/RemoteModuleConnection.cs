@@ -106,7 +106,7 @@ namespace BelveLio.Connections
             _logger.Debug("GET GAGE PARAMS cmd sent, waiting for ack...");
             // Each WaitForStatusChange that fails here has already shown a timeout and closed the
             // port, so returning leaves _isConnected false.
-            if (!WaitForStatusChange(ref _prevStatus, ProbeStatus.WAITING_FOR_ACK, 60))
+            if (!WaitForStatusChange(ref _prevStatus, ProbeStatus.WAITING_FOR_ACK, Constants.PROBE_TIMEOUT))
             {
                 return;
             }
@@ -133,7 +133,7 @@ namespace BelveLio.Connections
                 return;
             }
             // get firmware version
-            if (!WaitForStatusChange(ref _prevStatus, ProbeStatus.CONNECTED, 60))
+            if (!WaitForStatusChange(ref _prevStatus, ProbeStatus.CONNECTED, Constants.PROBE_TIMEOUT))
             {
                 _logger.Debug("Timed out updating CONNECTED status!");
                 _failureStat = ComFailStat.CONNECT_TIMEOUT;
@@ -142,7 +142,7 @@ namespace BelveLio.Connections
             _probeResponse = "";
             _myCom.Send("4", false);
             _probeStatus = ProbeStatus.WAITING_FOR_ACK;
-            if (!WaitForStatusChange(ref _prevStatus, ProbeStatus.WAITING_FOR_ACK, 60))
+            if (!WaitForStatusChange(ref _prevStatus, ProbeStatus.WAITING_FOR_ACK, Constants.PROBE_TIMEOUT))
             {
                 _logger.Debug("Timed out waiting for ack on firmware version cmd!");
                 _failureStat = ComFailStat.ACK_TIMEOUT;
@@ -194,7 +194,7 @@ namespace BelveLio.Connections
             _logger.Debug("Probe library path: " + _probeLibPath);
             _logger.Debug("Found digital module!");
             // update current status
-            if (!WaitForStatusChange(ref _prevStatus, ProbeStatus.CONNECTED, 60))
+            if (!WaitForStatusChange(ref _prevStatus, ProbeStatus.CONNECTED, Constants.PROBE_TIMEOUT))
             {
                 return rs;
             }            
@@ -224,7 +224,7 @@ namespace BelveLio.Connections
                         "New Probe Found", MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
                     Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
                     _currentProbe = ProbeConfig.CreateFromProbeParameters(gageParams, _serNum, _modelNum);
-                    ProbePropertiesDialog probePanel = new ProbePropertiesDialog((BaseConfigObject)parent, _currentProbe, true);
+                    ProbePropertiesDialog probePanel = new ProbePropertiesDialog(parent, _currentProbe, true);
                     DialogResult dr = probePanel.ShowDialog();
                     if (dr == DialogResult.Yes || dr == DialogResult.OK)
                     {
@@ -248,11 +248,11 @@ namespace BelveLio.Connections
                     temp.GageOffsetA != _currentProbe.GageOffsetA || temp.GageOffsetB != _currentProbe.GageOffsetB)
                 {
                     _logger.Debug("Found settings mismatch!");
-                    ProbeSettingsMismatch pp = new ProbeSettingsMismatch(temp, _currentProbe);
-                    DialogResult dr = pp.ShowDialog();
+                    ProbeSettingsMismatch mismatchDialog = new ProbeSettingsMismatch(temp, _currentProbe);
+                    DialogResult dr = mismatchDialog.ShowDialog();
                     if (dr == DialogResult.Yes)
                     {
-                        if (!WaitForStatusChange(ref _prevStatus, ProbeStatus.CONNECTED, 60))
+                        if (!WaitForStatusChange(ref _prevStatus, ProbeStatus.CONNECTED, Constants.PROBE_TIMEOUT))
                         {
                             _logger.Debug("Timed out Connected status1!");
                             return rs;
@@ -262,12 +262,12 @@ namespace BelveLio.Connections
                         // B are never in flight together.
                         _myCom.Send(_currentProbe.GageCommandA, false);
                         _probeStatus = ProbeStatus.WAITING_FOR_ACK;
-                        if (!WaitForStatusChange(ref _prevStatus, ProbeStatus.WAITING_FOR_ACK, 60))
+                        if (!WaitForStatusChange(ref _prevStatus, ProbeStatus.WAITING_FOR_ACK, Constants.PROBE_TIMEOUT))
                         {
                             _logger.Debug("Timed out waiting for ack on Gage A cmd!");
                             return rs;
                         }
-                        if (!WaitForStatusChange(ref _prevStatus, ProbeStatus.CONNECTED, 60))
+                        if (!WaitForStatusChange(ref _prevStatus, ProbeStatus.CONNECTED, Constants.PROBE_TIMEOUT))
                         {
                             _logger.Debug("Timed out Connected status2!");
                             return rs;
@@ -275,7 +275,7 @@ namespace BelveLio.Connections
                         _probeResponse = "";
                         _myCom.Send(_currentProbe.GageCommandB, false);
                         _probeStatus = ProbeStatus.WAITING_FOR_ACK;
-                        if (!WaitForStatusChange(ref _prevStatus, ProbeStatus.WAITING_FOR_ACK, 60))
+                        if (!WaitForStatusChange(ref _prevStatus, ProbeStatus.WAITING_FOR_ACK, Constants.PROBE_TIMEOUT))
                         {
                             _logger.Debug("Timed out waiting for ack on Gage B cmd!");
                             return rs; // this is bad!
@@ -285,7 +285,7 @@ namespace BelveLio.Connections
                     {
                         File.Copy(_probeLibPath + ".prblib", _probeLibPath + "prblib.sav", true); // store probe settings
                     }
-                    pp.Dispose();
+                    mismatchDialog.Dispose();
                 }
             }
             if (_hole != null)
@@ -294,10 +294,10 @@ namespace BelveLio.Connections
                 // Incorrect when the hole names a different probe ID.
                 if (_hole.ProbeID == "???" || _hole.ProbeID != _currentProbe.Id)
                 {
-                    string nf = _hole.ProbeID == "???" ? "Unknown" : "Incorrect";
-                    string sel = string.Format("Hole: {0} has an {1} probe associated with it. {2}", _hole.Name, nf.ToLower(),
+                    string association = _hole.ProbeID == "???" ? "Unknown" : "Incorrect";
+                    string question = string.Format("Hole: {0} has an {1} probe associated with it. {2}", _hole.Name, association.ToLower(),
                         "Would you like to associate the current probe with this hole?");
-                    DialogResult dr = MessageBox.Show(sel, string.Format("{0} probe association", nf),
+                    DialogResult dr = MessageBox.Show(question, string.Format("{0} probe association", association),
                         MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
                     if (dr == DialogResult.Yes)
                     {
@@ -318,7 +318,7 @@ namespace BelveLio.Connections
             _probeStatus = ProbeStatus.WAITING_FOR_ACK;
             _probeResponse = "";
             _myCom.Send("#", false);
-            if (!WaitForStatusChange(ref _prevStatus, ProbeStatus.WAITING_FOR_ACK, 60))
+            if (!WaitForStatusChange(ref _prevStatus, ProbeStatus.WAITING_FOR_ACK, Constants.PROBE_TIMEOUT))
             {
                 return false;
             }
@@ -350,7 +350,7 @@ namespace BelveLio.Connections
             // _prevStatus is forced to CONNECTED so the ack returns the state to CONNECTED.
             // Without this the wait could fall back to a stale state.
             _prevStatus = ProbeStatus.CONNECTED;
-            if (!WaitForStatusChange(ref _prevStatus, ProbeStatus.WAITING_FOR_ACK, 60))
+            if (!WaitForStatusChange(ref _prevStatus, ProbeStatus.WAITING_FOR_ACK, Constants.PROBE_TIMEOUT))
             {
                 _logger.Debug("Timed out waiting for ack on firmware version cmd!");
                 return null; // this is bad!
@@ -364,7 +364,7 @@ namespace BelveLio.Connections
         }
         /// <summary>
         /// Polls every 5 ms and pumps the message loop until status reaches nextStatus or
-        /// timeOutVal ticks pass. At 250 ms per tick, 60 ticks is about 15 s. A timeout shows a
+        /// timeOutVal ticks pass. At 250 ms per tick, PROBE_TIMEOUT (60) ticks is about 15 s. A timeout shows a
         /// message box and closes the port.
         /// </summary>
         private bool WaitForStatusChange(ref ProbeStatus status, ProbeStatus nextStatus, int timeOutVal)
@@ -442,24 +442,24 @@ namespace BelveLio.Connections
                     // Waits up to about 15 s for the init ack. If it times out, the handshake is
                     // retried once with a bare carriage return and a reset tick count before
                     // giving up.
-                    while (_prevStatus != ProbeStatus.CONNECTED && _timerTicks < 60)
+                    while (_prevStatus != ProbeStatus.CONNECTED && _timerTicks < Constants.PROBE_TIMEOUT)
                     {
                         Thread.Sleep(5);
                         System.Windows.Forms.Application.DoEvents();
                     }
-                    if (_timerTicks >= 60)
+                    if (_timerTicks >= Constants.PROBE_TIMEOUT)
                     {
                         _probeStatusTimer.Enabled = false;
                         _timerTicks = 0;
                         _probeStatus = ProbeStatus.CONNECTING;
                         _probeStatusTimer.Enabled = true;
                         _myCom.Send("\r", false);
-                        while (_prevStatus != ProbeStatus.CONNECTED && _timerTicks < 60)
+                        while (_prevStatus != ProbeStatus.CONNECTED && _timerTicks < Constants.PROBE_TIMEOUT)
                         {
                             Thread.Sleep(5);
                             System.Windows.Forms.Application.DoEvents();
                         }
-                        if (HasProbeTimedOut(60))
+                        if (HasProbeTimedOut(Constants.PROBE_TIMEOUT))
                         {
                             return;
                         }
@@ -524,7 +524,7 @@ namespace BelveLio.Connections
                         _probeResponse = "";
                         _timerTicks = 0;
                     }
-                    else if (++_timerTicks >= 60)
+                    else if (++_timerTicks >= Constants.PROBE_TIMEOUT)
                     {
                         _probeStatus = _prevStatus;
                         nextStatus = ProbeStatus.CONNECTION_FAILED;
@@ -564,7 +564,7 @@ namespace BelveLio.Connections
                         _timerTicks = 0;
                         nextStatus = _prevStatus;
                     }
-                    else if (++_timerTicks >= 60)
+                    else if (++_timerTicks >= Constants.PROBE_TIMEOUT)
                     {
                         nextStatus = ProbeStatus.CONNECTION_FAILED;
                         _probeStatusTimer.Enabled = false;

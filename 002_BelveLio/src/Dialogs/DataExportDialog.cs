@@ -17,7 +17,7 @@ namespace BelveLio.Dialogs
     {
         private string _extension = ".gkn";
         private MetaData _metaData, _multiChanMetaData;
-        protected bool _extendedFormating;
+        protected bool _extendedFormatting;
         protected bool _useFilesExtension;
         private IContainer components;
         private MenuItem menuCancel;
@@ -38,7 +38,7 @@ namespace BelveLio.Dialogs
         public DataExportDialog(String[] files, string name, bool extendedFormat, MetaData metaData)
             : this(files, name)
         {
-            _extendedFormating = extendedFormat;
+            _extendedFormatting = extendedFormat;
             _metaData = metaData;
         }
 
@@ -93,7 +93,7 @@ namespace BelveLio.Dialogs
                 DataRow row = _dataTab.Rows[j];
                 if ("Yes" == ((string)row[1]).Trim())
                 {
-                    String justFileName = ((FileInfo)_fileInfo[j]).Name;
+                    String justFileName = _fileInfo[j].Name;
                     // The name is split at the last dot, so "run1.v2.dat" gives "run1.v2" and
                     // ".dat". The file's own extension is kept only when _useFilesExtension is
                     // set; otherwise _extension replaces it.
@@ -155,7 +155,7 @@ namespace BelveLio.Dialogs
                     // The folder and name are joined with no separator, so _exportPath must
                     // already end in one.
                     output.Add(_exportPath + commonExport);
-                    input.Add(((FileInfo)_fileInfo[j]).FullName);
+                    input.Add(_fileInfo[j].FullName);
                 }
             }
 
@@ -166,7 +166,7 @@ namespace BelveLio.Dialogs
                 return;
             }
 
-            if (_extendedFormating)
+            if (_extendedFormatting)
             {
                 ExtendedFormattingDlg extFormat = new ExtendedFormattingDlg(input, output, _metaData);
   

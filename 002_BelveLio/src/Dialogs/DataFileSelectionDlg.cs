@@ -91,7 +91,7 @@ namespace BelveLio.Dialogs
 		{
 			_name = name;
 			_selectMultiple = selectMultiple;
-			List<FileInfo> fil = new List<System.IO.FileInfo>();
+			List<FileInfo> nonEmptyFiles = new List<System.IO.FileInfo>();
 			FileInfo fInfo;
 			foreach (string fn in files)
 			{
@@ -100,12 +100,12 @@ namespace BelveLio.Dialogs
 				// in.
 				if (fInfo.Length > 0)
 				{
-					fil.Add(fInfo);
+					nonEmptyFiles.Add(fInfo);
 				}
 			}
 			// Row indices in the grid map directly into this array, which is sorted in
 			// ParseDataFileInfo before the rows are built.
-			_fileInfo = fil.ToArray();
+			_fileInfo = nonEmptyFiles.ToArray();
 			InitializeComponent();
 			InitControls ();
 			t1.Interval = 10;

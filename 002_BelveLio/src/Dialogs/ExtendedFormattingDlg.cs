@@ -258,7 +258,7 @@ namespace BelveLio.Dialogs
         //-----------------------------------------------------------------------
         private DateTime CreateRawDateTime(string[] sourceArray, ref int arrayIdx, MetaData metaData)
         {
-            int yeardd = 0, mm = 0, dd = 0;
+            int year = 0, mm = 0, dd = 0;
             int hh = 0, mins = 0, ss = 0;
             DateTime dateTime;
 
@@ -270,29 +270,29 @@ namespace BelveLio.Dialogs
             switch (metaData.DateFormat)
             {
                 case "yyyy,ddd":
-                    yeardd = int.Parse(sourceArray[arrayIdx++]);
+                    year = int.Parse(sourceArray[arrayIdx++]);
                     dd = int.Parse(sourceArray[arrayIdx++]);
                     // Day-of-year layouts count from January 1st, so day 1 adds zero days. For
                     // example, 2021 with day 32 gives February 1st.
-                    dateTime = new DateTime(yeardd, 1, 1);
+                    dateTime = new DateTime(year, 1, 1);
                     dateTime = dateTime.AddDays(dd - 1);
                     break;
 
                 case "yyyy,MM,dd":
                 case "YYYY,MM,dd":
                 case "yyyy,MM,DD":
-                    yeardd = int.Parse(sourceArray[arrayIdx++]);
+                    year = int.Parse(sourceArray[arrayIdx++]);
                     mm = int.Parse(sourceArray[arrayIdx++]);
                     dd = int.Parse(sourceArray[arrayIdx++]);
-                    dateTime = new DateTime(yeardd, mm, dd);
+                    dateTime = new DateTime(year, mm, dd);
                     break;
 
                 case "yyyyddd":
                     // In packed year-day values the first four characters are the year and the
                     // rest is the day number. For example, "2021032" gives year 2021 and day 32.
-                    yeardd = int.Parse(sourceArray[arrayIdx].Substring(0, 4));
+                    year = int.Parse(sourceArray[arrayIdx].Substring(0, 4));
                     dd = int.Parse(sourceArray[arrayIdx++].Substring(4));
-                    dateTime = new DateTime(yeardd, 1, 1);
+                    dateTime = new DateTime(year, 1, 1);
                     dateTime = dateTime.AddDays(dd - 1);
                     break;
 
@@ -307,8 +307,8 @@ namespace BelveLio.Dialogs
                     // two-digit year such as "21" is taken as 2021.
                     mm = int.Parse(sourceArray[arrayIdx].Substring(0, 2));
                     dd = int.Parse(sourceArray[arrayIdx].Substring(3, 2));
-                    yeardd = EnglishCulture.Calendar.ToFourDigitYear(int.Parse(sourceArray[arrayIdx++].Substring(6)));
-                    dateTime = new DateTime(yeardd, mm, dd);
+                    year = EnglishCulture.Calendar.ToFourDigitYear(int.Parse(sourceArray[arrayIdx++].Substring(6)));
+                    dateTime = new DateTime(year, mm, dd);
                     break;
 
                 case "dd/MM/yyyy":
@@ -319,8 +319,8 @@ namespace BelveLio.Dialogs
                 case "dd.MM.yy":
                     dd = int.Parse(sourceArray[arrayIdx].Substring(0, 2));
                     mm = int.Parse(sourceArray[arrayIdx].Substring(3, 2));
-                    yeardd = EnglishCulture.Calendar.ToFourDigitYear(int.Parse(sourceArray[arrayIdx++].Substring(6)));
-                    dateTime = new DateTime(yeardd, mm, dd);
+                    year = EnglishCulture.Calendar.ToFourDigitYear(int.Parse(sourceArray[arrayIdx++].Substring(6)));
+                    dateTime = new DateTime(year, mm, dd);
                     break;
             } // end of date format switch
 

@@ -305,10 +305,10 @@ namespace BelveLio.Dialogs
 				if ((this._workspaceNameList != null)
 					&& (this._workspaceNameList.Contains<string>(this._wrkspcName)))
 				{
-					WorkspaceConfig wp = this._myWorkSpaceMgr.getWorkspace(this._wrkspcName);
-					if (wp != null)
+					WorkspaceConfig workspace = this._myWorkSpaceMgr.getWorkspace(this._wrkspcName);
+					if (workspace != null)
 					{
-						this._myWorkSpaceMgr.CurrentWorkspace = wp;
+						this._myWorkSpaceMgr.CurrentWorkspace = workspace;
 						this.DialogResult = DialogResult.OK;
 						Cursor.Current = Cursors.Default;
 						this.Close();

@@ -340,8 +340,8 @@ namespace BelveLio.Serial
             }
             catch (Exception e)
             {
-                var blah = e.Message;
-                _logger.Debug("Exception sending command: " + message + " - " + blah);
+                var error = e.Message;
+                _logger.Debug("Exception sending command: " + message + " - " + error);
                 // A failed send gives the mutex back, so the receive thread and the timer go on.
                 if (held)
                     _mutx.ReleaseMutex();
@@ -359,13 +359,13 @@ namespace BelveLio.Serial
             {
                 // Listeners run on the timer thread while it holds the mutex. An exception thrown
                 // by a listener is logged and swallowed.
-                if (m != null)
-                    m(this, new TextUpdateEventArgs(txt));
+                if (_recvdMsgEvent != null)
+                    _recvdMsgEvent(this, new TextUpdateEventArgs(txt));
             }
             catch (Exception e)
             {
-                var blah = e.Message;
-                _logger.Debug("UpdateResponseText error: " + blah);
+                var error = e.Message;
+                _logger.Debug("UpdateResponseText error: " + error);
             }
         }
 
@@ -399,7 +399,7 @@ namespace BelveLio.Serial
         /// <param name="newLine"></param>
         private void SendLine(string txt, string newLine)
         {
-            var blah = "";
+            var error = "";
             _port.NewLine = newLine;
             try
             {
@@ -441,8 +441,8 @@ namespace BelveLio.Serial
             }
             catch (Exception e)
             {
-                blah = e.Message;
-                _logger.Debug("Other exception: " + blah);
+                error = e.Message;
+                _logger.Debug("Other exception: " + error);
                 try
                 {
                     _mutx.ReleaseMutex();
@@ -451,7 +451,7 @@ namespace BelveLio.Serial
                 {
                     _logger.Debug("Exception while releasing Mutex2!");
                 }
-                throw new ConnectionException("Generic error: " + blah);
+                throw new ConnectionException("Generic error: " + error);
             }
         }
         #endregion
@@ -517,7 +517,7 @@ namespace BelveLio.Serial
 
                 if (_responseChkManOver)
                 {
-                    if ((DateTime.Now.Ticks - _responseTimerTicks) > 10000000)
+                    if ((DateTime.Now.Ticks - _responseTimerTicks) > TimeSpan.TicksPerSecond)
                     {
                         _responseTimerTicks = DateTime.Now.Ticks;
                     }
@@ -565,9 +565,9 @@ namespace BelveLio.Serial
                     {
 
                         _mutx.WaitOne();
-                        if (m != null)
+                        if (_recvdMsgEvent != null)
                         {
-                            m(this, new TextUpdateEventArgs("", TextUpdateEventArgs.EventStatus.CONNECTION_CLOSED));
+                            _recvdMsgEvent(this, new TextUpdateEventArgs("", TextUpdateEventArgs.EventStatus.CONNECTION_CLOSED));
                         }
 
                         _logger.Error("Connection on " + _port.PortName + " was dropped!!");
@@ -629,7 +629,7 @@ namespace BelveLio.Serial
                     }
                     _mutx.ReleaseMutex();
 
-                    if ((DateTime.Now.Ticks - _timeThen) > 10000000)
+                    if ((DateTime.Now.Ticks - _timeThen) > TimeSpan.TicksPerSecond)
                     {
                         _timeThen = DateTime.Now.Ticks;
                     }
@@ -657,12 +657,12 @@ namespace BelveLio.Serial
         }
         #endregion
 
-        private SerialReceiveEvent m;
+        private SerialReceiveEvent _recvdMsgEvent;
 
         public event SerialReceiveEvent RecvdMsgEvent
         {
-            add { m += value; }
-            remove { m -= value; }
+            add { _recvdMsgEvent += value; }
+            remove { _recvdMsgEvent -= value; }
         }
 
 

@@ -273,16 +273,16 @@ namespace BelveLio.Settings
       /* TEXT FIELD COMMON EVENTS ***********/
       protected void NameField_TextChanged(object sender, EventArgs e)
       {
-         TextBox _nameField = (TextBox)sender;
+         TextBox nameField = (TextBox)sender;
          try
          {
-            if (0 <= _nameField.Text.IndexOfAny(BelveLio.utils.Constants.VERBOTEN_CHARS))
+            if (0 <= nameField.Text.IndexOfAny(BelveLio.utils.Constants.VERBOTEN_CHARS))
             {
                // The forbidden character is removed wherever it was typed or pasted.
-               int ss = _nameField.Text.IndexOfAny(BelveLio.utils.Constants.VERBOTEN_CHARS);
-               _nameField.Text = _nameField.Text.Remove(ss, 1);
-               _nameField.SelectionStart = ss;
-               _nameField.SelectionLength = 0;
+               int pos = nameField.Text.IndexOfAny(BelveLio.utils.Constants.VERBOTEN_CHARS);
+               nameField.Text = nameField.Text.Remove(pos, 1);
+               nameField.SelectionStart = pos;
+               nameField.SelectionLength = 0;
             }
          }
          catch (Exception)

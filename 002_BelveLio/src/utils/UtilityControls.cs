@@ -201,7 +201,7 @@ namespace BelveLio.utils
             gxtemp.Clear(backColor);
 
             // Draw the background
-            GrafientFill.Fill(gxtemp, this.ClientRectangle, Color.White, Color.LightGray, GrafientFill.FillDirection.TopToBottom);
+            GradientFill.Fill(gxtemp, this.ClientRectangle, Color.White, Color.LightGray, GradientFill.FillDirection.TopToBottom);
 
             Rectangle strRect = new Rectangle();
             int x = 0;

@@ -57,22 +57,22 @@ namespace BelveLio.utils
         /// </summary>
         public static Xmlconfig createNewConfiguration(string basePath, string fileName, string rootElement)
         {
-            Xmlconfig liwConfig = null;
+            Xmlconfig config = null;
             // basePath is dereferenced outside the try, so it must be non-null.
             if (!basePath.EndsWith("\\")) basePath += "\\";
             try
             {
                 //create the new configuration
-                liwConfig = new Xmlconfig();
+                config = new Xmlconfig();
                 if (!Directory.Exists(basePath)) Directory.CreateDirectory(basePath);
-                liwConfig.NewXml(rootElement);
-                liwConfig.Save(basePath + fileName);
+                config.NewXml(rootElement);
+                config.Save(basePath + fileName);
             }
             catch (Exception ex)
             {
                 _logger.Error("Error creating new configuration: " + ex.Message);
             }
-            return liwConfig;
+            return config;
         }
 
         /// <summary>
@@ -80,19 +80,19 @@ namespace BelveLio.utils
         /// </summary>
         public static Xmlconfig getConfiguration(string basePath, string fileName)
         {
-            Xmlconfig liwConfig = null;
+            Xmlconfig config = null;
             if (!basePath.EndsWith("\\")) basePath += "\\";
             try
             {
                 //open the existing configuration
-                liwConfig = new Xmlconfig(basePath + fileName, false);
+                config = new Xmlconfig(basePath + fileName, false);
             }
             catch (Exception ex)
             {
                 _logger.Error("Error loading configuration from file: " + basePath + fileName + ": " + ex.Message);
-                liwConfig = null;
+                config = null;
             }
-            return liwConfig;
+            return config;
         }
 
         /// <summary>
@@ -242,11 +242,11 @@ namespace BelveLio.utils
         /// <param name="delay">The number of milliseconds to sleep.</param>
         public static void Sleep(int delay)
         {
-            // One millisecond is 10,000 ticks, e.g. 50 ms = 500,000 ticks. The loop spins with
-            // Sleep(0) instead of blocking for the whole delay.
-            long desiredTicks = delay * 10000;
-            long endTicks = DateTime.Now.Ticks;
-            while ((DateTime.Now.Ticks - endTicks) < desiredTicks)
+            // The delay is counted in ticks. The loop spins with Sleep(0) instead of blocking for
+            // the whole delay.
+            long desiredTicks = delay * TimeSpan.TicksPerMillisecond;
+            long startTicks = DateTime.Now.Ticks;
+            while ((DateTime.Now.Ticks - startTicks) < desiredTicks)
             {
                 Thread.Sleep(0);
             }
@@ -511,15 +511,15 @@ namespace BelveLio.utils
             string[] metaDataRows,
             string header1,
             string header2,
-            string df,
-            string tf
+            string dateFormat,
+            string timeFormat
         )
         {
             _reportMetaDataRows = metaDataRows;
             _headerRow1 = header1;
             _headerRow2 = header2;
-            _dateFormat = df;
-            _timeFormat = tf;
+            _dateFormat = dateFormat;
+            _timeFormat = timeFormat;
         }
 
         /// <summary>

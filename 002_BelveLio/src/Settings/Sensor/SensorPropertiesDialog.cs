@@ -25,7 +25,7 @@ namespace BelveLio.Settings.Sensor
   public class SensorPropertiesDialog : PropertiesDialog
   {
     private bool _isCelsius = true;
-    private bool _disabConversions;
+    private bool _conversionsDisabled;
     private bool _editing;
     private int _currentSensorIndex;
     private DataLoggerConfig _parentDataLogger;
@@ -173,9 +173,9 @@ namespace BelveLio.Settings.Sensor
 
       if (_sensorPane.GetType() == typeof(SensorConversionPane))
       {
-        _disabConversions = ((SensorConversionPane)_sensorPane).ConversionDisabled;
+        _conversionsDisabled = ((SensorConversionPane)_sensorPane).ConversionDisabled;
         MakeNewSensorPane(typeof(UnitsConversionPane), tp);
-        ((UnitsConversionPane)_sensorPane).ConversionDisabled = _disabConversions;
+        ((UnitsConversionPane)_sensorPane).ConversionDisabled = _conversionsDisabled;
         return;
       }
 
@@ -206,7 +206,7 @@ namespace BelveLio.Settings.Sensor
       if (_sensorPane.GetType() == typeof(TemperatureCorrectionPane))
       {
         MakeNewSensorPane(typeof(UnitsConversionPane), tp);
-        ((UnitsConversionPane)_sensorPane).ConversionDisabled = _disabConversions;
+        ((UnitsConversionPane)_sensorPane).ConversionDisabled = _conversionsDisabled;
         return;
       }
 
@@ -494,8 +494,8 @@ namespace BelveLio.Settings.Sensor
 
     private bool SaveSensor()
     {
-      string str = "Unable to Save Sensors";
-      string str2 = "";
+      string caption = "Unable to Save Sensors";
+      string sensorLabel = "";
       // Flushes the visible pane's edits into its sensor before any checks run.
       _sensorPane.UpdateSettings();
       if ((_parentDataLogger != null) && (_parentDataLogger.Model == DataLoggerModels.MICROLOG))
@@ -506,7 +506,7 @@ namespace BelveLio.Settings.Sensor
         SensorConfig aSensor = _sensors[1];
         if (string.IsNullOrEmpty(tanSensor.Name))
         {
-          MessageBox.Show("Sensor 1 must have a valid name!", str);
+          MessageBox.Show("Sensor 1 must have a valid name!", caption);
           return false;
         }
 
@@ -516,61 +516,61 @@ namespace BelveLio.Settings.Sensor
           // it.
           if (tanSensor.Model == SensorModels.Microlog_Angle)
           {
-            MessageBox.Show("Both sensors cannot be enabled in this configuration. Check sensor models for channels 1 & 2.", str);
+            MessageBox.Show("Both sensors cannot be enabled in this configuration. Check sensor models for channels 1 & 2.", caption);
             return false;
           }
 
           if (tanSensor.Name == aSensor.Name)
           {
-            MessageBox.Show("Both sensors cannot have the same name!", str);
+            MessageBox.Show("Both sensors cannot have the same name!", caption);
             return false;
           }
 
           if (string.IsNullOrEmpty(aSensor.Name))
           {
-            MessageBox.Show("Sensor 2 must have a valid name!", str);
+            MessageBox.Show("Sensor 2 must have a valid name!", caption);
             return false;
           }
 
           if ((tanSensor.Model == SensorModels.ATANX)
             && (aSensor.Model != SensorModels.ATANY))
           {
-            MessageBox.Show("Sensor settings do not match! If both sensors are enabled the sensor models must be set as a pair, i.e., \"61xx-2 A-Axis\" and \"61xx-2, B-Axis\". Check sensor models for channels 1 & 2.", str);
+            MessageBox.Show("Sensor settings do not match! If both sensors are enabled the sensor models must be set as a pair, i.e., \"61xx-2 A-Axis\" and \"61xx-2, B-Axis\". Check sensor models for channels 1 & 2.", caption);
             return false;
           }
 
           if ((tanSensor.Model == SensorModels.CS451_Signal)
             && (aSensor.Model != SensorModels.CS451_Reference))
           {
-            MessageBox.Show("Sensor settings do not match! If both sensors are enabled the sensor models must be set as a pair, i.e., \"Internal - Channel A\" and \"Internal - Channel B\". Check sensor models for channels 1 & 2.", str);
+            MessageBox.Show("Sensor settings do not match! If both sensors are enabled the sensor models must be set as a pair, i.e., \"Internal - Channel A\" and \"Internal - Channel B\". Check sensor models for channels 1 & 2.", caption);
             return false;
           }
 
           if ((tanSensor.Model == SensorModels.CR10X_ChanA)
             && (aSensor.Model != SensorModels.CR10X_ChanB))
           {
-            MessageBox.Show("Sensor settings do not match! If both sensors are enabled the sensor models must be set as a pair, i.e., \"61xx-1, Logger ChA\" and \"61xx-1, Logger ChB\". Check sensor models for channels 1 & 2.", str);
+            MessageBox.Show("Sensor settings do not match! If both sensors are enabled the sensor models must be set as a pair, i.e., \"61xx-1, Logger ChA\" and \"61xx-1, Logger ChB\". Check sensor models for channels 1 & 2.", caption);
             return false;
           }
         }
       }
       else
       {
-        var l = new List<string>();
+        var names = new List<string>();
         foreach (SensorConfig sensor in _sensors)
         {
-          l.Add(sensor.Name);
-          str2 = string.Format("for Sensor {0}", sensor.SensorIndex + 1);
+          names.Add(sensor.Name);
+          sensorLabel = string.Format("for Sensor {0}", sensor.SensorIndex + 1);
           // Trim throws if Name is null.
           if (string.IsNullOrEmpty(sensor.Name.Trim()))
           {
-            MessageBox.Show(string.Format("Invalid name {0}!", str2), str);
+            MessageBox.Show(string.Format("Invalid name {0}!", sensorLabel), caption);
             return false;
           }
 
           if (sensor.IsSensorEnabled && sensor.OutputCalcType.Equals(CalcType.UNKNOWN))
           {
-            MessageBox.Show(string.Format("Output calculation method not specified {0}!", str2), str);
+            MessageBox.Show(string.Format("Output calculation method not specified {0}!", sensorLabel), caption);
             return false;
           }
 
@@ -578,19 +578,19 @@ namespace BelveLio.Settings.Sensor
           {
             if (double.IsNaN(sensor.ZeroReading))
             {
-              MessageBox.Show(string.Format("Illegal Zero Reading {0}!", str2), str);
+              MessageBox.Show(string.Format("Illegal Zero Reading {0}!", sensorLabel), caption);
               return false;
             }
 
             if (double.IsNaN(sensor.GageFactor))
             {
-              MessageBox.Show(string.Format("Illegal Gage Factor {0}!", str2), str);
+              MessageBox.Show(string.Format("Illegal Gage Factor {0}!", sensorLabel), caption);
               return false;
             }
 
             if (double.IsNaN(sensor.Offset))
             {
-              MessageBox.Show(string.Format("Illegal Gage Offset {0}!", str2), str);
+              MessageBox.Show(string.Format("Illegal Gage Offset {0}!", sensorLabel), caption);
               return false;
             }
           }
@@ -598,17 +598,17 @@ namespace BelveLio.Settings.Sensor
           {
             if (double.IsNaN(sensor.PolynomialCoefficientA))
             {
-              MessageBox.Show(string.Format("Illegal Polynomial Coefficient A {0}!", str2), str);
+              MessageBox.Show(string.Format("Illegal Polynomial Coefficient A {0}!", sensorLabel), caption);
               return false;
             }
             if (double.IsNaN(sensor.PolynomialCoefficientB))
             {
-              MessageBox.Show(string.Format("Illegal Polynomial Coefficient B {0}!", str2), str);
+              MessageBox.Show(string.Format("Illegal Polynomial Coefficient B {0}!", sensorLabel), caption);
               return false;
             }
             if (double.IsNaN(sensor.PolynomialCoefficientC))
             {
-              MessageBox.Show(string.Format("Illegal Polynomial Coefficient C {0}!", str2), str);
+              MessageBox.Show(string.Format("Illegal Polynomial Coefficient C {0}!", sensorLabel), caption);
               return false;
             }
           }
@@ -618,17 +618,17 @@ namespace BelveLio.Settings.Sensor
             // Type3 thermistors need all three coefficients, and zero is refused as well as NaN.
             if (double.IsNaN(sensor.ThermCoefA) || sensor.ThermCoefA == 0)
             {
-              MessageBox.Show(string.Format("Illegal Thermistor Coefficient A {0}!", str2), str);
+              MessageBox.Show(string.Format("Illegal Thermistor Coefficient A {0}!", sensorLabel), caption);
               return false;
             }
             if (double.IsNaN(sensor.ThermCoefB) || sensor.ThermCoefB == 0)
             {
-              MessageBox.Show(string.Format("Illegal Thermistor Coefficient B {0}!", str2), str);
+              MessageBox.Show(string.Format("Illegal Thermistor Coefficient B {0}!", sensorLabel), caption);
               return false;
             }
             if (double.IsNaN(sensor.ThermCoefC) || sensor.ThermCoefC == 0)
             {
-              MessageBox.Show(string.Format("Illegal Thermistor Coefficient C {0}!", str2), str);
+              MessageBox.Show(string.Format("Illegal Thermistor Coefficient C {0}!", sensorLabel), caption);
               return false;
             }
           }
@@ -637,14 +637,14 @@ namespace BelveLio.Settings.Sensor
         // Each name is compared against the names after it. s counts list positions from 1, so the
         // reported number is the first of the duplicate pair.
         int s = 1;
-        while (l.Count > 1)
+        while (names.Count > 1)
         {
-          str2 = string.Format("Sensor {0}", s);
-          var c = l[0];
-          l.RemoveAt(0);
-          if (l.Contains(c))
+          sensorLabel = string.Format("Sensor {0}", s);
+          var c = names[0];
+          names.RemoveAt(0);
+          if (names.Contains(c))
           {
-            MessageBox.Show(string.Format("{0} has the same name as another sensor!",str2), str);
+            MessageBox.Show(string.Format("{0} has the same name as another sensor!",sensorLabel), caption);
             return false;
           }
           s++;

@@ -6,7 +6,7 @@ namespace BelveLio.utils
     /// <summary>
     /// Fills a rectangle with a colour gradient.
     /// </summary>
-    public static class GrafientFill
+    public static class GradientFill
     {
         public enum FillDirection { TopToBottom }
 
