@@ -76,8 +76,7 @@ namespace GK_405
         static Program()
         {
             // Common App Data folder, for Workspaces and Program level preferences/logging
-            char x = Path.DirectorySeparatorChar;
-            _folderSeperator = x.ToString();
+            _folderSeperator = Path.DirectorySeparatorChar.ToString();
             // Built from the root separator, so the folder is absolute on the device, for example
             // "\Application Data\Caltetix\SELSAVIO-405\".
             _commonAppDataFolder = _folderSeperator 
@@ -198,9 +197,9 @@ namespace GK_405
         {
             WorkspaceSelectionDialog workSelect;
             workSelect = new WorkspaceSelectionDialog("SELSAVIO-405", true);
-            DialogResult dlg = workSelect.ShowDialog();
+            DialogResult result = workSelect.ShowDialog();
             // Only Cancel counts as failure; any other result is treated as a loaded workspace.
-            return dlg != DialogResult.Cancel;
+            return result != DialogResult.Cancel;
         }
 
         [MTAThread]

@@ -350,14 +350,13 @@ namespace GK_405.Model {
                 if (!String.IsNullOrEmpty(temperatureReading)) {
                     if (Utils.IsFloat(temperatureReading)) {
                         if (_myConfig.IsApplyTempCorrection) {
-                            double initialTemp = (double)_myConfig.InitialTemp;      // starting temperature
-                            double fahrenheit = 1.8;
+                            double initialTemp = _myConfig.InitialTemp;      // starting temperature
 
                             // When Fahrenheit is on, the stored initial temperature is taken to be
                             // in Fahrenheit and changed to Celsius, for example 77 F gives 25 C,
                             // so the reading it is compared with must be in Celsius.
                             if (_myConfig.IsConvertTempToF) {
-                                initialTemp = (initialTemp - 32) / fahrenheit;
+                                initialTemp = (initialTemp - 32) / toFahrenheitConversionFactor;
                             }
 
                             try {
@@ -391,9 +390,8 @@ namespace GK_405.Model {
         public string ConvertToFahrenheit(String temperatureReading) {
             if (!String.IsNullOrEmpty(temperatureReading)) {
                 if (Utils.IsFloat(temperatureReading)) {
-                    double fahrenheit = 1.8;
                     double temp = double.Parse(temperatureReading, _englishCulture);
-                    temp = (temp * fahrenheit) + 32.0;
+                    temp = (temp * toFahrenheitConversionFactor) + 32.0;
                     return temp.ToString("#0.0", _englishCulture);
                 }
             }
@@ -470,7 +468,7 @@ namespace GK_405.Model {
         /// sensor's datafile that the user can save.
         /// </summary>
         public MetaData CreateMetaData() {
-            int md = (int)Configuration.Model;
+            int modelIndex = (int)Configuration.Model;
             // Raw reads start at column 7, after the seven date, reading and temperature fields.
             int indexCounter = 7;
             string hdrLine1 = "";
@@ -479,7 +477,7 @@ namespace GK_405.Model {
             string acronym   = "Sensor Data";
             string project   = this.ProjectPath.Substring(ProjectPath.LastIndexOf('\\') + 1);
             List<string> metadataInfo = new List<string>();
-            string modelDescription = String.Format("{0} ({1})", SensorModel.Models[md], SensorModel.Descriptions[md]);
+            string modelDescription = String.Format("{0} ({1})", SensorModel.Models[modelIndex], SensorModel.Descriptions[modelIndex]);
 
             project   = Program.Instance.WorkspaceMgr.CurrentWorkspace.GetProjectName(project);
 
@@ -658,8 +656,7 @@ namespace GK_405.Model {
 
                 // average raw reads written out if they exist
                 if (sRead.RawReads != null) {
-                    foreach (double myRead in sRead.RawReads) {
-                        double rawValue = myRead;
+                    foreach (double rawValue in sRead.RawReads) {
                         // Only positive raw reads count toward the average divisor, while every
                         // value, zero or negative included, is added to the sum. For example,
                         // reads 800, 0 and 820 give 1620/2 = 810.0.
@@ -711,10 +708,9 @@ namespace GK_405.Model {
             try {
                 if (fos != null) {
                     line += terminator;
-                    // The bytes are UTF-8 even though the variable is named ascii, so non-ASCII
-                    // text in a sensor name grows to several bytes.
-                    System.Text.Encoding ascii = System.Text.Encoding.UTF8;
-                    byte[] data = ascii.GetBytes(line); // returns a byte array
+                    // The bytes are UTF-8, so non-ASCII text in a sensor name grows to several bytes.
+                    System.Text.Encoding utf8 = System.Text.Encoding.UTF8;
+                    byte[] data = utf8.GetBytes(line); // returns a byte array
 
                     try {
                         if (fos.CanWrite) {

@@ -184,9 +184,8 @@ namespace GK_405.View
         protected override void InitializeRemoteForSensor()
         {
             int sensorDigits = 6;
-            // DateTime ticks are 100 ns, so 50,000,000 ticks equals 5 s even though the name says
-            // NS.
-            int retryTimeNS = 50000000; // 5 sec
+            // DateTime ticks are 100 ns, so 50,000,000 ticks equals 5 s.
+            int retryTicks = 50000000; // 5 sec
             string targetVal = _dispMode;
 
             // stop possible autoread to avoid confusion!!
@@ -221,7 +220,7 @@ namespace GK_405.View
                 ticksTime = ticksNow = DateTime.Now.Ticks;
 
                 // wait for the Remote Module to Respond
-                while (_initResponse == "" && (ticksNow - ticksTime) < retryTimeNS)
+                while (_initResponse == "" && (ticksNow - ticksTime) < retryTicks)
                 {
                     // Busy-wait that pumps messages so the timer tick can still fire on this UI
                     // thread.
@@ -256,7 +255,7 @@ namespace GK_405.View
             if (_landscape) 
             {
                 // spread controls out
-                int padWidth = Width - (sensorSelectionGroup.Margin[3] + sensorSelectionGroup.Margin[2]); // remove padding
+                int padWidth = Width - (sensorSelectionGroup.Margin[GroupingPanel.RIGHT] + sensorSelectionGroup.Margin[GroupingPanel.LEFT]); // remove padding
 
                 padWidth -= _displayModeLab.Width + _displayMode.Width + _sensorIdxLab.Width + _sensorIdx.Width;
                 // Leftover width is split into ninths: two before the first label, one inside each
@@ -390,7 +389,7 @@ namespace GK_405.View
         }
 
         // Process the data received from the Remote Module.
-        private void _responseTimer_Tick(object sensder, EventArgs e)
+        private void _responseTimer_Tick(object sender, EventArgs e)
         {
             int i = 0;
             string buf = "";
@@ -445,7 +444,7 @@ namespace GK_405.View
 
             int gageTick = -1;      // keep track of first cell with a zero
             int divisor = 0;
-            int tmp = 0;        // counter for cell s with zero value
+            int cellsWithZero = 0;        // counter for cell s with zero value
 
             double fVw;
             try
@@ -472,7 +471,7 @@ namespace GK_405.View
                     i = 0;
                     for (; i < divisor; i++)
                         if (_sensorVals[i].Equals(0))
-                            tmp++;
+                            cellsWithZero++;
                 }
             }
             // A short field or a field past the six cells drops the frame as well.
@@ -499,7 +498,7 @@ namespace GK_405.View
 
                 // Cell count includes the zero cells counted inside the span, so a dropped cell
                 // keeps its index in the list.
-                _gageCells = divisor + tmp;
+                _gageCells = divisor + cellsWithZero;
                 _sensorIdx.Items.Clear();
                 for (i = 1; i <= _gageCells; i++)
                     _sensorIdx.Items.Add(" " + i.ToString());

@@ -742,7 +742,7 @@ namespace GK_405.View
         {
             if (_landscape)
             {
-                int deltaWidth = Width - (sensorSelectionGroup.Margin[2] + sensorSelectionGroup.Margin[3]);
+                int deltaWidth = Width - (sensorSelectionGroup.Margin[GroupingPanel.LEFT] + sensorSelectionGroup.Margin[GroupingPanel.RIGHT]);
                 deltaWidth -= _sensorNameLab.Width + _sensorNames.Width + _displayModeLab.Width + _displayMode.Width;
                 // Spare width is split into twelfths. Label gaps and the display-mode gap use
                 // multiples of this unit.
@@ -800,7 +800,7 @@ namespace GK_405.View
             }
         }
         #endregion _ LiveReadingsBase Overrides
-        private void _responseTimer_Tick(object sensder, EventArgs e)        
+        private void _responseTimer_Tick(object sender, EventArgs e)        
         {
             int i = 0;
             string readOut = "";

@@ -476,9 +476,8 @@ namespace GK_405.View
                     // its colours.
                     _nodeToDeselect = SelectedNode;
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
-                    string sss = e.Message;
                 }
             }
         }
@@ -666,10 +665,10 @@ namespace GK_405.View
 
             if (result == DialogResult.Cancel)
             {
-                string oldPath = ((BaseConfigObject)dlConfig).FullPath;
-                ((BaseConfigObject)(ProjectConfig)projectNode.Tag).delete((BaseConfigObject)dlConfig);
+                string oldPath = dlConfig.FullPath;
+                ((ProjectConfig)projectNode.Tag).delete(dlConfig);
 
-                RestoreTree(_currentWorkspaceConfig, (BaseConfigObject)(ProjectConfig)projectNode.Tag);
+                RestoreTree(_currentWorkspaceConfig, (ProjectConfig)projectNode.Tag);
                 // The path is read before delete, since the folder is cleaned after the config has
                 // been detached.
                 ImportExport.CleanUp(oldPath);
@@ -689,14 +688,14 @@ namespace GK_405.View
                 // match in SetExplorerVars line up for it.
                 if (gageLst != null && gageLst.Count > 0)
                 {
-                    ((BaseConfigObject)dlConfig).Name = gageLst[gageLst.Count - 1].Name;
-                    ((BaseConfigObject)dlConfig).Description = gageLst[gageLst.Count - 1].Id;
+                    dlConfig.Name = gageLst[gageLst.Count - 1].Name;
+                    dlConfig.Description = gageLst[gageLst.Count - 1].Id;
                 }
 
-                ((BaseConfigObject)dlConfig).save();
-                ((BaseConfigObject)(ProjectConfig)projectNode.Tag).save();
+                dlConfig.save();
+                ((ProjectConfig)projectNode.Tag).save();
 
-                RestoreTree(_currentWorkspaceConfig, (BaseConfigObject)(ProjectConfig)projectNode.Tag);
+                RestoreTree(_currentWorkspaceConfig, (ProjectConfig)projectNode.Tag);
             }
 
             Visible = true;
