@@ -32,11 +32,11 @@ namespace BelveLio
             set { this._allowMultiLine = value; }
         }
         public int LabWid {
-            get { return((int)_label.Width); }
+            get { return(_label.Width); }
             set { this._label.Width = value; }
         }
         public int ValWid {
-            get { return((int)_controlRight.Width); }
+            get { return(_controlRight.Width); }
             set { this._controlRight.Width = value; }
         }
 
