@@ -364,8 +364,8 @@ namespace BelveLio.Connections
         }
         /// <summary>
         /// Polls every 5 ms and pumps the message loop until status reaches nextStatus or
-        /// timeOutVal ticks pass. At 250 ms per tick, PROBE_TIMEOUT (60) ticks is about 15 s. A timeout shows a
-        /// message box and closes the port.
+        /// timeOutVal ticks pass. At 250 ms per tick, PROBE_TIMEOUT (60) ticks is about 15 s. A
+        /// timeout shows a message box and closes the port.
         /// </summary>
         private bool WaitForStatusChange(ref ProbeStatus status, ProbeStatus nextStatus, int timeOutVal)
         {

@@ -427,8 +427,8 @@ namespace JallaNix.Workspace.Configuration
             DateCreated = _probeConfig.Settings[CFG_CREATION_DATE].Value;
             _lastEdited = _probeConfig.Settings[CFG_LAST_EDIT_DATE].Value;
 
-            // A missing or unknown stored type is read as INVALID. Values not defined in ProbeType
-            // become INVALID.
+            // A missing or non-numeric stored type is read as INVALID, and so is a number not
+            // defined in ProbeType.
             int type = _probeConfig.Settings[CFG_TYPE].ValueToInt((int)ProbeType.INVALID);
             _type = Enum.IsDefined(typeof(ProbeType), type)
                               ? (ProbeType) type
