@@ -106,9 +106,9 @@ namespace Tests
 
         /// <summary>
         /// Starts the program on the workspace of ProgramTests with the port set to the device,
-        /// selects the node and opens the readings screen, and runs act on it.
+        /// selects the node and opens the readings screen once for each act, and runs it there.
         /// </summary>
-        private static string RunReadings<T>(DeviceStandIn device, string node, Action<T> act) where T : LiveReadingsBase
+        private static string RunReadings<T>(DeviceStandIn device, string node, params Action<T>[] acts) where T : LiveReadingsBase
         {
             string appData = ProgramTests.NewAppData();
             DataLoggerConfig logger;
@@ -119,13 +119,16 @@ namespace Tests
                 // The sensor first, so a screen for another node shows the selection moved on.
                 f.ProjectExplorer.SelectedNode = ProgramTests.Node(f.ProjectExplorer, "Sensor: VW1");
                 f.ProjectExplorer.SelectedNode = ProgramTests.Node(f.ProjectExplorer, node);
-                // Once the screen has set the remote module up, outside the wait of its Load.
-                Ui.When<T>(screen =>
+                foreach (Action<T> act in acts)
                 {
-                    act(screen);
-                    Ui.Menu(screen, "Sensors");
-                }, screen => Ui.Field<bool>(screen, "_displayingCurrent"));
-                Ui.Menu(f, "Readings");
+                    // Once the screen has set the remote module up, outside the wait of its Load.
+                    Ui.When<T>(screen =>
+                    {
+                        act(screen);
+                        Ui.Menu(screen, "Sensors");
+                    }, screen => Ui.Field<bool>(screen, "_displayingCurrent"));
+                    Ui.Menu(f, "Readings");
+                }
             });
             return logger.FullPath;
         }
@@ -155,6 +158,24 @@ namespace Tests
                 Assert.Equal(new[] { "875.00", "21.5", "6250.0" }, lines[0].Split(',').Skip(5).Take(3));
                 Assert.EndsWith(",3", lines[2]);
                 Assert.Equal(6250, DataLoggerConfig.createFromConfiguration(loggerFolder).SensorList.Single().ZeroReading);
+            }
+        }
+
+        /// <summary>
+        /// Each store beeps. The beeps end, so the serial ticks of the first screen run in time and
+        /// none runs late into the second.
+        /// </summary>
+        [Fact]
+        public void ReadingsOpenedAgainAfterStoresShowTheReading()
+        {
+            using (DeviceStandIn device = new DeviceStandIn("21.5", "400"))
+            {
+                RunReadings<LiveSensorReadings>(device, "Sensor: VW1", screen =>
+                {
+                    Assert.True(WaitFor(() => Shown(screen, "_vwOut") == "875.00"), Shown(screen, "_vwOut"));
+                    for (int i = 0; i < 60; i++) Press(screen, Keys.Enter);
+                    Ui.Answer("No");
+                }, screen => Assert.True(WaitFor(() => Shown(screen, "_vwOut") == "875.00"), Shown(screen, "_vwOut")));
             }
         }
 
